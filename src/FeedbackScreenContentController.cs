@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FeedbackScreenContentController : MonoBehaviour
+{
+    public UIScrollView _listDraggablePanel;
+
+    public void ResetListDraggablePanelPosition()
+    {
+        _listDraggablePanel.ResetPosition();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LinkToFortumoCancelInfo : MonoBehaviour {
+
+	public void OnClick()
+	{
+        WindowsManager.Instance.ShowFortumoFrCancelInfoPopup();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LinkToFortumoInfoService : MonoBehaviour {
+
+	private void OnClick()
+	{
+		WindowsManager.Instance.ShowFortumoFRInfoServicePopup();
+	}
+}

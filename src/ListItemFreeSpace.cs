@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class ListItemFreeSpace : MonoBehaviour
+{
+    public UILabel _title;
+    public SettingsScreenListButton _button;
+
+    private void Awake()
+    {
+        if (LocationProvider.Instance != null)
+        {
+            _title.text = LocationProvider.Instance.GetString("SettingsMenuItemVideoControlls");
+        }
+
+        _button = _button.GetComponent<SettingsScreenListButton>();
+        _button.TouchNotification = TouchNotificationHandler;
+    }
+
+    public void TouchNotificationHandler()
+    {
+        AnalyticsManager.Instance.LogEvent("Delete videos button clicked in Settings", 
+                                           AnalyticsManager.AN_Cat.System, 
+                                           AnalyticsManager.AN_SscreenEnum.ChangeSettings_screen);
+        WindowsManager.Instance.ShowAlertPopup("SettingsMenuItemVideoControlls",
+                                               "AlertPopupEraseAllVideosMsg",
+                                               "No",
+                                               "Yes",
+                                               null,
+                                               RightButtonAction);
+    }
+    
+    private void RightButtonAction()
+    {
+        AnalyticsManager.Instance.LogEvent("Delete videos confirmed in popup", 
+                                           AnalyticsManager.AN_Cat.System, 
+                                           AnalyticsManager.AN_SscreenEnum.ChangeSettings_screen);
+        VideoManager.Instance.EraseAllVideos();
+        Syvelix.BravaVo.BadgeManager.DeleteBadgeInfo();
+        VideoManager.Instance.ResetVideoBadgeState();
+        if (RandomTvButton.Instance != null)
+        {
+            RandomTvButton.Instance.Disable();
+        }
+    }
+}

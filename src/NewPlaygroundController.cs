@@ -1,0 +1,146 @@
+using UnityEngine;
+using Syvelix.BravaVo;
+using System.Collections.Generic;
+
+public class NewPlaygroundController : MonoBehaviour, IDayCycleListener, ISceneLifeCycleListener
+{
+	public PlaygroundGameButton[] _minigameButtons;
+	public BackButton _backButton;
+
+	public Camera _camera;
+	
+	public Color _dayColor;
+	public Color _nightColor;
+	
+	private bool _androidBackPressed;
+	
+	private float _bgFullWidth;
+	
+	void Awake ()
+	{
+		SceneManager.RegisterLifeCycleListener (this.gameObject, this);
+	}
+	
+	void Start ()
+	{}
+	
+	void Update ()
+	{
+		if (Application.platform == RuntimePlatform.Android) {
+			if (Input.GetKey (KeyCode.Escape)) {
+				if (!_androidBackPressed) {
+					_androidBackPressed = true;
+					
+					GoToWorldHandler ();
+				}
+			}
+		}
+	}
+	
+	#region ISceneLifeCycleListener	
+	
+	public void Activated (bool reuse, string lastSceneName)
+	{
+		if (!_awaked) {
+			Initialize ();
+		}
+		
+		if (AudioManager.Instance != null) {
+			AudioManager.Instance.DecreaseBackgroundVolumeWithFade (0.1F);
+		}
+		
+		_androidBackPressed = false;
+	}
+	
+	public void Desactived ()
+	{}
+	
+	public void Destroyed ()
+	{
+		_awaked = false;
+	}
+	
+	#endregion
+	#region Button Handlers
+	
+	private void GoToWorldHandler ()
+	{
+        if (AudioManager.Instance != null)
+        {
+            AudioManager.Instance.Play("Back");
+			AudioManager.Instance.IncreaseBackgroundVolumeWithFade(1);
+        }
+		
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent ("Abriu o novo Vagão de Passatempos", 8);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent ("Games wagon opened", 7);
+		SceneManager.Instance.LoadScene (SceneData.SceneCategory.World, true);
+	}
+	
+	private void OpenMiniGameHandler (SceneData.SceneCategory minigame)
+	{
+		if (AudioManager.Instance != null) {
+			AudioManager.Instance.Play ("Confirm");
+		}
+		
+		string sceneName = SkinManager.Instance.GetSceneName (minigame);
+		
+		Dictionary<string, string> dict = new Dictionary<string, string> ();
+		dict.Add ("brincadeira", sceneName);
+		AnalyticsManager.Instance.LogEvent ("Abriu Brincadeira", dict, AnalyticsId.MINIGAME_LOADED, 8);
+		
+		AnalyticsManager.Instance.LogFlurryTimedEvent ("Abriu Brincadeira: " + sceneName, 8);
+		
+		AnalyticsManager.Instance.LogFlurryTimedEvent (sceneName + " opened", 7);
+		
+		SceneManager.Instance.LoadScene (minigame);
+	}
+	
+	#endregion
+	
+	private void SetupBg ()
+	{}
+	
+	private void SetupButtons ()
+	{
+		_backButton.TouchNotification += GoToWorldHandler;
+		
+		string language = LocationProvider.Instance.CurrentContentLocation.LocationLanguage;
+		
+		foreach (PlaygroundGameButton btn in _minigameButtons) {
+			if (!btn.Scene.Equals ("LearnToDrawGame") || language.Equals ("pt-br") || language.Equals ("en-us")) {
+				btn.TouchNotification = OpenMiniGameHandler;
+				btn.Setup();
+			}
+		}
+	}
+	
+	private static bool _awaked = false;
+
+	public void Initialize ()
+	{
+		_awaked = true;
+
+		SetupBg ();
+		SetupButtons ();
+	}
+	
+	void OnEnable ()
+	{
+		DayCycleManager.RegisterWorldTimeListener (this);
+	}
+
+	void OnDisable ()
+	{
+		DayCycleManager.UnregisterWorldTimeListener (this);	
+	}
+
+	public void HandleNight ()
+	{
+		_camera.backgroundColor = _nightColor;
+	}
+
+	public void HandleDay ()
+	{
+		_camera.backgroundColor = _dayColor;
+	}
+}

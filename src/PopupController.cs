@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PopupController : MonoBehaviour
+{
+	void OnClick()
+	{
+		gameObject.SetActiveRecursively(false);
+	}
+}

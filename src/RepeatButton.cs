@@ -1,0 +1,10 @@
+using UnityEngine;
+using Syvelix.BravaVo;
+
+public class RepeatButton : GraphicalButton {
+ 
+	void OnClick()
+ 	{
+ 		Debug.Log("You clicked RepeatButton");
+ 	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ScrollViewReset : MonoBehaviour
+{
+	public ScrollViewReset (){}
+
+	public void OnEnable()
+	{
+		GetComponent<UIScrollView> ().ResetPosition ();
+	}
+}

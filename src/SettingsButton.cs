@@ -1,0 +1,18 @@
+using UnityEngine;
+using Syvelix.BravaVo;
+
+public class SettingsButton : GraphicalButton
+{
+
+    void OnClick()
+    {
+        if (AudioManager.Instance != null)
+        {
+            AudioManager.Instance.Play("Select");
+        }
+
+		WindowsManager.Instance.ShowSettingsScreen();
+	
+	    AnalyticsManager.Instance.LogEvent("Settings screen opened", 1, 7);  
+	}
+}

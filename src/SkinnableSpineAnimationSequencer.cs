@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class SkinnableSpineAnimationSequencer : MonoBehaviour {
+    public string[] _sequence;
+    private int _currentSequenceIndice = 0;
+
+    private SkeletonAnimation _object;
+
+    void Start() {
+        _object = gameObject.GetComponent<SkeletonAnimation>();
+        _object.state.Complete += AnimationEnded;
+    }
+
+    void AnimationEnded(Spine.AnimationState state, int trackIndex, int loopCount) {
+        _currentSequenceIndice++;
+        _currentSequenceIndice = _currentSequenceIndice++ % _sequence.Length;
+        _object.state.AddAnimation(0, _sequence[_currentSequenceIndice], false, 0f);
+    }
+}

@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace Syvelix.BravaVo
+{
+	public class SubscriptionCarrierFlowAndroid : SubscriptionFlow
+	{
+		private string _msisdn;
+
+		private string _sku;
+
+		private List<string> _dddNineDigits;
+
+		public SubscriptionCarrierFlowAndroid(string sku, List<string> dddNineDigits)
+		{
+			_sku = sku;
+			_dddNineDigits = dddNineDigits;
+		}
+
+		public override void Start()
+		{
+			string msisdn = GetMsisdn();
+			if (!string.IsNullOrEmpty(msisdn))
+			{
+				AnalyticsManager.Instance.LogEvent("CF2_CHECK_GOOGLE_API_AUTH_HAS_MSISDN", 1, 8);
+				_msisdn = msisdn;
+				CarrierIABManager.getCarrierSuccess = GetCarrierSuccess;
+				CarrierIABManager.getCarrierFailed = GetCarrierFail;
+				CarrierIAB.GetCarrierId(_msisdn);
+			}
+			else
+			{
+				AnalyticsManager.Instance.LogEvent("CF2_CHECK_GOOGLE_API_SEND_SMS_NO_MSISDN", 1, 8);
+				failEvent.Fire(string.Empty);
+			}
+		}
+
+		private void GetCarrierSuccess(string carrierId)
+		{
+			RemoveGetCarrierActions();
+			AnalyticsManager.Instance.LogEvent("CF2_AUTH_VALID_MSISDN", 1, 8);
+			CarrierIABManager.sendPincodeSucceessEvent = SendPinCodeSuccess;
+			CarrierIABManager.sendPincodeErrorEvent = SendPinCodeError;
+			string ddd = _msisdn.Substring(0, 2);
+			string phone = _msisdn.Substring(2, _msisdn.Length - 2);
+			CarrierIAB.SendPincode(ddd, phone, carrierId, _sku);
+		}
+
+		private void GetCarrierFail(string error)
+		{
+			RemoveGetCarrierActions();
+			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_SMS_INVALID_MSISDN", 1, 8);
+			failEvent.Fire(string.Empty);
+		}
+
+		private void SendPinCodeSuccess()
+		{
+			RemoveSendPinCodeActions();
+			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_PINCODE_SUCCESS", 1, 8);
+			successEvent.Fire();
+		}
+
+		private void SendPinCodeError()
+		{
+			RemoveSendPinCodeActions();
+			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_SMS_SEND_PINCODE_ERROR", 1, 8);
+			failEvent.Fire(string.Empty);
+		}
+
+		private void RemoveSendPinCodeActions()
+		{
+			CarrierIABManager.sendPincodeSucceessEvent = null;
+			CarrierIABManager.sendPincodeErrorEvent = null;
+		}
+
+		private void RemoveGetCarrierActions()
+		{
+			CarrierIABManager.getCarrierSuccess = null;
+			CarrierIABManager.getCarrierFailed = null;
+		}
+
+		private string GetMsisdn()
+		{
+			string text = PlatformUtils.GetMsisdn();
+			string result = null;
+			if (!string.IsNullOrEmpty(text))
+			{
+				text = Regex.Replace(text, "[^0-9]", string.Empty);
+				if (text.Length == 12 || text.Length == 13)
+				{
+					string text2 = text.Substring(2, 2);
+					string text3 = text.Substring(4, text.Length - 4);
+					if (text3.Length == 8 && _dddNineDigits.Contains(text2))
+					{
+						result = text2 + "9" + text3;
+					}
+					else if (text3.Length == 8 || (text3.Length == 9 && _dddNineDigits.Contains(text2)))
+					{
+						result = text2 + text3;
+					}
+				}
+			}
+			return result;
+		}
+	}
+}
