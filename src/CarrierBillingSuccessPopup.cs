@@ -1,5 +1,5 @@
 using UnityEngine;
-using Syvelix.BravaVo.SubscriptionAction;
+using static Syvelix.BravaVo.SubscriptionAction;
 public class CarrierBillingSuccessPopup : AbstractPopup 
 {
 	private System.Action _closeCallback;

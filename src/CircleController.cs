@@ -1,4 +1,5 @@
 using UnityEngine;
+using Syvelix.BravaVo;
 
 public class CircleController : MonoBehaviour
 {

@@ -37,7 +37,7 @@ public class DataUseTextPopup : AbstractPopup {
 		_backButtonController.SetAlpha(1);
         _backButtonController.SetTouchNotification(this.Close);
 
-        if(location == DataUseHelper.DataUseLocation.Introduction)
+        if(location == DataUseHelper.DataUseLocation.Intro)
         {
             _backButtonController.SetAlpha(0);
         }
@@ -83,7 +83,7 @@ public class DataUseTextPopup : AbstractPopup {
 	
 	public void Agree ()
 	{
-        if(_dataUseLocation == DataUseHelper.DataUseLocation.Introduction)
+        if(_dataUseLocation == DataUseHelper.DataUseLocation.Intro)
         {
             UnityEngine.PlayerPrefs.SetInt(DataUseTextAgreedIntroKey, 1);
             UnityEngine.PlayerPrefs.Save();

@@ -8,7 +8,7 @@ using Syvelix.BravaVo;
 using Syvelix.BravaVo.UI;
 using Debug = UnityEngine.Debug;
 
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 
 public class DownloadManager : MonoBehaviour
 {
@@ -523,7 +523,7 @@ public class DownloadManager : MonoBehaviour
 				var parameters = new System.Collections.Generic.Dictionary<string, string>();
 				var byteRate = (float)downloader.TotalBytes / stopWatch.ElapsedMilliseconds;
 				parameters["ByteRate"] = byteRate.ToString("0.00");
-				AnalyticsManager.Instance.LogEvent("Video Download - ByteRate " + locationCode, parameters, (int)Priority.Normal, (int)FacebookEvent.None);
+				AnalyticsManager.Instance.LogEvent("Video Download - ByteRate " + locationCode, parameters, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			}
 		}
 

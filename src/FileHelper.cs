@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-using ICSharpCode.SharpZipLib.Checksums; 
+using ICSharpCode.SharpZipLib.Checksum; 
 
 public class FileHelper 
 {
@@ -45,7 +45,7 @@ public class FileHelper
 				int bytesRead;
 				while ((bytesRead = fs.Read(buffer,0,buffer.Length)) > 0)
 				{
-					crc.Update(buffer, 0, bytesRead);
+					crc.Update(new ArraySegment<byte>(buffer, 0, bytesRead));
 				}
 			}
 		}

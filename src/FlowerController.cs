@@ -1,4 +1,5 @@
 using UnityEngine;
+using static AnalyticsManager;
 
 public class FlowerController : MonoBehaviour
 {

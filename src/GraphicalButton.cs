@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Syvelix.BravaVo;
 
 [Serializable()]
 public class GraphicalButton : MonoBehaviour

@@ -7,7 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Net.Sockets;
 using Syvelix.BravaVo;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using UnityEngine;
 
 public class HTTPDownloader
@@ -130,7 +130,7 @@ public class HTTPDownloader
 			if(response.StatusCode == HttpStatusCode.OK)
 			{
 				responseStream = response.GetResponseStream();
-				responseStream.ReadTimeout = _timeout;
+				if(responseStream.CanTimeout) responseStream.ReadTimeout = _timeout;
 
 				BytesRead = 0;
 				var totalBytes = response.ContentLength;
@@ -150,7 +150,7 @@ public class HTTPDownloader
 				int bytesRead = 0;
 				while((bytesRead = responseStream.Read(_bytes, 0, _bytes.Length)) > 0)
 				{
-					crC32Check.Update(_bytes, 0, bytesRead);
+					crC32Check.Update(new ArraySegment<byte>(_bytes, 0, bytesRead));
 
 					BytesRead += bytesRead;
 					if(_streamToFile)

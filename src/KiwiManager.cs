@@ -230,7 +230,7 @@ public class KiwiManager : MonoBehaviour
 		// Invalid and processing restore results both show the same restore-invalid popup.
 		WindowsManager.Instance.ShowMessagePopup(
 			LocationProvider.Instance.GetString(KiwiRestoreInvalidTitleKey),
-			LocationProvider.Instance.GetString(KiwiRestoreInvalidMessageKey)
+			LocationProvider.Instance.GetString(KiwiRestoreInvalidMessageKey), null
 			);
 		Debug.Log( "[KiwiManager] RestoreOnInvalidSubscription: " + message );
 	}
@@ -240,7 +240,7 @@ public class KiwiManager : MonoBehaviour
 		SetAsUnpendingSubscritpion();
 		WindowsManager.Instance.ShowMessagePopup(
 			LocationProvider.Instance.GetString(KiwiRestoreInvalidTitleKey),
-			LocationProvider.Instance.GetString(KiwiRestoreInvalidMessageKey)
+			LocationProvider.Instance.GetString(KiwiRestoreInvalidMessageKey), null
 			);
 		Debug.Log( "[KiwiManager] RestoreOnProcessingSubscription: " + message );
 	}

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Syvelix.BravaVo;
 
 public class LayerController : MonoBehaviour
 {

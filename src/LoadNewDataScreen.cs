@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using Syvelix.BravaVo;
 
 public class LoadNewDataScreen : AbstractPopup
 {

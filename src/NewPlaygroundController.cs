@@ -1,6 +1,7 @@
 using UnityEngine;
 using Syvelix.BravaVo;
 using System.Collections.Generic;
+using static AnalyticsManager;
 
 public class NewPlaygroundController : MonoBehaviour, IDayCycleListener, ISceneLifeCycleListener
 {
@@ -92,7 +93,7 @@ public class NewPlaygroundController : MonoBehaviour, IDayCycleListener, ISceneL
 		
 		AnalyticsManager.Instance.LogFlurryTimedEvent (sceneName + " opened", 7);
 		
-		SceneManager.Instance.LoadScene (minigame);
+		SceneManager.Instance.LoadScene (minigame, true);
 	}
 	
 	#endregion

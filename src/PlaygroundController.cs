@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using Syvelix.BravaVo;
 using System.Collections.Generic;
+using static AnalyticsManager;
 
 public class PlaygroundController : MonoBehaviour, ISceneLifeCycleListener 
 {
@@ -103,7 +104,7 @@ public class PlaygroundController : MonoBehaviour, ISceneLifeCycleListener
 
 		AnalyticsManager.Instance.LogFlurryTimedEvent (sceneName + " opened", 7);
 		
-		SceneManager.Instance.LoadScene (minigame);
+		SceneManager.Instance.LoadScene (minigame, true);
 	}
 	
 	#endregion

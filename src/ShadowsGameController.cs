@@ -141,11 +141,11 @@ public class ShadowsGameController : MonoBehaviour,
     {
         if (_levelController.ShadowMismatched(toy))
         {
-            toy.StartAnimation(Toy.ToyState.Match);
+            toy.StartAnimation(ToyAnimator.AnimatorStateMismatching);
         }
         else
         {
-            toy.StartAnimation(Toy.ToyState.SadToy);
+            toy.StartAnimation(ToyAnimator.AnimatorStateReturningToOrigin);
         }
     }
 
@@ -200,7 +200,7 @@ public class ShadowsGameController : MonoBehaviour,
         // Enter all playable toys in the game
         for (int i = 0; i < _levelController.NumberOfPlayableToys; i++)
         {
-            _levelController.PlayableToys[i].StartAnimation(Toy.ToyState.EnteringInGame);
+            _levelController.PlayableToys[i].StartAnimation(ToyAnimator.AnimatorStateEnteringInGame);
         }
 
         _state = GameState.ShowingAllToys;

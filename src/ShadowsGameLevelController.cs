@@ -132,7 +132,7 @@ public class ShadowsGameLevelController : MonoBehaviour
 		{
 			if (shadowMismatched == false && _playableShadows[i] != null)
 			{
-				if (_playableShadows[i].State == Shadow.ShadowState.Empty)
+				if (_playableShadows[i].State == Shadow.ShadowState.Ready)
 				{
 					Bounds temp = _playableShadows[i].GetComponent<BoxCollider>().bounds;
 					shadowMismatched = temp.Contains(new Vector3(toy.gameObject.transform.position.x, toy.gameObject.transform.position.y,

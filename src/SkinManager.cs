@@ -40,7 +40,7 @@ public class SkinManager : MonoBehaviour
 		
 		foreach(SceneData sceneData in _scenesList.SceneData) {
 			if(sceneData.Category == sceneCategory) {
-				if(sceneData.Type == _currentSkin || sceneData.Type == SceneData.SkinType.Generic) {
+				if(sceneData.Type == _currentSkin || sceneData.Type == SceneData.SkinType.Universal) {
 					return sceneData.Name;
 				}	
 			}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Syvelix.BravaVo.SubscriptionAction;
+using static Syvelix.BravaVo.SubscriptionAction;
 
 public class SubscriptionAlertPopupOneButton : AbstractPopup
 {

@@ -182,7 +182,7 @@ public class Toy : MonoBehaviour
 
 	public bool ShadowMatched()
 	{
-		if (_shadow.State == Shadow.ShadowState.Empty)
+		if (_shadow.State == Shadow.ShadowState.Ready)
 		{
 			Bounds shadowTemp = _shadow.GetComponent<BoxCollider>().bounds;
 			return shadowTemp.Contains(new Vector3(this.gameObject.transform.position.x, this.gameObject.transform.position.y, _shadow.transform.position.z));

@@ -6,6 +6,7 @@ using System.IO;
 using Syvelix.BravaVo;
 using System.Collections;
 using PriteTra.Unity.Continuum1;
+using static AnalyticsManager;
 /// <summary>
 /// A video has 3 states: Empty, path exists but file doesn't -> user needs to download
 /// Downloading, user is downloading this video and download progress is returning a value

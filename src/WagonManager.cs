@@ -4,6 +4,7 @@ using System.IO;
 using Syvelix.BravaVo;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
+using static AnalyticsManager;
 
 public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleListener
 {

@@ -9,6 +9,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static AnalyticsManager;
 
 namespace Syvelix.BravaVo
 {

@@ -1,0 +1,184 @@
+// The console: typed commands stand in for the phone's screen, touches and keys (GUIDE.md "The console").
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+	public static class Shell
+	{
+		public const float Dt = 1f / 30f;
+
+		// The links issue hooks here: what the phone does with a link handed to the app (`open URL`).
+		public static Action<string> OpenUrl;
+
+		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+		static GameObject _pressed;
+		static bool _dragged;
+
+		// Runs commands until the end of input, `quit` or Application.Quit, then sends OnApplicationQuit.
+		public static void Run(TextReader input)
+		{
+			string line;
+			while (!EngineLoop.QuitRequested && (line = input.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				Console.WriteLine("> " + line);
+				if (line == "quit") break;
+				try { Execute(line); }
+				catch (Exception e) { Console.WriteLine("[error] " + e.Message); }
+			}
+			EngineLoop.Quit();
+		}
+
+		public static void Execute(string line)
+		{
+			var p = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			string cmd = p[0], arg = p.Length > 1 ? p[1].Trim() : "";
+			var a = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			switch (cmd)
+			{
+				case "wait": Wait(Num(a, 0)); break;
+				case "tap": Tap(Find(arg)); break;
+				case "press": Press(Find(arg)); Frames(1); break;
+				case "release": Release(Find(arg)); Frames(1); break;
+				case "drag": Drag(Find(string.Join(' ', a.SkipLast(2))), Num(a, a.Length - 2), Num(a, a.Length - 1)); break;
+				case "touch": EngineLoop.TouchDown(new Vector2(Num(a, 0), Num(a, 1))); Frames(1); break;
+				case "move": EngineLoop.TouchMove(new Vector2(Num(a, 0), Num(a, 1))); Frames(1); break;
+				case "lift": EngineLoop.TouchUp(); Frames(1); break;
+				case "key": EngineLoop.KeyPress(Enum.Parse<KeyCode>(arg, true)); Frames(1); break;
+				case "type": var t = arg.Split(' ', 2); Type(t[0], t.Length > 1 ? t[1] : ""); break;
+				case "open": if (OpenUrl != null) OpenUrl(arg); else Console.WriteLine("no handler for " + arg); break;
+				case "show": Console.Write(Show(arg)); break;
+				case "prefs": foreach (var kv in EngineLoop.Prefs.OrderBy(k => k.Key)) Console.WriteLine("  " + kv.Key + " = " + Convert.ToString(kv.Value, Inv)); break;
+				case "pause": EngineLoop.Pause(true); break;
+				case "resume": EngineLoop.Pause(false); break;
+				default: Console.WriteLine("[error] unknown command: " + cmd + " (wait, tap, press, release, drag, touch, move, lift, key, type, open, show, prefs, pause, resume, quit)"); break;
+			}
+		}
+
+		static float Num(string[] a, int i) => i >= 0 && i < a.Length && float.TryParse(a[i], NumberStyles.Float, Inv, out var f) ? f : throw new FormatException("a number is missing");
+
+		public static void Wait(float seconds)
+		{
+			for (float t = 0f; t < seconds - 1e-4f && !EngineLoop.QuitRequested; t += Dt) EngineLoop.Frame(Dt);
+		}
+
+		static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.Frame(Dt); }
+
+		// An active object by hierarchy path ("A/B/C"), else any object of that name.
+		public static GameObject Find(string path)
+		{
+			var g = path.Length == 0 ? null : GameObject.Find(path) ?? EngineLoop.Objects.FirstOrDefault(o => o.name == path.Split('/').Last());
+			return g ?? throw new ArgumentException("no object " + path);
+		}
+
+		#region NGUI events
+		static void Touch(GameObject g, Vector2 delta)
+		{
+			var cam = g.GetComponentInParent<Camera>() ?? Camera.main;
+			Vector2 pos = cam != null ? cam.WorldToScreenPoint(g.transform.position) : new Vector2(Screen.width / 2f, Screen.height / 2f);
+			var t = UICamera.currentTouch ??= new UICamera.MouseOrTouch();
+			t.lastPos = t.pos;
+			t.pos = pos + delta;
+			t.delta = delta;
+			t.totalDelta += delta;
+			t.current = g;
+			UICamera.lastTouchPosition = t.pos;
+			UICamera.lastHit = new RaycastHit { point = g.transform.position, collider = g.GetComponent<Collider>(), normal = Vector3.back };
+		}
+
+		public static void Press(GameObject g)
+		{
+			UICamera.currentTouch = null;
+			Touch(g, Vector2.zero);
+			UICamera.currentTouch.pressed = _pressed = g;
+			_dragged = false;
+			g.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		}
+
+		// Releasing where it was pressed, without a drag, is a click.
+		public static void Release(GameObject g)
+		{
+			Touch(g, Vector2.zero);
+			g.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			if (g == _pressed && !_dragged) g.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			_pressed = null;
+			if (UICamera.currentTouch != null) UICamera.currentTouch.pressed = null;
+		}
+
+		public static void Tap(GameObject g)
+		{
+			Press(g);
+			Frames(1);
+			Release(g);
+			Frames(1);
+		}
+
+		// Press, a few OnDrag steps that add up to (dx, dy) screen pixels (a scroll view above the object moves with them), release.
+		public static void Drag(GameObject g, float dx, float dy, int steps = 5)
+		{
+			Press(g);
+			var scroll = g.GetComponentInParent<UIScrollView>();
+			for (int i = 0; i < steps; i++)
+			{
+				Frames(1);
+				var d = new Vector2(dx, dy) / steps;
+				Touch(g, d);
+				_dragged = true;
+				g.SendMessage("OnDrag", d, SendMessageOptions.DontRequireReceiver);
+				if (scroll != null) scroll.Drag();
+			}
+			Frames(1);
+			Release(g);
+			Frames(1);
+		}
+		#endregion
+
+		static void Type(string path, string text)
+		{
+			var input = Find(path).GetComponentInChildren<UIInput>() ?? throw new ArgumentException("no UIInput at " + path);
+			input.value = text;
+			input.Submit();
+			Frames(1);
+		}
+
+		#region show
+		// The active objects under PATH (or every root), one a line, indented: name, then label text, sprite or texture, alpha, sound, animation, local position.
+		public static string Show(string path = "")
+		{
+			var sb = new StringBuilder();
+			var roots = path.Length > 0 ? new[] { Find(path) } : EngineLoop.Objects.Where(g => g.transform.parent == null && g.activeInHierarchy).ToArray();
+			foreach (var r in roots) Show(sb, r, 0);
+			return sb.ToString();
+		}
+
+		static void Show(StringBuilder sb, GameObject g, int depth)
+		{
+			if (!g.activeInHierarchy) return;
+			sb.Append(' ', depth * 2).Append(g.name);
+			if (g.GetComponent<UILabel>() is { } l && l.text.Length > 0) sb.Append(" \"").Append(Short(l.text)).Append('"');
+			if (g.GetComponent<UISprite>() is { } s && !string.IsNullOrEmpty(s.spriteName)) sb.Append(" sprite=").Append(s.spriteName);
+			if (g.GetComponent<UITexture>() is { } tx && tx.mainTexture != null) sb.Append(" texture=").Append(tx.mainTexture.name);
+			if (g.GetComponent<UIRect>() is { } w && w.alpha < 1f) sb.Append(" alpha=").Append(w.alpha.ToString("0.##", Inv));
+			foreach (var a in g.GetComponents<AudioSource>().Where(a => a.isPlaying && a.clip != null)) sb.Append(" sound=").Append(a.clip.name);
+			if (g.GetComponent<Animation>() is { isPlaying: true } anim) sb.Append(" anim=").Append(string.Join(",", anim.Cast<AnimationState>().Where(st => st.enabled).Select(st => st.name)));
+			var p = g.transform.localPosition;
+			if (p != Vector3.zero) sb.Append(" (").Append(p.x.ToString("0.#", Inv)).Append(',').Append(p.y.ToString("0.#", Inv)).Append(p.z != 0f ? "," + p.z.ToString("0.#", Inv) : "").Append(')');
+			sb.Append('\n');
+			foreach (Transform c in g.transform) Show(sb, c.gameObject, depth + 1);
+		}
+
+		static string Short(string s)
+		{
+			s = s.Replace("\n", "\\n");
+			return s.Length > 48 ? s.Substring(0, 45) + "..." : s;
+		}
+		#endregion
+	}
+}

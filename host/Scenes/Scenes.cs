@@ -1,0 +1,83 @@
+// The scene builders by scene name (Unity's build settings), and the small makers of objects and placeholder art that they share.
+using System;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Scenes
+	{
+		public const string First = "EntryPoint";
+
+		public static void Register()
+		{
+			Add(First, FirstScene.Build);
+			Add(LoaderScene.Name, LoaderScene.Build);
+		}
+
+		public static void Add(string name, Action build) => EngineLoop.Scenes[name] = () =>
+		{
+			Console.WriteLine("[scene] " + name + " at " + Time.time.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + "s");
+			build();
+		};
+
+		public static GameObject Child(GameObject parent, string name, float x = 0f, float y = 0f)
+		{
+			var g = new GameObject(name);
+			g.transform.SetParent(parent.transform, false);
+			g.transform.localPosition = new Vector3(x, y, 0f);
+			return g;
+		}
+
+		public static T Add<T>(GameObject parent, string name, float x = 0f, float y = 0f) where T : Component => Child(parent, name, x, y).AddComponent<T>();
+
+		public static Camera Camera(GameObject parent, string name = "Camera")
+		{
+			var c = Add<Camera>(parent, name);
+			c.tag = "MainCamera";
+			c.orthographic = true;
+			return c;
+		}
+
+		public static UILabel Label(GameObject parent, string name, float x = 0f, float y = 0f, string text = "")
+		{
+			var l = Add<UILabel>(parent, name, x, y);
+			l.text = text;
+			return l;
+		}
+
+		public static UISprite Sprite(GameObject parent, string name, string sprite, float x = 0f, float y = 0f)
+		{
+			var s = Add<UISprite>(parent, name, x, y);
+			s.spriteName = sprite;
+			return s;
+		}
+
+		public static UITexture Texture(GameObject parent, string name, string texture, float x = 0f, float y = 0f)
+		{
+			var t = Add<UITexture>(parent, name, x, y);
+			t.mainTexture = new Texture2D(2, 2) { name = texture };
+			return t;
+		}
+
+		// A clip whose one curve drives PROPERTY of the component TYPE on the animated object; its length is the last key's time.
+		public static AnimationClip Clip(string name, Type type, string property, WrapMode wrap, params Keyframe[] keys)
+		{
+			var c = new AnimationClip { name = name, wrapMode = wrap };
+			c.SetCurve("", type, property, new AnimationCurve(keys));
+			return c;
+		}
+
+		public static Animation Animate(GameObject g, AnimationClip clip)
+		{
+			var a = g.AddComponent<Animation>();
+			a.playAutomatically = false;
+			a.AddClip(clip, clip.name);
+			a.clip = clip;
+			return a;
+		}
+
+		public static AudioClip Sound(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 100), 1, 100, false, false);
+
+		public static T Prefab<T>(string name) where T : Component => EngineLoop.Prefab(() => new GameObject(name, typeof(T))).GetComponent<T>();
+	}
+}

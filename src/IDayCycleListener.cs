@@ -1,0 +1,5 @@
+public interface IDayCycleListener
+{
+	void HandleDay();
+	void HandleNight();
+}

@@ -1,0 +1,6 @@
+public interface ISceneLifeCycleListener
+{
+	void Activated(bool reuse, string lastSceneName);
+	void Desactived();
+	void Destroyed();
+}

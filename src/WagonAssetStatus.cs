@@ -1,0 +1,6 @@
+public enum WagonAssetStatus
+{
+	LOADING,
+	SUCCESS,
+	ERROR
+}
