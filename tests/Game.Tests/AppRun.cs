@@ -1,0 +1,53 @@
+// Test helpers: start the app as the host does, on a fresh data folder, optionally against the content server.
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	public sealed class AppRun : IDisposable
+	{
+		public readonly string Data = Path.Combine(Path.GetTempPath(), "app-test-" + Guid.NewGuid().ToString("N"));
+		ContentServer _server;
+
+		public AppRun(bool server = false, string country = "MX", bool offline = false)
+		{
+			EngineLoop.Reset();
+			Environment.SetEnvironmentVariable("APP_DATA", Data);
+			Environment.SetEnvironmentVariable("APP_COUNTRY", country);
+			Environment.SetEnvironmentVariable("APP_OFFLINE", offline ? "1" : null);
+			Environment.SetEnvironmentVariable("APP_SERVER", null);
+			if (server)
+			{
+				_server = new ContentServer();
+				_server.Start(0);
+				Environment.SetEnvironmentVariable("APP_SERVER", "http://127.0.0.1:" + _server.Port);
+			}
+			else Environment.SetEnvironmentVariable("APP_SERVER", "http://127.0.0.1:9");
+			App.Start();
+		}
+
+		public void Wait(float seconds) => Shell.Wait(seconds);
+
+		public bool WaitFor(Func<bool> done, float seconds)
+		{
+			for (float t = 0f; t < seconds; t += 0.5f)
+			{
+				if (done()) return true;
+				Shell.Wait(0.5f);
+			}
+			return done();
+		}
+
+		public void Dispose()
+		{
+			EngineLoop.Reset();
+			_server?.Stop();
+			try { Directory.Delete(Data, true); } catch (IOException) { }
+		}
+	}
+}
