@@ -18,6 +18,7 @@ namespace Host
 
 		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 		static GameObject _pressed;
+		static Vector3 _at;
 		static bool _dragged;
 
 		// Runs commands until the end of input, `quit` or Application.Quit, then sends OnApplicationQuit.
@@ -44,7 +45,7 @@ namespace Host
 			switch (cmd)
 			{
 				case "wait": Wait(Num(a, 0)); break;
-				case "tap": Tap(Find(arg)); break;
+				case "tap": if (a.Length > 2 && float.TryParse(a[^1], NumberStyles.Float, Inv, out _) && float.TryParse(a[^2], NumberStyles.Float, Inv, out _)) Tap(Find(string.Join(' ', a.SkipLast(2))), Num(a, a.Length - 2), Num(a, a.Length - 1)); else Tap(Find(arg)); break;
 				case "press": Press(Find(arg)); Frames(1); break;
 				case "release": Release(Find(arg)); Frames(1); break;
 				case "drag": Drag(Find(string.Join(' ', a.SkipLast(2))), Num(a, a.Length - 2), Num(a, a.Length - 1)); break;
@@ -56,9 +57,10 @@ namespace Host
 				case "open": if (OpenUrl != null) OpenUrl(arg); else Console.WriteLine("no handler for " + arg); break;
 				case "show": Console.Write(Show(arg)); break;
 				case "prefs": foreach (var kv in EngineLoop.Prefs.OrderBy(k => k.Key)) Console.WriteLine("  " + kv.Key + " = " + Convert.ToString(kv.Value, Inv)); break;
+				case "hour": App.SetHour(arg); break;
 				case "pause": EngineLoop.Pause(true); break;
 				case "resume": EngineLoop.Pause(false); break;
-				default: Console.WriteLine("[error] unknown command: " + cmd + " (wait, tap, press, release, drag, touch, move, lift, key, type, open, show, prefs, pause, resume, quit)"); break;
+				default: Console.WriteLine("[error] unknown command: " + cmd + " (wait, tap, press, release, drag, touch, move, lift, key, type, open, show, prefs, hour, pause, resume, quit)"); break;
 			}
 		}
 
@@ -90,15 +92,20 @@ namespace Host
 			t.totalDelta += delta;
 			t.current = g;
 			UICamera.lastTouchPosition = t.pos;
-			UICamera.lastHit = new RaycastHit { point = g.transform.position, collider = g.GetComponent<Collider>(), normal = Vector3.back };
+			UICamera.lastHit = new RaycastHit { point = g.transform.TransformPoint(_at), collider = g.GetComponent<Collider>(), normal = Vector3.back };
 		}
 
-		public static void Press(GameObject g)
+		// DX, DY: where on the object the finger lands, in its own units (pixels for a widget) from its centre; it is the hit point (UICamera.lastHit).
+		// The finger also holds the mouse button there (Unity's mouse from touches) for the scripts that read Input.
+		public static void Press(GameObject g, float dx = 0f, float dy = 0f)
 		{
+			_at = new Vector3(dx, dy, 0f);
 			UICamera.currentTouch = null;
 			Touch(g, Vector2.zero);
 			UICamera.currentTouch.pressed = _pressed = g;
 			_dragged = false;
+			EngineLoop.MousePosition = UICamera.currentTouch.pos;
+			EngineLoop.MouseButton(0, true);
 			g.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		}
 
@@ -106,15 +113,16 @@ namespace Host
 		public static void Release(GameObject g)
 		{
 			Touch(g, Vector2.zero);
+			EngineLoop.MouseButton(0, false);
 			g.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			if (g == _pressed && !_dragged) g.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			_pressed = null;
 			if (UICamera.currentTouch != null) UICamera.currentTouch.pressed = null;
 		}
 
-		public static void Tap(GameObject g)
+		public static void Tap(GameObject g, float dx = 0f, float dy = 0f)
 		{
-			Press(g);
+			Press(g, dx, dy);
 			Frames(1);
 			Release(g);
 			Frames(1);
@@ -130,6 +138,7 @@ namespace Host
 				Frames(1);
 				var d = new Vector2(dx, dy) / steps;
 				Touch(g, d);
+				EngineLoop.MousePosition += new Vector3(d.x, d.y, 0f);
 				_dragged = true;
 				g.SendMessage("OnDrag", d, SendMessageOptions.DontRequireReceiver);
 				if (scroll != null) scroll.Drag();
@@ -165,7 +174,12 @@ namespace Host
 			if (g.GetComponent<UILabel>() is { } l && l.text.Length > 0) sb.Append(" \"").Append(Short(l.text)).Append('"');
 			if (g.GetComponent<UISprite>() is { } s && !string.IsNullOrEmpty(s.spriteName)) sb.Append(" sprite=").Append(s.spriteName);
 			if (g.GetComponent<UITexture>() is { } tx && tx.mainTexture != null) sb.Append(" texture=").Append(tx.mainTexture.name);
+			if (g.GetComponent<SpriteRenderer>() is { sprite: { } sp }) sb.Append(" sprite=").Append(sp.name);
+			if (g.GetComponent<Renderer>() is { } rd && rd.sharedMaterial?.mainTexture is { } mt) sb.Append(" texture=").Append(mt.name);
+			if (g.GetComponent<Renderer>() is { enabled: false } || g.GetComponent<UIWidget>() is { enabled: false }) sb.Append(" off");
 			if (g.GetComponent<UIRect>() is { } w && w.alpha < 1f) sb.Append(" alpha=").Append(w.alpha.ToString("0.##", Inv));
+			if (g.GetComponent<Camera>() is { } cam) sb.Append(" colour=").Append(cam.backgroundColor);
+			if (g.GetComponent<MeshFilter>() is { sharedMesh: { } mesh }) sb.Append(" vertices=").Append(mesh.vertices.Length);
 			foreach (var a in g.GetComponents<AudioSource>().Where(a => a.isPlaying && a.clip != null)) sb.Append(" sound=").Append(a.clip.name);
 			if (g.GetComponent<Animation>() is { isPlaying: true } anim) sb.Append(" anim=").Append(string.Join(",", anim.Cast<AnimationState>().Where(st => st.enabled).Select(st => st.name)));
 			var p = g.transform.localPosition;

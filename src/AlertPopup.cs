@@ -78,20 +78,18 @@ public class AlertPopup : AbstractPopup
 	
 	private void LeftButtonHandler()	
 	{
-		if (_leftButtonAction != null)
+		if (ChangeState(PopupState.FadeOut) && _leftButtonAction != null)
 		{
 			_leftButtonAction();
 		}
-		ChangeState(PopupState.FadeOut);
 	}
 	
 	private void RightButtonHandler()
 	{
-		if (_rightButtonAction != null)
+		if (ChangeState(PopupState.FadeOut) && _rightButtonAction != null)
 		{
 			_rightButtonAction();
 		}
-		ChangeState(PopupState.FadeOut);
 	}
 	
 	public void SetupPopup(string title, string message, string leftButtonText, string rightButtonText, System.Action leftAction, System.Action rightAction)	

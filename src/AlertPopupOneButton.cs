@@ -61,11 +61,10 @@ public class AlertPopupOneButton : AbstractPopup {
 	
 	private void ButtonHandler()
 	{
-		if (_buttonAction != null)
+		if (ChangeState(PopupState.FadeOut) && _buttonAction != null)
 		{
 			_buttonAction();
 		}
-		ChangeState(PopupState.FadeOut);
 	}
 	
 	public void SetupPopup(string title, string message, string buttonText, System.Action action)	

@@ -103,7 +103,7 @@ public class AntController : MonoBehaviour
 		position.y = spawnPosition.y;
 		transform.position = position;
 		
-		_currentDirection = UnityEngine.Random.Range(0, 7);
+		_currentDirection = UnityEngine.Random.Range(0, 8);
 		
 		_state = State.None;
 		yield return StartCoroutine(_panel.AlphaFade(0f, 1f, 0.5f));
@@ -177,8 +177,8 @@ public class AntController : MonoBehaviour
 
 	private void CheckBoundaries(System.Action onOutOfBounds)
 	{
-		float top = transform.position.y + _width / 2;
-		float bottom = transform.position.y - _width / 2;
+		float top = transform.position.y + _height / 2;
+		float bottom = transform.position.y - _height / 2;
 		float left = transform.position.x - _width / 2;
 		float right = transform.position.x + _width / 2;
 		

@@ -308,7 +308,7 @@ public class BookController : MonoBehaviour
 		if ( _drawingOrder == null )
 		{
 			_drawingOrder = new List<DrawPageLoader>();
-			DrawItem item = new DrawItem();
+			DrawItem item = ScriptableObject.CreateInstance<DrawItem>();
 			item.ColorImage = "NoImage";
 			item.OutlineImage = "NoImage";
 			_drawingOrder.Add(InstantiatePage(_bookCover, item));

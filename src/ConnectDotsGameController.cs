@@ -672,7 +672,7 @@ public class ConnectDotsGameController : MonoBehaviour, ISceneLifeCycleListener
 			{
 				GameObject star = Instantiate(_starControllerPrefab.gameObject) as GameObject;
 				
-				star.transform.SetParent(_currentLevel.Dots[i].gameObject.transform);
+				star.transform.SetParent(_currentLevel.Dots[i].gameObject.transform, false);
 				
 				_instatiatedStarController[_levelsSequence[_currentLevelIndex]][i] = star.GetComponent<ConnectDotsStarController>();
 			}

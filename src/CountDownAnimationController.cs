@@ -49,6 +49,7 @@ public class CountDownAnimationController : MonoBehaviour {
 
     public void Reset()
     {
+        _carouselController.CountDownOnGoing = false;
         _inputBlocker.SetActive( false );
 
         _number1Alpha.enabled = false;

@@ -19,7 +19,7 @@ public class LoadingController : MonoBehaviour
 	private void Awake()
 	{
 		_messageLabel.text = string.Empty;
-		_messageLabel.text = string.Empty;
+		_progressLabel.text = string.Empty;
 	}
 	
 	private void Start()

@@ -65,7 +65,7 @@ public class MagicPianoGameController : MonoBehaviour, ISceneLifeCycleListener
 
 	public void InitializeGame()
 	{
-		_carouselController.PerformModeChange += PerformModeChange;
+		_carouselController.PerformModeChange = PerformModeChange;
 
 		_currentGame = _pianoGame;
 	
@@ -76,7 +76,7 @@ public class MagicPianoGameController : MonoBehaviour, ISceneLifeCycleListener
 	
 	private void SetupButtons()
 	{
-		_backButton.TouchNotification += GoToPlaygroundHandler;
+		_backButton.TouchNotification = GoToPlaygroundHandler;
 	}
 	
 	private void GoToPlaygroundHandler()

@@ -109,7 +109,7 @@ public class ParachuteController : MonoBehaviour
 			_gradientAlpha = 0;
 			_background.renderer.enabled = false;
 		}
-		_background.renderer.material.color = new Color (0.35f, 0.86f, 0.9f, _gradientAlpha - Time.time * GradientSpeed);
+		_background.renderer.material.color = new Color (0.35f, 0.86f, 0.9f, _gradientAlpha);
 		
 		return !_background.renderer.enabled;
 	}

@@ -62,7 +62,7 @@ public class PianoHeroMusicController : MonoBehaviour {
         foreach (PianoHeroSongButton l_songButton in _songButtons)
         {
             l_songButton.SongPressed += NewSongPressed;
-            l_songButton.Song.SpawnNextNote += SpawnNote;
+            l_songButton.Song.SpawnNextNote = SpawnNote;
 
             l_songButton.GetComponent< UIToggle >().optionCanBeNone = true;
         }

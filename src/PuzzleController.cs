@@ -42,7 +42,7 @@ public class PuzzleController : MonoBehaviour {
         float maxX = Camera.main.transform.position.x + Camera.main.aspect;
         float minX = Camera.main.transform.position.x - Camera.main.aspect;
 
-        for(int i = 0; i < _spawnPositions.Length; i++)
+        for(int i = 0; i < _pieces.Length; i++)
         {
             UISprite sprite = _pieces[i].Sprite;      
             float width = sprite.relativeSize.x * sprite.transform.lossyScale.x;

@@ -194,7 +194,7 @@ public class PuzzlesGameController : MonoBehaviour, ISceneLifeCycleListener
         }
 
         _currentPuzzle = Instantiate(prefab) as GameObject;
-        _currentPuzzle.transform.SetParent(_puzzleGame.transform);
+        _currentPuzzle.transform.SetParent(_puzzleGame.transform, false);
 
 
         PuzzleController puzzleController = _currentPuzzle.GetComponent<PuzzleController>();
@@ -217,7 +217,7 @@ public class PuzzlesGameController : MonoBehaviour, ISceneLifeCycleListener
             do
             {
                 current = (current+1) % _puzzleButtons.Length;
-            } while (!_puzzleButtons[current].Free);
+            } while (!_puzzleButtons[current].Free && current != index);
 
             ReinitPuzzle(current);
         };

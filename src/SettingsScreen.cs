@@ -69,7 +69,7 @@ public class SettingsScreen : AbstractPopup
 	
     void CloseSettingsHandler ()
     {
-        ChangeState(ScreenState.FadeOut);
+        if (ChangeState(ScreenState.FadeOut)) WindowsManager.Instance.HideSettingsScreen();
     }
 	
 	public bool ChangeState (ScreenState state)

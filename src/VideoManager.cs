@@ -97,7 +97,7 @@ public class VideoManager : MonoBehaviour
             return _streamVideos;
         }
         set {
-            _streamVideos = false;
+            _streamVideos = value;
             PlayerPrefs.SetInt(_streamVideoKey, _streamVideos ? 1 : 0);
             PlayerPrefs.Save();
         }
@@ -116,7 +116,7 @@ public class VideoManager : MonoBehaviour
 
         InitNotificationSystem();
 
-        _streamVideos = false;
+        _streamVideos = PlayerPrefs.GetInt(_streamVideoKey, 0) == 1;
 
         Debug.Log("stream is " + _streamVideos);
     }

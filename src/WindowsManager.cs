@@ -544,7 +544,12 @@ public class WindowsManager : MonoBehaviour
     
     public void ShowFeedbackScreen()
     {
-		Feedback.StartFeedbackActivity();
+		FeedbackScreen popup = ShowPopup(_feedbackScreenPrefab.GetComponent<FeedbackScreen>(), true) as FeedbackScreen;
+
+		if (popup != null)
+		{
+			popup.ChangeState(FeedbackScreen.ScreenState.FadeIn);
+		}
     }
 
 	public void ShowPromocodeScreen()

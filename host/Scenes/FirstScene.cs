@@ -36,6 +36,8 @@ namespace Host
 			audio._loadingBackgroundMusic = Scenes.Sound("LoadingMusic", 60f);
 			var windows = Manager<WindowsManager>();
 			windows._camera = Scenes.Camera(windows.gameObject);
+			windows._camera.tag = "Untagged";
+			Popups.Build(windows);
 
 			var scenes = Manager<SceneManager>();
 			scenes._scenesList = List();

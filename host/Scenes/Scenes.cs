@@ -12,6 +12,12 @@ namespace Host
 		{
 			Add(First, FirstScene.Build);
 			Add(LoaderScene.Name, LoaderScene.Build);
+			BundleScenes.Register();
+			Add(MagicPianoGameScene.Name, MagicPianoGameScene.Build);
+			Add(ColoringBookGameScene.Name, ColoringBookGameScene.Build);
+			ColoringBookGameScene.Pages();
+			Add(LearnToDrawGameScene.Name, LearnToDrawGameScene.Build);
+			Add(WorldScene.Name, WorldScene.Build);
 		}
 
 		public static void Add(string name, Action build) => EngineLoop.Scenes[name] = () =>

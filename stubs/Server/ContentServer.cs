@@ -60,12 +60,13 @@ public class ContentServer
 		byte[] body = null;
 		try { body = Get(path); }
 		catch (Exception e) { Console.WriteLine("[server] error " + e.Message); }
-		res.StatusCode = body == null ? 404 : 200;
-		body ??= Encoding.UTF8.GetBytes("not found\n");
-		res.ContentLength64 = body.Length;
-		Console.WriteLine("[server] " + res.StatusCode + " " + ctx.Request.HttpMethod + " " + path + " " + body.Length);
+		// A request still open when the server stops has no response left to answer on.
 		try
 		{
+			res.StatusCode = body == null ? 404 : 200;
+			body ??= Encoding.UTF8.GetBytes("not found\n");
+			res.ContentLength64 = body.Length;
+			Console.WriteLine("[server] " + res.StatusCode + " " + ctx.Request.HttpMethod + " " + path + " " + body.Length);
 			res.OutputStream.Write(body, 0, body.Length);
 			res.Close();
 		}
@@ -78,6 +79,9 @@ public class ContentServer
 	// or X.zip beside it: version (the nearest numeric folder above), CRC-32 and size of its bytes.
 	byte[] Get(string path)
 	{
+		// The promo service is a licence server: it refuses every code, granting no days.
+		if (path == "/promo.example/api/1.0/promocodes/redeem")
+			return Json("\"success\":false,\"message\":\"code not accepted\",\"trial_days\":0,\"subscription_days\":0");
 		string plain = Regex.Replace(path, @"(_(atc|dxt|pvrtc|etc|a8))?(_(half|quarter))?(\.\w+)$", "$5");
 		foreach (var p in new[] { path, plain }.SelectMany(p => new[] { p, Regex.Replace(p, "/kids/[a-z]+/", "/kids/mx/") }))
 		{

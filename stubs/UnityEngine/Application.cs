@@ -11,29 +11,17 @@ namespace UnityEngine
 		internal static string _level = "";
 		static string Env(string name) => Environment.GetEnvironmentVariable(name) is { Length: > 0 } v ? v : null;
 		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => true;
-		public static string unityVersion => "4.6.9f1";
 		public static string persistentDataPath { get { var p = Path.GetFullPath(Env("APP_DATA") ?? "appdata"); Directory.CreateDirectory(p); return p; } }
-		public static string temporaryCachePath { get { var p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; } }
-		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-		public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 		public static NetworkReachability internetReachability => Env("APP_OFFLINE") != null ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage systemLanguage => (Env("APP_COUNTRY") ?? "MX").ToUpperInvariant() switch
 		{
 			"US" or "GB" or "CA" or "AU" => SystemLanguage.English, "BR" or "PT" => SystemLanguage.Portuguese, "FR" => SystemLanguage.French,
 			"DE" => SystemLanguage.German, "IT" => SystemLanguage.Italian, "RU" => SystemLanguage.Russian, _ => SystemLanguage.Spanish
 		};
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static string loadedLevelName => _level;
 		public static int loadedLevel => EngineLoop.Scenes.Keys.ToList().IndexOf(_level);
-		public static int levelCount => EngineLoop.Scenes.Count;
-		public static bool isLoadingLevel => EngineLoop._loads.Count > 0;
 		public static void LoadLevel(string name) => Load(name, false);
-		public static void LoadLevel(int index) => Load(EngineLoop.Scenes.Keys.ElementAtOrDefault(index) ?? index.ToString(), false);
-		public static AsyncOperation LoadLevelAsync(string name) => Load(name, false);
 		public static void LoadLevelAdditive(string name) => Load(name, true);
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) => Load(name, true);
 		static AsyncOperation Load(string name, bool additive)

@@ -38,7 +38,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject g, Transform parent, Dictionary<object, object> map)
 		{
-			var n = new GameObject(g.name) { tag = g.tag, layer = g.layer, isStatic = g.isStatic, _activeSelf = g._activeSelf };
+			var n = new GameObject(g.name) { tag = g.tag, layer = g.layer, _activeSelf = g._activeSelf };
 			map[g] = n;
 			var t = n.transform;
 			map[g.transform] = t;

@@ -5,12 +5,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public sealed class Camera : Behaviour
 	{
 		float? _aspect;
-		public static Camera main => EngineLoop.FindAll(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
+		public static Camera main => EngineLoop.FindAll(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera");
 		public static Camera current => main;
 		public static Camera[] allCameras => EngineLoop.FindAll(typeof(Camera)).Cast<Camera>().Where(c => c.enabled).ToArray();
 		public bool orthographic { get; set; }
@@ -19,15 +17,12 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
 		public float pixelWidth => pixelRect.width;
 		public float pixelHeight => pixelRect.height;
 		public float aspect { get => _aspect ?? pixelWidth / pixelHeight; set => _aspect = value; }
-		public void ResetAspect() => _aspect = null;
 		Vector2 Half(float z) { float h = orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); return new Vector2(h * aspect, h); }
 		public Vector3 ViewportToWorldPoint(Vector3 v)
 		{
@@ -80,11 +75,6 @@ namespace UnityEngine
 			}
 			set => sharedMaterials = value;
 		}
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
-		public bool castShadows { get; set; } = true;
-		public bool receiveShadows { get; set; } = true;
 		internal virtual Bounds LocalBounds => GetComponent<MeshFilter>()?.sharedMesh?.bounds ?? default;
 		public Bounds bounds => EngineLoop.WorldBounds(transform, LocalBounds);
 		public bool isVisible => enabled && gameObject.activeInHierarchy && Camera.allCameras.Any(c => c.Sees(bounds));
@@ -115,15 +105,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
 	public sealed class TextMesh : Component
 	{
 		public string text { get; set; } = "";
 		public Color color { get; set; } = Color.white;
-		public float characterSize { get; set; } = 1f;
-		public int fontSize { get; set; }
-		public TextAnchor anchor { get; set; }
 	}
 
 	public struct RaycastHit
@@ -157,13 +142,6 @@ namespace UnityEngine
 		internal override Bounds LocalBounds => new Bounds(center, size);
 	}
 
-	public sealed class SphereCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		internal override Bounds LocalBounds => new Bounds(center, Vector3.one * radius * 2f);
-	}
-
 	public sealed class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
@@ -193,69 +171,37 @@ namespace UnityEngine
 	public sealed class ParticleSystem : Component
 	{
 		[NonSerialized] readonly List<float> _ages = new List<float>();
-		[NonSerialized] bool _playing, _paused;
-		[NonSerialized] float _emitDebt;
+		[NonSerialized] bool _playing, _awake;
+		[NonSerialized] float _time, _debt;
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
 		public float emissionRate { get; set; } = 10f;
-		public bool enableEmission { get; set; } = true;
 		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public float playbackSpeed { get; set; } = 1f;
-		public float time { get; set; }
 		public int particleCount => _ages.Count;
-		public bool isPlaying => _playing && !_paused;
-		public bool isPaused => _paused;
-		public bool isStopped => !_playing && _ages.Count == 0;
-		[NonSerialized] bool _awake;
-		internal override void OnEngineEnable() { if (!_awake) { _awake = true; if (playOnAwake) Play(); } }
-		public void Play(bool withChildren = true) { if (!_playing) time = 0f; _playing = true; _paused = false; if (withChildren) Kids(p => p.Play(false)); }
-		public void Stop(bool withChildren = true) { _playing = false; _paused = false; if (withChildren) Kids(p => p.Stop(false)); }
-		public void Pause(bool withChildren = true) { _paused = true; if (withChildren) Kids(p => p.Pause(false)); }
-		public void Clear(bool withChildren = true) { _ages.Clear(); if (withChildren) Kids(p => p.Clear(false)); }
+		public bool isPlaying => _playing;
+		internal override void OnEngineEnable() { if (!_awake && playOnAwake) Play(); _awake = true; }
+		public void Play() { if (!_playing) _time = 0f; _playing = true; }
+		public void Stop() => _playing = false;
 		public void Emit(int count) { for (int i = 0; i < count; i++) _ages.Add(0f); }
-		public void Simulate(float t, bool withChildren = true, bool restart = true) { if (restart) { Clear(false); time = 0f; } Tick(t); _paused = true; }
-		void Kids(Action<ParticleSystem> a) { foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) if (p != this) a(p); }
 		internal override void Tick(float dt)
 		{
-			if (_paused) return;
-			dt *= playbackSpeed;
 			for (int i = _ages.Count - 1; i >= 0; i--) if ((_ages[i] += dt) >= startLifetime) _ages.RemoveAt(i);
 			if (!_playing) return;
-			time += dt;
-			if (enableEmission) { _emitDebt += emissionRate * dt; int n = (int)_emitDebt; _emitDebt -= n; Emit(n); }
-			if (time >= duration) { if (loop) time -= duration; else { time = duration; _playing = false; } }
+			_debt += emissionRate * dt;
+			Emit((int)_debt);
+			_debt -= (int)_debt;
+			if ((_time += dt) >= duration) { if (loop) _time -= duration; else _playing = false; }
 		}
-	}
-
-	public struct AnimatorStateInfo
-	{
-		internal string _name;
-		public float normalizedTime { get; internal set; }
-		public float length { get; internal set; }
-		public bool IsName(string name) => _name == name || _name != null && _name.EndsWith("." + name);
 	}
 
 	public sealed class Animator : Behaviour
 	{
-		[NonSerialized] readonly Dictionary<string, object> _params = new Dictionary<string, object>();
-		[NonSerialized] string _state;
-		[NonSerialized] float _stateTime;
-		public float speed { get; set; } = 1f;
-		public void SetTrigger(string name) => _params[name] = true;
-		public void ResetTrigger(string name) => _params.Remove(name);
-		public void SetBool(string name, bool value) => _params[name] = value;
-		public bool GetBool(string name) => _params.TryGetValue(name, out var v) && v is bool b && b;
-		public void SetFloat(string name, float value) => _params[name] = value;
-		public float GetFloat(string name) => _params.TryGetValue(name, out var v) && v is float f ? f : 0f;
-		public void SetInteger(string name, int value) => _params[name] = value;
-		public int GetInteger(string name) => _params.TryGetValue(name, out var v) && v is int i ? i : 0;
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { _state = stateName; _stateTime = normalizedTime; }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { _name = _state, normalizedTime = _stateTime, length = 1f };
-		internal override void Tick(float dt) { if (_state != null) _stateTime += dt * speed; }
+		[NonSerialized] readonly HashSet<string> _triggers = new HashSet<string>();
+		public void SetTrigger(string name) => _triggers.Add(name);
+		public bool GetBool(string name) => _triggers.Contains(name);
+		public string state { get; private set; }
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { state = stateName; Debug.Log("[animator] " + name + " plays " + stateName); }
 	}
 
 	public static partial class EngineLoop

@@ -10,19 +10,14 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float _time, _unscaled, _real, _delta = 1f / 30f, _unscaledDelta = 1f / 30f, _levelStart;
+		internal static float _time, _real, _delta = 1f / 30f, _unscaledDelta = 1f / 30f;
 		internal static int _frames;
 		public static float time => _time;
 		public static float deltaTime => _delta;
-		public static float smoothDeltaTime => _delta;
-		public static float unscaledTime => _unscaled;
 		public static float unscaledDeltaTime => _unscaledDelta;
 		public static float realtimeSinceStartup => _real;
-		public static float timeSinceLevelLoad => _time - _levelStart;
-		public static float fixedTime => _time;
 		public static int frameCount => _frames;
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 	}
 
@@ -47,17 +42,18 @@ namespace UnityEngine
 		static readonly List<(Object obj, float at)> _doomed = new List<(Object, float)>();
 		static readonly List<Component> _heldList = new List<Component>();
 		internal static int _frame, _prefabDepth, _hold;
-		static float _fixedAcc;
 
 		public static void Reset()
 		{
 			foreach (var g in _objects.ToArray()) if (g != null && g.transform.parent == null) DestroyNow(g);
 			_objects.Clear(); _live.Clear(); _coroutines.Clear(); _invokes.Clear(); _loads.Clear(); _later.Clear(); _doomed.Clear(); _heldList.Clear();
 			Scenes.Clear(); Resources.Clear(); BundleAssets.Clear(); Errors.Clear();
-			_frame = _prefabDepth = _hold = 0; _fixedAcc = 0f;
-			Time._time = Time._unscaled = Time._real = Time._levelStart = 0f; Time._frames = 0; Time.timeScale = 1f;
+			_frame = _prefabDepth = _hold = 0;
+			_contacts.Clear();
+			Time._time = Time._real = 0f; Time._frames = 0; Time.timeScale = 1f;
 			QuitRequested = false;
 			Input.Reset();
+			Screen.SetResolution(1280, 800, true);
 			PlayerPrefs._prefs = null;
 			Application._level = "";
 			AssetBundle._loaded.Clear();
@@ -89,11 +85,10 @@ namespace UnityEngine
 			Time._frames = _frame;
 			Time._unscaledDelta = dt;
 			Time._delta = Mathf.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
-			Time._time += Time._delta; Time._unscaled += dt; Time._real += dt;
+			Time._time += Time._delta; Time._real += dt;
 			foreach (var l in _later.Where(l => l.frame <= _frame).ToArray()) { _later.Remove(l); Try(l.action); }
 			Input.NextFrame();
-			_fixedAcc += Time._delta;
-			for (int i = 0; _fixedAcc >= Time.fixedDeltaTime && i < 10; i++) { _fixedAcc -= Time.fixedDeltaTime; Each("FixedUpdate"); }
+			Triggers();
 			Starts();
 			Each("Update");
 			foreach (var i in _invokes.ToArray())
@@ -101,7 +96,9 @@ namespace UnityEngine
 				if (i.Owner._destroyed) { _invokes.Remove(i); continue; }
 				if (Time._time < i.At) continue;
 				if (i.Rate < 0f) _invokes.Remove(i); else i.At += Mathf.Max(i.Rate, 1e-4f);
-				Call(i.Owner, FindMethod(i.Owner.GetType(), i.Method, false), null);
+				var m = FindMethod(i.Owner.GetType(), i.Method, false);
+				if (m == null) Debug.LogError("Trying to Invoke method: " + i.Owner.GetType().Name + "." + i.Method + " couldn't be called.");
+				Call(i.Owner, m, null);
 			}
 			Coroutines(false);
 			foreach (var c in _live.ToArray()) if (c._enableCalled && !c._destroyed) c.Tick(Time._delta);
@@ -133,15 +130,14 @@ namespace UnityEngine
 			if (op != null) op._done = true;
 			if (additive) return;
 			Application._level = name;
-			Time._levelStart = Time._time;
 			Send(Live().ToArray(), "OnLevelWasLoaded", Application.loadedLevel, SendMessageOptions.DontRequireReceiver);
 		}
 
 		internal static IEnumerable<GameObject> Live() => _objects.Where(g => !g._destroyed && !g._prefab);
 
-		internal static IEnumerable<Object> FindAll(Type type) => type == typeof(GameObject)
-			? Live().Where(g => g.activeInHierarchy)
-			: _live.Where(c => !c._destroyed && type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy);
+		internal static IEnumerable<Object> FindAll(Type type, bool includeInactive = false) => type == typeof(GameObject)
+			? Live().Where(g => includeInactive || g.activeInHierarchy)
+			: _live.Where(c => !c._destroyed && type.IsInstanceOfType(c) && (includeInactive || c.gameObject.activeInHierarchy));
 
 		internal static Type TypeByName(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).FirstOrDefault(t => t != null);
 
@@ -218,6 +214,28 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		// Trigger contact: when a trigger collider starts to overlap another collider, both objects get OnTriggerEnter(the other).
+		static HashSet<(Collider, Collider)> _contacts = new HashSet<(Collider, Collider)>();
+		static void Triggers()
+		{
+			var all = FindAll(typeof(Collider)).Cast<Collider>().Where(c => c.enabled).ToArray();
+			var now = new HashSet<(Collider, Collider)>();
+			if (all.Any(c => c.isTrigger))
+			{
+				var box = all.ToDictionary(c => c, c => c.bounds);
+				foreach (var a in all.Where(c => c.isTrigger))
+					foreach (var b in all)
+					{
+						Bounds p = box[a], q = box[b];
+						var pair = a._id < b._id ? (a, b) : (b, a);
+						if (a == b || p.min.x > q.max.x || q.min.x > p.max.x || p.min.y > q.max.y || q.min.y > p.max.y || p.min.z > q.max.z || q.min.z > p.max.z || !now.Add(pair) || _contacts.Contains(pair)) continue;
+						a.gameObject.SendMessage("OnTriggerEnter", b, SendMessageOptions.DontRequireReceiver);
+						b.gameObject.SendMessage("OnTriggerEnter", a, SendMessageOptions.DontRequireReceiver);
+					}
+			}
+			_contacts = now;
 		}
 
 		static void Starts()

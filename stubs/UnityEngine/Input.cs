@@ -17,15 +17,12 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		internal int _id, _taps;
+		internal int _id;
 		internal Vector2 _pos, _delta;
 		internal TouchPhase _phase;
-		internal float _dt;
 		public int fingerId => _id;
 		public Vector2 position => _pos;
 		public Vector2 deltaPosition => _delta;
-		public float deltaTime => _dt;
-		public int tapCount => _taps;
 		public TouchPhase phase => _phase;
 	}
 
@@ -40,7 +37,6 @@ namespace UnityEngine
 
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static Vector3 acceleration => new Vector3(0f, 0f, -1f);
 		public static int touchCount => _touches.Count;
 		public static Touch[] touches => _touches.ToArray();
 		public static Touch GetTouch(int index) => _touches[index];
@@ -61,11 +57,8 @@ namespace UnityEngine
 			["Jump"] = new[] { KeyCode.Space }, ["Submit"] = new[] { KeyCode.Return, KeyCode.Space }, ["Cancel"] = new[] { KeyCode.Escape },
 		};
 		static KeyCode[] Button(string name) => _buttons.TryGetValue(name, out var k) ? k : throw new UnityException("Input Button " + name + " is not setup.");
-		public static bool GetButton(string name) => Button(name).Any(GetKey);
 		public static bool GetButtonDown(string name) => Button(name).Any(GetKeyDown);
 		public static bool GetButtonUp(string name) => Button(name).Any(GetKeyUp);
-		public static float GetAxis(string name) => 0f;
-		public static bool anyKey => _held.Count > 0;
 		public static bool anyKeyDown => _down.Count > 0;
 
 		internal static void Reset()
@@ -81,14 +74,14 @@ namespace UnityEngine
 			foreach (var k in _keyPresses) { _held.Add(k); _down.Add(k); }
 			_keyPresses.Clear();
 			_touches.RemoveAll(t => t._phase == TouchPhase.Ended || t._phase == TouchPhase.Canceled);
-			for (int i = 0; i < _touches.Count; i++) { var t = _touches[i]; t._phase = TouchPhase.Stationary; t._delta = Vector2.zero; t._dt = Time.deltaTime; _touches[i] = t; }
+			for (int i = 0; i < _touches.Count; i++) { var t = _touches[i]; t._phase = TouchPhase.Stationary; t._delta = Vector2.zero; _touches[i] = t; }
 			var seen = new HashSet<int>();
 			while (_touchEvents.Count > 0 && seen.Add(_touchEvents[0].id))
 			{
 				var (id, phase, pos) = _touchEvents[0];
 				_touchEvents.RemoveAt(0);
 				int i = _touches.FindIndex(x => x._id == id);
-				if (i < 0) { if (phase != TouchPhase.Began) continue; _touches.Add(new Touch { _id = id, _pos = pos, _phase = phase, _taps = 1 }); }
+				if (i < 0) { if (phase != TouchPhase.Began) continue; _touches.Add(new Touch { _id = id, _pos = pos, _phase = phase }); }
 				else { var t = _touches[i]; t._delta = pos - t._pos; t._pos = pos; t._phase = phase; _touches[i] = t; }
 				if (id == 0 && simulateMouseWithTouches)
 				{

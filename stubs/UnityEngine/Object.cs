@@ -13,8 +13,6 @@ namespace UnityEngine
 		internal bool _destroyed;
 		string _name = "";
 		public virtual string name { get => _name; set => _name = value; }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() => _id;
 		internal virtual Object Copy() { var o = (Object)MemberwiseClone(); o._id = ++_nextId; return o; }
 		public override string ToString() => _destroyed ? "null" : name + " (" + GetType().FullName + ")";
 		static bool IsNull(Object o) => ReferenceEquals(o, null) || o._destroyed;
@@ -28,7 +26,6 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineLoop.Clone(original, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)EngineLoop.Clone(original, null, null);
 		public static void Destroy(Object obj, float t = 0f) => EngineLoop.Destroy(obj, t);
-		public static void DestroyObject(Object obj, float t = 0f) => EngineLoop.Destroy(obj, t);
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => EngineLoop.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -38,7 +35,7 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type) => EngineLoop.FindAll(type).FirstOrDefault();
 		public static Object[] FindObjectsOfType(Type type) => EngineLoop.FindAll(type).ToArray();
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static T[] FindObjectsOfType<T>() where T : Object => EngineLoop.FindAll(typeof(T)).Cast<T>().ToArray();
+		public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => EngineLoop.FindAll(typeof(T), includeInactive).Cast<T>().ToArray();
 	}
 
 	public class Component : Object
@@ -49,24 +46,15 @@ namespace UnityEngine
 		public Transform transform => _go.transform;
 		public override string name { get => _go.name; set => _go.name = value; }
 		public string tag { get => _go.tag; set => _go.tag = value; }
-		public bool CompareTag(string tag) => _go.CompareTag(tag);
 		public Component GetComponent(Type type) => _go.GetComponent(type);
-		public Component GetComponent(string type) => _go.GetComponent(type);
 		public T GetComponent<T>() where T : Component => _go.GetComponent<T>();
-		public Component[] GetComponents(Type type) => _go.GetComponents(type);
 		public T[] GetComponents<T>() where T : Component => _go.GetComponents<T>();
-		public Component GetComponentInChildren(Type type) => _go.GetComponentInChildren(type);
 		public T GetComponentInChildren<T>() where T : Component => _go.GetComponentInChildren<T>();
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => _go.GetComponentsInChildren(type, includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component => _go.GetComponentsInChildren<T>(includeInactive);
-		public Component GetComponentInParent(Type type) => _go.GetComponentInParent(type);
 		public T GetComponentInParent<T>() where T : Component => _go.GetComponentInParent<T>();
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) where T : Component => _go.GetComponentsInParent<T>(includeInactive);
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => _go.SendMessage(methodName, value, options);
 		public void SendMessage(string methodName, SendMessageOptions options) => _go.SendMessage(methodName, null, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => _go.SendMessageUpwards(methodName, value, options);
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => _go.BroadcastMessage(methodName, parameter, options);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => _go.BroadcastMessage(methodName, null, options);
 		public Renderer renderer => _go.renderer;
 		public Collider collider => _go.collider;
 		public Animation animation => _go.animation;
@@ -92,7 +80,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout { get; set; } = true;
 		public static void print(object message) => Debug.Log(message);
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine, null);
 		public Coroutine StartCoroutine(string methodName, object value = null)
@@ -100,10 +87,7 @@ namespace UnityEngine
 			var m = EngineLoop.FindMethod(GetType(), methodName, value != null);
 			return m == null ? null : EngineLoop.StartCoroutine(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 		public void StopCoroutine(string methodName) => EngineLoop.StopCoroutines(this, c => c._method == methodName);
-		public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(this, c => c._it == routine);
-		public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(this, c => c == routine);
 		public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, c => true);
 		public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
@@ -134,7 +118,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public class AsyncOperation : YieldInstruction
 	{
@@ -142,7 +125,5 @@ namespace UnityEngine
 		internal float _progress;
 		public bool isDone => _done;
 		public float progress => _done ? 1f : _progress;
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 }

@@ -33,13 +33,6 @@ namespace UnityEngine
 		Color32 Fit(Color32 c) { if (!Alpha) c.a = 255; return c; }
 		public Color GetPixel(int x, int y) => _pixels[Index(x, y)];
 		public void SetPixel(int x, int y, Color color) => _pixels[Index(x, y)] = Fit(color);
-		public Color GetPixelBilinear(float u, float v)
-		{
-			float x = u * _w - 0.5f, y = v * _h - 0.5f;
-			int x0 = Mathf.FloorToInt(x), y0 = Mathf.FloorToInt(y);
-			float fx = x - x0, fy = y - y0;
-			return Color.Lerp(Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx), Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx), fy);
-		}
 		public Color[] GetPixels(int miplevel = 0) => _pixels.Select(c => (Color)c).ToArray();
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel = 0)
 		{
@@ -47,26 +40,15 @@ namespace UnityEngine
 			for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = _pixels[(y + j) * _w + x + i];
 			return r;
 		}
-		public Color32[] GetPixels32(int miplevel = 0) => (Color32[])_pixels.Clone();
 		public void SetPixels(Color[] colors, int miplevel = 0) => SetPixels(0, 0, _w, _h, colors);
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel = 0)
 		{
 			if (colors.Length < blockWidth * blockHeight) throw new ArgumentException("Array size must be at least width*height");
 			for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) _pixels[(y + j) * _w + x + i] = Fit(colors[j * blockWidth + i]);
 		}
-		public void SetPixels32(Color32[] colors, int miplevel = 0)
-		{
-			if (colors.Length < _pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-			for (int i = 0; i < _pixels.Length; i++) _pixels[i] = Fit(colors[i]);
-		}
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 		public bool Resize(int width, int height) { Alloc(width, height); return true; }
 		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; return Resize(width, height); }
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
-		{
-			for (int j = 0; j < (int)source.height; j++) for (int i = 0; i < (int)source.width; i++)
-				if (destX + i < _w && destY + j < _h) _pixels[(destY + j) * _w + destX + i] = new Color32(0, 0, 0, 255);
-		}
 
 		public byte[] EncodeToPNG()
 		{

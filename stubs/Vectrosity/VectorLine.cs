@@ -1,4 +1,7 @@
-// Stand-in for the Vectrosity line-drawing library: a VectorLine keeps its points and, on each Draw3D, the part [minDrawIndex, maxDrawIndex] that would be on screen; nothing is rendered.
+// Stand-in for the Vectrosity line-drawing library: a (continuous) VectorLine keeps its points and, as the real one, an object named after the line
+// whose mesh is what is on screen: each Draw3D redraws the segments of [minDrawIndex, maxDrawIndex] from the points as they are then,
+// and the mesh holds the two ends of every segment that is not a dot (a zeroed one is not). Nothing is rendered.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Vectrosity
@@ -20,8 +23,9 @@ namespace Vectrosity
 		public string endCap;
 		public Color color = Color.white;
 		public int minDrawIndex, maxDrawIndex;
-		// What the line shows since its last draws: each Draw3D copies the points of its range here.
-		public readonly Vector3[] drawnPoints;
+		readonly Vector3[] _segments;
+		readonly Mesh _mesh = new Mesh();
+		readonly GameObject _object;
 
 		public VectorLine(string lineName, Vector3[] linePoints, Material lineMaterial, float width, LineType lineType, Joins joins)
 		{
@@ -32,7 +36,9 @@ namespace Vectrosity
 			this.lineType = lineType;
 			this.joins = joins;
 			maxDrawIndex = linePoints.Length - 1;
-			drawnPoints = new Vector3[linePoints.Length];
+			_segments = new Vector3[2 * linePoints.Length];
+			_object = new GameObject(lineName);
+			_object.AddComponent<MeshFilter>().sharedMesh = _mesh;
 		}
 
 		public static void SetCamera(Camera camera) => camera3D = camera;
@@ -46,7 +52,16 @@ namespace Vectrosity
 
 		public void Draw3D()
 		{
-			for (int i = Mathf.Max(minDrawIndex, 0); i <= Mathf.Min(maxDrawIndex, points3.Length - 1); i++) drawnPoints[i] = points3[i];
+			_object.layer = vectorLayer3D;
+			for (int i = Mathf.Max(minDrawIndex, 0); i < Mathf.Min(maxDrawIndex, points3.Length - 1); i++)
+			{
+				_segments[2 * i] = points3[i];
+				_segments[2 * i + 1] = points3[i + 1];
+			}
+			var shown = new List<Vector3>();
+			for (int i = 0; i < _segments.Length; i += 2)
+				if (_segments[i] != _segments[i + 1]) shown.AddRange(new[] { _segments[i], _segments[i + 1] });
+			_mesh.vertices = shown.ToArray();
 		}
 	}
 }

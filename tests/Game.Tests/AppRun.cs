@@ -14,16 +14,18 @@ namespace Game.Tests
 		public readonly string Data = Path.Combine(Path.GetTempPath(), "app-test-" + Guid.NewGuid().ToString("N"));
 		ContentServer _server;
 
-		public AppRun(bool server = false, string country = "MX", bool offline = false)
+		public AppRun(bool server = false, string country = "MX", bool offline = false, string content = null)
 		{
 			EngineLoop.Reset();
+			// A phone starts each run in a new process; here src's statics outlive the last test, whose scene load may have been cut off mid-way.
+			typeof(SceneManager).GetField("_loadSceneSemaphore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
 			Environment.SetEnvironmentVariable("APP_DATA", Data);
 			Environment.SetEnvironmentVariable("APP_COUNTRY", country);
 			Environment.SetEnvironmentVariable("APP_OFFLINE", offline ? "1" : null);
 			Environment.SetEnvironmentVariable("APP_SERVER", null);
 			if (server)
 			{
-				_server = new ContentServer();
+				_server = new ContentServer(content);
 				_server.Start(0);
 				Environment.SetEnvironmentVariable("APP_SERVER", "http://127.0.0.1:" + _server.Port);
 			}

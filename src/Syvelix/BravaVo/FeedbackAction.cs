@@ -21,6 +21,7 @@ namespace Syvelix.BravaVo
         {
             if (CanExecute())
             {
+                WindowsManager.Instance.ShowFeedbackScreen();
             }
         }
     }

@@ -54,8 +54,8 @@ namespace Syvelix.BravaVo
         private static string _lastClickedWagon;
         
         /// <summary>
-        /// Must be set before a selection finishes turning; Update calls it to choose the category
-        /// to load.
+        /// Update calls it to choose the category to load once a selection finishes turning; the
+        /// locomotive has none and is not entered.
         /// </summary>
         private System.Func<SceneData.SceneCategory> _onClickAction;
 
@@ -164,6 +164,7 @@ namespace Syvelix.BravaVo
 			{
                 
 				_clicked = false;
+				if (_onClickAction == null) return;
 
                 if (_glowObject != null)
                 {

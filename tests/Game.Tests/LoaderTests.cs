@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using Syvelix.BravaVo;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class LoaderTests
+	{
+		const string WorldFolder = "assets.example/midalia_unity/bundles/android/1";
+
+		static bool InWorld() => SceneManager.Instance.CurrentSceneName == "World";
+		static string ErrorText() => UnityEngine.Object.FindObjectOfType<LoaderManager>()?._errorLabel.text;
+
+		static string Text(string key)
+		{
+			Assert.True(LocationProvider.Instance.StringKeyExists(key), key);
+			return LocationProvider.Instance.GetString(key);
+		}
+
+		// A copy of the server's content under the app's data folder, served on its own port, for a test that changes it.
+		static ContentServer Serve(AppRun app, Action<string> change)
+		{
+			string from = Path.Combine(AppContext.BaseDirectory, "content"), root = Path.Combine(app.Data, "server");
+			foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			{
+				var to = Path.Combine(root, Path.GetRelativePath(from, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(f, to);
+			}
+			change(root);
+			var server = new ContentServer(root);
+			server.Start(0);
+			App.Redirect("http://127.0.0.1:" + server.Port);
+			return server;
+		}
+
+		[Fact]
+		public void Loader_shows_its_messages_and_reaches_World_with_the_World_bundle()
+		{
+			using var app = new AppRun(server: true);
+			var message = UnityEngine.Object.FindObjectOfType<LoadingController>();
+			Assert.True(app.WaitFor(() => (message ??= UnityEngine.Object.FindObjectOfType<LoadingController>())?._messageLabel.text.Length > 0, 30f));
+			Assert.Contains(message._messageLabel.text, Enumerable.Range(1, 7).Select(n => Text("LoadingMessage" + n)));
+			Assert.True(app.WaitFor(InWorld, 60f));
+			Assert.True(BundlesManager.Instance.IsSceneBundleReady(SceneData.SceneCategory.World));
+			Assert.Equal("MX", LocationProvider.Instance.LocationCode);
+		}
+
+		[Fact]
+		public void Loader_on_a_second_run_takes_the_World_bundle_from_the_cache()
+		{
+			using var app = new AppRun();
+			string root = null;
+			var server = Serve(app, r => root = r);
+			Assert.True(app.WaitFor(() => InWorld() && !SceneManager.IsLoading, 60f));
+			File.Delete(Path.Combine(root, WorldFolder, "midaliaWorld.unity3d"));
+			EngineLoop.Reset();
+			App.Start();
+			App.Redirect("http://127.0.0.1:" + server.Port);
+			Assert.True(app.WaitFor(InWorld, 60f));
+			server.Stop();
+		}
+
+		[Fact]
+		public void Loader_without_internet_shows_its_message_and_keeps_retrying()
+		{
+			using var app = new AppRun(offline: true);
+			Assert.True(app.WaitFor(() => ErrorText() == Text("InternetNotFoundKey"), 30f));
+			UnityEngine.Object.FindObjectOfType<LoaderManager>()._errorLabel.text = "";
+			app.Wait(12f);
+			Assert.Equal(Text("InternetNotFoundKey"), ErrorText());
+			Assert.Equal("Loader", SceneManager.Instance.CurrentSceneName);
+		}
+
+		[Fact]
+		public void Loader_refuses_a_World_bundle_whose_CRC_does_not_match()
+		{
+			using var app = new AppRun();
+			var server = Serve(app, root => File.WriteAllText(Path.Combine(root, WorldFolder, "midaliaWorld.json"), "{\"version\":1,\"fileCrc\":1,\"bundleCrc\":1}"));
+			Assert.True(app.WaitFor(() => ErrorText() == Text("CorruptedFileErrorKey"), 60f));
+			app.Wait(10f);
+			Assert.False(BundlesManager.Instance.IsSceneBundleReady(SceneData.SceneCategory.World));
+			Assert.Equal("Loader", SceneManager.Instance.CurrentSceneName);
+			server.Stop();
+		}
+
+		[Fact]
+		public void Loader_for_an_unknown_country_uses_the_GLOBAL_location()
+		{
+			using var app = new AppRun(country: "ZZ");
+			Assert.True(app.WaitFor(() => LocationProvider.Instance.ContentLocationResolved, 30f));
+			Assert.Equal("GLOBAL", LocationProvider.Instance.LocationCode);
+			Assert.Equal("GLOBAL", PlayerPrefs.GetString("CountryCodeKey"));
+		}
+
+		[Fact]
+		public void Shipped_scenarios_are_valid_and_grant_no_trial_or_free_days()
+		{
+			using var app = new AppRun();
+			app.Wait(1f);
+			foreach (var location in LocationProvider.Instance._supportedLocations.Locations)
+			{
+				var scenario = new Scenario(location.EmbeddedScenario.text, string.Empty);
+				Assert.True(scenario.IsEmbedded, location.LocationCode);
+				Assert.False(scenario.TrialMode);
+				Assert.DoesNotContain(scenario._eventList, e => e.Action is StartTrialAction);
+				Assert.False(scenario.IsVideoFree("bear03"));
+			}
+		}
+	}
+}

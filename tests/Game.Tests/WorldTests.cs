@@ -1,0 +1,223 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Host;
+using Syvelix.BravaVo;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	public class WorldTests
+	{
+		// The app started against the content server as a new process would be: its intro and parents' tab peek not yet played.
+		static AppRun Start(string content = null)
+		{
+			SceneStateUtils.SetSceneState("intro_started", false);
+			typeof(ParentMenu).GetField("hasPlayedAnimation", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			return new AppRun(server: true, country: "US", content: content);
+		}
+
+		// ... once the World's intro has run.
+		static AppRun World(string content = null)
+		{
+			var app = Start(content);
+			Assert.True(app.WaitFor(() => Object.FindObjectOfType<LocomotiveController>() != null && Object.FindObjectOfType<ParachuteController>() == null, 60f));
+			return app;
+		}
+
+		static VideoWagonController Wagon(string id) => Object.FindObjectsOfType<VideoWagonController>().Single(w => w.WagonId == id);
+
+		static GameObject Root => Shell.Find(WorldScene.Name);
+
+		[Fact]
+		public void Tapping_a_wagon_turns_it_to_the_top_and_loads_its_scene()
+		{
+			using var app = World();
+			var fox = Wagon("fox");
+			Assert.True(app.WaitFor(() => fox._spinObject == null, 10f));
+			Shell.Tap(fox.gameObject);
+			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "VideoWagon", 10f));
+			Assert.Equal("fox", WagonManager.Character.id);
+			Assert.InRange(fox.GetComponent<CircleController>().AngleInDegrees, 88.5f, 91.5f);
+			Assert.True(fox._glowObject.activeSelf);
+		}
+
+		[Fact]
+		public void Tapping_the_locomotive_or_going_to_it_enters_nothing()
+		{
+			using var app = World();
+			Shell.Tap(Object.FindObjectsOfType<WagonController>().Single(w => w.WagonPosition == -1).gameObject);
+			LocomotiveController.GoToWagon(0);
+			app.Wait(2f);
+			Assert.Equal("World", SceneManager.Instance.CurrentSceneName);
+			Assert.Empty(EngineLoop.Errors);
+		}
+
+		[Fact]
+		public void Dragging_the_world_turns_the_train_with_inertia_and_its_ends_spring_back()
+		{
+			using var app = World();
+			CircleController loco = WorldManager.FirstLocomotiveCircleController, last = WorldManager.LastLocomotiveCircleController;
+			Assert.Equal(90f, loco.AngleInDegrees, 0.01f);
+			Shell.Drag(Root, 300f, 0f);
+			Assert.True(loco.AngleInDegrees < 85f);
+			app.Wait(3f);
+			Assert.Equal(90f, loco.AngleInDegrees, 0.01f);
+
+			Shell.Drag(Root, -200f, 0f);
+			float released = loco.AngleInDegrees;
+			app.Wait(3f);
+			Assert.True(loco.AngleInDegrees > released + 1f);
+			Assert.True(last.AngleInDegrees <= 90.01f);
+			float settled = loco.AngleInDegrees;
+			app.Wait(1f);
+			Assert.Equal(settled, loco.AngleInDegrees, 0.01f);
+		}
+
+		[Fact]
+		public void Back_key_on_the_World_quits()
+		{
+			using var app = World();
+			Shell.Execute("key Escape");
+			Assert.True(EngineLoop.QuitRequested);
+		}
+
+		[Fact]
+		public void Night_at_21_and_day_at_10_reach_every_listener()
+		{
+			string tz = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("APP_HOUR", "21");
+			try
+			{
+				using var app = World();
+				app.Wait(3f);
+				AssertTime(true);
+				App.SetHour("10");
+				app.Wait(11f);
+				AssertTime(false);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("APP_HOUR", null);
+				Environment.SetEnvironmentVariable("TZ", tz);
+				TimeZoneInfo.ClearCachedData();
+			}
+		}
+
+		static void AssertTime(bool night)
+		{
+			var sky = Object.FindObjectOfType<SkyController>();
+			Assert.All(sky._stars, s => Assert.Equal(night, s.renderer.enabled));
+			Assert.All(sky.GetComponentsInChildren<CircleController>(), c => Assert.Equal(!night, c.renderer.enabled));
+			Assert.All(Object.FindObjectOfType<MountainsController>().GetComponentsInChildren<SpriteRenderer>(), m => Assert.EndsWith(night ? "night" : "day", m.sprite.name));
+			Assert.Equal(night ? new Color(0.039f, 0.058f, 0.321f) : new Color(0.376f, 0.859f, 0.906f), Object.FindObjectOfType<BackgroundController>()._solidBackground.renderer.material.color);
+			Assert.Equal(night, Shell.Find("NightSky").activeSelf);
+			Assert.Equal(!night, Shell.Find("DaySky").activeSelf);
+			Assert.All(Object.FindObjectsOfType<DayCycleColorController>(), t => Assert.True(night ? t.renderer is SpriteRenderer { color.r: < 0.4f } : t.renderer is SpriteRenderer { color.r: > 0.95f }));
+			Assert.Equal(night, Object.FindObjectOfType<LightController>().GetComponent<UITexture>().enabled);
+			Assert.Contains(AudioManagerClips(), c => c == (night ? "NightMusic" : "DayMusic"));
+		}
+
+		static string[] AudioManagerClips() => AudioManager.Instance.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying && a.clip != null).Select(a => a.clip.name).ToArray();
+
+		[Fact]
+		public void Intro_sky_fades_out_to_clear()
+		{
+			using var app = Start();
+			Renderer sky = null;
+			Assert.True(app.WaitFor(() => (sky = Object.FindObjectOfType<ParachuteController>()?._background.renderer) is { enabled: false }, 60f));
+			Assert.Equal(0f, sky.material.color.a);
+		}
+
+		[Fact]
+		public void ParentMenu_peeks_after_7s_hides_after_3s_drags_open_and_opens_the_settings()
+		{
+			using var app = World();
+			var tab = ParentMenu.Instance;
+			Assert.Equal(tab.rightX, tab.transform.localPosition.x);
+			app.Wait(8f);
+			Assert.Equal(tab.leftX, tab.transform.localPosition.x);
+			app.Wait(3f);
+			Assert.Equal(tab.rightX, tab.transform.localPosition.x);
+			Shell.Drag(tab.gameObject, -60f, 0f);
+			app.Wait(1f);
+			Assert.Equal(tab.leftX, tab.transform.localPosition.x);
+			Shell.Tap(Shell.Find("SettingsButton"));
+			Assert.True(app.WaitFor(() => Object.FindObjectOfType<SettingsScreen>() != null, 3f));
+		}
+
+		// A copy of the content server's files, whose main JSON a test may change.
+		static string Content()
+		{
+			string from = Path.Combine(AppContext.BaseDirectory, "content"), content = Path.Combine(Path.GetTempPath(), "world-content-" + Guid.NewGuid().ToString("N"));
+			foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			{
+				var to = Path.Combine(content, Path.GetRelativePath(from, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(f, to);
+			}
+			return content;
+		}
+
+		static void Edit(string content, string from, string to)
+		{
+			string main = Path.Combine(content, "content.example/kids/mx/data/bravavo_main.json");
+			File.WriteAllText(main, File.ReadAllText(main).Replace(from, to));
+		}
+
+		[Fact]
+		public void Wagons_show_the_image_when_downloaded_and_the_retry_button_when_it_fails()
+		{
+			string content = Content();
+			Edit(content, "images/bear.png", "images/none.png");
+			try
+			{
+				using var app = World(content);
+				VideoWagonController bear = Wagon("bear"), fox = Wagon("fox");
+				Assert.True(app.WaitFor(() => fox._spinObject == null && !bear._spinObject.renderer.enabled, 10f));
+				Assert.Equal("fox", fox._imageObject.renderer.material.mainTexture.name);
+				Assert.True(fox._imageObject.renderer.enabled);
+				Assert.True(bear._reloadButtonObject.renderer.enabled);
+				Assert.False(bear._imageObject.renderer.enabled);
+			}
+			finally { Directory.Delete(content, true); }
+		}
+
+		[Fact]
+		public void Tapping_the_train_light_toggles_it_and_Lupi_whistles()
+		{
+			using var app = World();
+			var light = Object.FindObjectOfType<LightController>();
+			bool on = light.GetComponent<UITexture>().enabled;
+			Shell.Tap(light.gameObject);
+			Assert.NotEqual(on, light.GetComponent<UITexture>().enabled);
+			Assert.Contains(on ? "TrainLightOff" : "TrainLightOn", AudioManagerClips());
+			Shell.Tap(Object.FindObjectOfType<LupiController>().gameObject);
+			Assert.Contains("LupiWhistle", AudioManagerClips());
+		}
+
+		[Fact]
+		public void Refresh_after_30_minutes_rebuilds_the_train_from_the_new_main_json()
+		{
+			string content = Content();
+			try
+			{
+				using var app = World(content);
+				Assert.Equal(new[] { "bear", "fox" }, Object.FindObjectsOfType<VideoWagonController>().Select(w => w.WagonId).OrderBy(i => i));
+				Edit(content, "\"id\": \"fox\"", "\"id\": \"owl\"");
+				PlayerPrefs.SetString("LastUpdateCheckInTicks", DateTime.Now.AddMinutes(-31).Ticks.ToString());
+
+				Shell.Tap(Wagon("bear").gameObject);
+				Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "VideoWagon" && !Root.activeSelf, 10f));
+				SceneManager.Instance.LoadScene(SceneData.SceneCategory.World, true);
+				Assert.True(app.WaitFor(() => Object.FindObjectOfType<LoadNewDataScreen>() != null, 10f));
+				Assert.True(app.WaitFor(() => Object.FindObjectsOfType<VideoWagonController>().Any(w => w.WagonId == "owl"), 20f));
+				Assert.Equal(new[] { "bear", "owl" }, Object.FindObjectsOfType<VideoWagonController>().Select(w => w.WagonId).OrderBy(i => i));
+			}
+			finally { Directory.Delete(content, true); }
+		}
+	}
+}
