@@ -178,10 +178,12 @@ namespace Host
 			if (g.GetComponent<Renderer>() is { } rd && rd.sharedMaterial?.mainTexture is { } mt) sb.Append(" texture=").Append(mt.name);
 			if (g.GetComponent<Renderer>() is { enabled: false } || g.GetComponent<UIWidget>() is { enabled: false }) sb.Append(" off");
 			if (g.GetComponent<UIRect>() is { } w && w.alpha < 1f) sb.Append(" alpha=").Append(w.alpha.ToString("0.##", Inv));
+			if (g.GetComponent<UISlider>() is { } sl) sb.Append(" value=").Append(sl.value.ToString("0.##", Inv));
 			if (g.GetComponent<Camera>() is { } cam) sb.Append(" colour=").Append(cam.backgroundColor);
 			if (g.GetComponent<MeshFilter>() is { sharedMesh: { } mesh }) sb.Append(" vertices=").Append(mesh.vertices.Length);
 			foreach (var a in g.GetComponents<AudioSource>().Where(a => a.isPlaying && a.clip != null)) sb.Append(" sound=").Append(a.clip.name);
 			if (g.GetComponent<Animation>() is { isPlaying: true } anim) sb.Append(" anim=").Append(string.Join(",", anim.Cast<AnimationState>().Where(st => st.enabled).Select(st => st.name)));
+			if (g.transform.localRotation != Quaternion.identity) sb.Append(" rot=").Append(g.transform.localEulerAngles);
 			var p = g.transform.localPosition;
 			if (p != Vector3.zero) sb.Append(" (").Append(p.x.ToString("0.#", Inv)).Append(',').Append(p.y.ToString("0.#", Inv)).Append(p.z != 0f ? "," + p.z.ToString("0.#", Inv) : "").Append(')');
 			sb.Append('\n');

@@ -181,7 +181,7 @@ public class VideoManager : MonoBehaviour
                     _freeVideos++;
             }   
 
-            string folderPath = Application.persistentDataPath + "/" + VideoFolder + "/" + characterId;
+            string folderPath = Application.persistentDataPath + "/" + VideoFolder + "/" + characterId.Replace( " ", string.Empty );
             if (!Directory.Exists(folderPath))
             {
                 Directory.CreateDirectory(folderPath);
@@ -383,7 +383,7 @@ public class VideoManager : MonoBehaviour
                             MixpanelTool.BuildDownloadVideoEndsEvent(
                                 characterId,
                                 SubscriptionManager.Instance.CurrentSubscriptionType.ToString(),
-                                timeTookToDownload.Seconds,
+                                (int)timeTookToDownload.TotalSeconds,
                                 characterVideos.data.videos[videoIndex].id,
                                 characterVideos.data.videos[videoIndex].name,
                                 totalVideoSize,

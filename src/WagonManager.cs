@@ -495,7 +495,6 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
     private void OnDestroy()
     {
         _instance = null;
-        _backButton.TouchNotification -= GoToWorld;
         StopAllCoroutines();
     }
 

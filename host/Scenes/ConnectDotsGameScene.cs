@@ -2,6 +2,7 @@
 // with a comet, the title and the back, backward and forward buttons. The levels are in world units: the camera shows 2 units of
 // height, so the dot at (x, y) of the level in the middle is under the screen pixel (640 + 400x, 400 + 400y).
 using System.Linq;
+using Syvelix.BravaVo;
 using UnityEngine;
 
 namespace Host
@@ -71,7 +72,7 @@ namespace Host
 
 			var sky = Scenes.Child(root, "Sky");
 			sky.AddComponent<ConnectDotsBackgroundStarsController>()._stars = Enumerable.Range(0, 24)
-				.Select(i => Scenes.Sprite(sky, "Star" + (i + 1), "sky_star", -1.5f + 0.6f * (i % 6) + 0.15f * (i / 6 % 2), -0.9f + 0.6f * (i / 6), 0f)).ToArray();
+				.Select(i => Scenes.Sprite(sky, "Star" + (i + 1), "sky_star", -1.5f + 0.6f * (i % 6) + 0.15f * (i / 6 % 2), -0.9f + 0.6f * (i / 6))).ToArray();
 			var comet = Scenes.Add<ConnectDotsComet>(sky, "Comet", 0f, 1.5f);
 			comet._commetSprite = comet.gameObject.AddComponent<UISprite>();
 			comet._commetSprite.spriteName = "comet";

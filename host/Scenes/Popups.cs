@@ -154,6 +154,7 @@ namespace Host
 			s.gameObject.AddComponent<UIPanel>();
 			s.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
 			s._legalTextPagePrefab = Scenes.Prefab<UILabel>("Page");
+			Fill(s, s.gameObject);
 		});
 
 		// Every public or serialized field still empty: a child named after it with the widget, button or object it asks for (a project component's own fields

@@ -2,6 +2,7 @@
 // nine ants; and the puzzles resource bundle's prefabs puzzle_01..08, each with its board (a slot where each piece belongs), its pieces,
 // nine spawn places beside the board and the whole picture. UI units are design pixels (UIRoot 768 high: a screen pixel is 0.96 of one).
 using System.Linq;
+using Syvelix.BravaVo;
 using UnityEngine;
 
 namespace Host

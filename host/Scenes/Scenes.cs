@@ -14,10 +14,17 @@ namespace Host
 			Add(LoaderScene.Name, LoaderScene.Build);
 			BundleScenes.Register();
 			Add(MagicPianoGameScene.Name, MagicPianoGameScene.Build);
+			Add(MemoryGameScene.Name, MemoryGameScene.Build);
+			Add(ShadowsGameScene.Name, ShadowsGameScene.Build);
+			Add(AnimalsGameScene.Name, AnimalsGameScene.Build);
+			AnimalsGameScene.Photos();
+			PuzzlesGameScene.Register();
+			Add(ConnectDotsGameScene.Name, ConnectDotsGameScene.Build);
 			Add(ColoringBookGameScene.Name, ColoringBookGameScene.Build);
 			ColoringBookGameScene.Pages();
 			Add(LearnToDrawGameScene.Name, LearnToDrawGameScene.Build);
 			Add(WorldScene.Name, WorldScene.Build);
+			Add(VideoWagonScene.Name, VideoWagonScene.Build);
 		}
 
 		public static void Add(string name, Action build) => EngineLoop.Scenes[name] = () =>

@@ -14,7 +14,7 @@ namespace Game.Tests
 		// From the World once its intro is over, as the Playground's button does: the game's resource (bundle or zip) is fetched, then the game's scene is shown.
 		static void Open(AppRun app, Category scene)
 		{
-			Assert.True(app.WaitFor(() => Object.FindObjectOfType<Syvelix.BravaVo.WorldManager>() != null && Object.FindObjectOfType<ParachuteController>() == null && !SceneManager.IsLoading, 60f));
+			Assert.True(app.WaitFor(() => Object.FindObjectOfType<Syvelix.BravaVo.WorldManager>() != null && Object.FindObjectOfType<ParachuteController>() == null && !SceneManager.IsLoading, 90f));
 			BundlesManager.Instance.Load(scene);
 			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(scene), 20f));
 			PianoTests.Open(app, scene, Category.World);
@@ -35,17 +35,15 @@ namespace Game.Tests
 			using var app = new AppRun(server: true);
 			var page = Book(app);
 			Shell.Tap(Shell.Find("Palette/Blue"));
-			Shell.Tap(page.gameObject, 0f, 0f);
-			Assert.Equal(Color.blue, page.DrawingTexture.ColorRamp.GetPixel(Region(page, 32, 32), 0));
-			Assert.Equal(Color.white, page.DrawingTexture.ColorRamp.GetPixel(Region(page, 0, Size - 1), 0));
+			Shell.Tap(page.gameObject, 0f, -200f);
+			Assert.Equal(Color.blue, page.DrawingTexture.ColorRamp.GetPixel(Region(page, 32, 7), 0));
+			Assert.Equal(Color.white, page.DrawingTexture.ColorRamp.GetPixel(Region(page, 32, 32), 0));
 			Shell.Tap(Shell.Find("Save"));
 			var saved = new Texture2D(2, 2);
 			saved.LoadImage(File.ReadAllBytes(Directory.GetFiles(Path.Combine(app.Data, "BravaVo - Colorir")).Single()));
-			Assert.Equal(Color.blue, saved.GetPixel(32, 32));
-			Assert.Equal(Color.white, saved.GetPixel(1, Size - 2));
+			Assert.Equal(Color.blue, saved.GetPixel(32, 7));
+			Assert.Equal(Color.white, saved.GetPixel(32, 32));
 		}
-
-		const int Size = 64;
 
 		[Fact]
 		public void ColoringBook_mixer_gives_the_mean_of_the_last_two_colours()

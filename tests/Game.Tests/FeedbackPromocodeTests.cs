@@ -52,8 +52,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("sendFeedback", sent);
 			Assert.Equal(S("FeedbackWarningFields"), Object.FindObjectOfType<InformationPopup>()._text.text);
 			Assert.NotNull(Object.FindObjectOfType<FeedbackScreen>());
-			var glow = Shell.Find("RecommendUs/Star1").GetComponent<FeedbackScreenToggleButton>();
-			Assert.True(glow._enabled.gameObject.activeSelf || glow._enabled.alpha < 1f);
+			Assert.Contains(Shell.Find("RecommendUs").GetComponent<ListItemAvaliation>()._buttons, b => b._enabled.gameObject.activeSelf && b._enabled.alpha < 1f);
 		}
 
 		[Fact]

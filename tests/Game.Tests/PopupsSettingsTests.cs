@@ -38,10 +38,12 @@ namespace Game.Tests
 			return app;
 		}
 
+		// The World after its intro (as in a new process), its parents' tab on screen.
 		static AppRun World()
 		{
+			SceneStateUtils.SetSceneState("intro_started", false);
 			var app = new AppRun(server: true);
-			Assert.True(app.WaitFor(() => Object.FindObjectOfType<SettingsButton>() != null, 60f));
+			Assert.True(app.WaitFor(() => GameObject.Find("SettingsButton") != null, 60f));
 			return app;
 		}
 

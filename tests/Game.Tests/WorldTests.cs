@@ -33,16 +33,30 @@ namespace Game.Tests
 		static GameObject Root => Shell.Find(WorldScene.Name);
 
 		[Fact]
-		public void Tapping_a_wagon_turns_it_to_the_top_and_loads_its_scene()
+		public void Tapping_a_wagon_turns_it_to_the_top_and_loads_its_scene_and_coming_back_zooms_out()
 		{
 			using var app = World();
 			var fox = Wagon("fox");
+			var camera = Camera.main;
 			Assert.True(app.WaitFor(() => fox._spinObject == null, 10f));
 			Shell.Tap(fox.gameObject);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "VideoWagon", 10f));
 			Assert.Equal("fox", WagonManager.Character.id);
 			Assert.InRange(fox.GetComponent<CircleController>().AngleInDegrees, 88.5f, 91.5f);
 			Assert.True(fox._glowObject.activeSelf);
+			Assert.Equal(0.4f, camera.orthographicSize, 0.01f);
+			Back(app);
+			app.Wait(3f); Console.WriteLine("ORTHO " + camera.orthographicSize + " glow " + fox._glowObject.activeSelf + " " + string.Join(";", EngineLoop.Errors));
+			Assert.True(app.WaitFor(() => camera.orthographicSize == 1f, 3f));
+			Assert.False(fox._glowObject.activeSelf);
+		}
+
+		// The VideoWagon scene's back button, once that scene is shown.
+		static void Back(AppRun app)
+		{
+			Assert.True(app.WaitFor(() => !Root.activeSelf, 10f));
+			Shell.Tap(Shell.Find("VideoWagon/UI/BackButton"));
+			Assert.True(app.WaitFor(() => Root.activeSelf && SceneManager.Instance.CurrentSceneName == "World", 10f));
 		}
 
 		[Fact]
@@ -211,8 +225,7 @@ namespace Game.Tests
 				PlayerPrefs.SetString("LastUpdateCheckInTicks", DateTime.Now.AddMinutes(-31).Ticks.ToString());
 
 				Shell.Tap(Wagon("bear").gameObject);
-				Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "VideoWagon" && !Root.activeSelf, 10f));
-				SceneManager.Instance.LoadScene(SceneData.SceneCategory.World, true);
+				Back(app);
 				Assert.True(app.WaitFor(() => Object.FindObjectOfType<LoadNewDataScreen>() != null, 10f));
 				Assert.True(app.WaitFor(() => Object.FindObjectsOfType<VideoWagonController>().Any(w => w.WagonId == "owl"), 20f));
 				Assert.Equal(new[] { "bear", "owl" }, Object.FindObjectsOfType<VideoWagonController>().Select(w => w.WagonId).OrderBy(i => i));

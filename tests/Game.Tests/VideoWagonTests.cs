@@ -1,0 +1,203 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Host;
+using Syvelix.BravaVo;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	public class VideoWagonTests
+	{
+		static string Scene => SceneManager.Instance.CurrentSceneName;
+
+		// A phone starts each run in a new process: the badge marks (a static map) start empty.
+		static AppRun Start(bool server = true)
+		{
+			((IDictionary)typeof(BadgeManager).GetField("_wagons", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			return new AppRun(server);
+		}
+
+		// A changed copy of the server's content, served on its own port.
+		static ContentServer Serve(AppRun app, string file, string from, string to)
+		{
+			string src = Path.Combine(AppContext.BaseDirectory, "content"), root = Path.Combine(app.Data, "server");
+			foreach (var f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
+			{
+				var copy = Path.Combine(root, Path.GetRelativePath(src, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(f, copy);
+			}
+			var path = Path.Combine(root, "content.example/kids/mx/data", file);
+			File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+			var server = new ContentServer(root);
+			server.Start(0);
+			App.Redirect("http://127.0.0.1:" + server.Port);
+			return server;
+		}
+
+		// From the World, a tap on the character's wagon until its shelf is up.
+		static WagonManager Enter(AppRun app, string id)
+		{
+			Assert.True(app.WaitFor(() =>
+			{
+				if (Scene == "World" && !SceneManager.IsLoading)
+					Shell.Tap(Object.FindObjectsOfType<VideoWagonController>().First(w => w.WagonId == id).gameObject);
+				app.Wait(1.5f);
+				return Scene == "VideoWagon";
+			}, 120f));
+			app.Wait(2f);
+			return Object.FindObjectOfType<WagonManager>();
+		}
+
+		static VideoBoxController Box(int video) => Object.FindObjectsOfType<VideoBoxController>().Single(b => b.VideoIndex == video);
+
+		static void Back(AppRun app)
+		{
+			Shell.Tap(Shell.Find("VideoWagon/UI/BackButton"));
+			Assert.True(app.WaitFor(() => Scene == "World" && !SceneManager.IsLoading, 10f));
+		}
+
+		static string Output(Action run)
+		{
+			var old = Console.Out;
+			var o = new StringWriter();
+			Console.SetOut(o);
+			try { run(); } finally { Console.SetOut(old); }
+			return o.ToString();
+		}
+
+		static void Download(AppRun app, int video)
+		{
+			Shell.Tap(Box(video).gameObject);
+			Assert.True(app.WaitFor(() => Box(video)._playIcon.activeSelf, 10f));
+		}
+
+		[Fact]
+		public void VideoWagon_shelf_shows_each_video_its_thumbnail_and_the_message_and_Back_returns_to_World()
+		{
+			using var app = Start();
+			var wagon = Enter(app, "bear");
+			Assert.Equal(4, Object.FindObjectsOfType<VideoBoxController>().Length);
+			Assert.True(Box(0)._addIcon.activeSelf);
+			Assert.True(Box(2)._lockIcon.activeSelf);
+			Assert.True(File.Exists(app.Data + "/Thumbs/bear/bear01.png"));
+			Assert.Equal(2, Box(0).Preview.material.mainTexture.height);
+			var popup = Object.FindObjectOfType<InformationPopup>();
+			Assert.Equal("¡Videos nuevos de Bear cada semana!", popup._text.text);
+			app.Wait(10f);
+			Assert.Null(Object.FindObjectOfType<InformationPopup>());
+			Back(app);
+			Enter(app, "bear");
+			Assert.Single(wagon._backButton.TouchNotification.GetInvocationList());
+			Back(app);
+		}
+
+		[Fact]
+		public void VideoWagon_downloads_a_video_with_its_subtitles_then_plays_it()
+		{
+			using var app = Start();
+			Enter(app, "bear");
+			Shell.Tap(Box(0).gameObject);
+			Assert.Equal(VideoManager.VideoState.Downloading, VideoManager.Instance.GetVideoState("bear", 0));
+			Assert.True(Box(0)._downloadingIcon.activeSelf);
+			Assert.True(app.WaitFor(() => Box(0)._playIcon.activeSelf, 10f));
+			string video = app.Data + "/Videos/bear/bear01.mp4";
+			Assert.True(File.Exists(video));
+			Assert.True(File.Exists(Path.ChangeExtension(video, ".srt")));
+			Assert.Equal(LocationProvider.Instance.GetString("BadgeVideoReadyKey"), Box(0)._badgeController._badgeLabel.text);
+			var shown = Output(() => { Shell.Tap(Box(0).gameObject); app.Wait(1f); });
+			Assert.Contains("[device] playVideo autoRepeat=0 babyMode=0 start=0 paths=" + video + "\n", shown);
+		}
+
+		[Fact]
+		public void VideoWagon_premium_video_without_subscription_fires_click_locked_video_and_is_not_played()
+		{
+			using var app = Start();
+			Enter(app, "bear");
+			var shown = Output(() => { Shell.Tap(Box(2).gameObject); app.Wait(2f); });
+			Assert.Contains("scenario_event: click_locked_video, character: bear", shown);
+			Assert.DoesNotContain("playVideo", shown);
+			Assert.Equal(VideoManager.VideoState.Empty, VideoManager.Instance.GetVideoState("bear", 2));
+			Assert.True(Box(2)._lockIcon.activeSelf);
+		}
+
+		[Fact]
+		public void VideoWagon_New_badge_shows_until_the_video_is_watched()
+		{
+			using var app = Start(server: false);
+			long now = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalMilliseconds;
+			var server = Serve(app, "bear.json", "\"publishDate\": 1420070400000,\n\t\t\t\t\"duration\": 60\n\t\t\t},\n\t\t\t{\n\t\t\t\t\"id\": \"bear02\"",
+				"\"publishDate\": " + now + ",\n\t\t\t\t\"duration\": 60\n\t\t\t},\n\t\t\t{\n\t\t\t\t\"id\": \"bear02\"");
+			try
+			{
+				Enter(app, "bear");
+				Assert.True(Box(0)._badgeController._badgeNew.activeSelf);
+				Assert.False(Box(1)._badgeController._badgeNew.activeSelf);
+				Assert.Equal(WagonBadgeInfo.FlagState.New, BadgeManager.GetWagonState("bear"));
+				Download(app, 0);
+				Assert.False(Box(0)._badgeController._badgeNew.activeSelf);
+				Shell.Tap(Box(0).gameObject);
+				app.Wait(1f);
+				Assert.Equal(VideoBadgeInfo.BadgeState.None, BadgeManager.GetVideoState("bear", "bear01"));
+				Assert.False(Box(0)._badgeController._badgeReady.activeSelf);
+				Assert.Contains("{\"id\":\"bear01\",\"state\":2}", File.ReadAllText(app.Data + "/Data/badge.info"));
+			}
+			finally { server.Stop(); }
+		}
+
+		[Fact]
+		public void TvButton_plays_the_downloaded_videos()
+		{
+			using var app = Start();
+			Enter(app, "bear");
+			Download(app, 0);
+			Download(app, 1);
+			Back(app);
+			var tv = Object.FindObjectOfType<RandomTvButton>();
+			Assert.True(app.WaitFor(() => tv.gameObject.activeInHierarchy, 5f));
+			var shown = Output(() => { Shell.Tap(tv.gameObject); app.Wait(1f); });
+			var line = shown.Split('\n').Single(l => l.StartsWith("[device] playVideo"));
+			Assert.Equal(new[] { "bear01.mp4", "bear02.mp4" }, line.Split("paths=")[1].Split(',').Select(Path.GetFileName).OrderBy(n => n));
+		}
+
+		[Fact]
+		public void VideoWagon_downloads_for_a_character_whose_id_has_spaces()
+		{
+			using var app = Start(server: false);
+			var server = Serve(app, "bravavo_main.json", "\"id\": \"fox\"", "\"id\": \"little fox\"");
+			try
+			{
+				Enter(app, "little fox");
+				Download(app, 0);
+				Assert.True(File.Exists(app.Data + "/Videos/littlefox/fox01.mp4"));
+			}
+			finally { server.Stop(); }
+		}
+
+		[Fact]
+		public void VideoWagon_downloads_at_most_three_videos_at_once()
+		{
+			using var app = Start();
+			Enter(app, "bear");
+			SubscriptionManager.Instance.SetSubscribed(true);
+			var silent = new TcpListener(IPAddress.Loopback, 0);
+			silent.Start();
+			try
+			{
+				App.Redirect("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+				for (int i = 0; i < 4; i++) Shell.Tap(Box(i).gameObject);
+				app.Wait(1f);
+				Assert.Equal(new[] { 0, 1, 2 }, Enumerable.Range(0, 4).Where(i => VideoManager.Instance.GetVideoState("bear", i) == VideoManager.VideoState.Downloading));
+				Assert.Equal(VideoManager.VideoState.Empty, VideoManager.Instance.GetVideoState("bear", 3));
+			}
+			finally { silent.Stop(); }
+		}
+	}
+}
