@@ -13,8 +13,8 @@ namespace Host
 	{
 		public const float Dt = 1f / 30f;
 
-		// The links issue hooks here: what the phone does with a link handed to the app (`open URL`).
-		public static Action<string> OpenUrl;
+		// What the phone does with a link handed to the app (`open URL`): the activity gets it as its new intent.
+		public static Action<string> OpenUrl = url => { using (var p = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) p.GetStatic<AndroidJavaObject>("currentActivity").Call("onNewIntent", url); Frames(1); };
 
 		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 		static GameObject _pressed;
@@ -73,10 +73,12 @@ namespace Host
 
 		static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.Frame(Dt); }
 
-		// An active object by hierarchy path ("A/B/C"), else any object of that name.
+		// An active object by hierarchy path ("A/B/C"), else any object of that name; "PATH#N": the N-th active object of that name (from 1; siblings come in `show` order).
 		public static GameObject Find(string path)
 		{
-			var g = path.Length == 0 ? null : GameObject.Find(path) ?? EngineLoop.Objects.FirstOrDefault(o => o.name == path.Split('/').Last());
+			int i = path.LastIndexOf('#');
+			var g = i > 0 && int.TryParse(path[(i + 1)..], out int n) ? EngineLoop.Objects.Where(o => o.activeInHierarchy && o.name == path[..i].Split('/').Last()).ElementAtOrDefault(n - 1)
+				: path.Length == 0 ? null : GameObject.Find(path) ?? EngineLoop.Objects.FirstOrDefault(o => o.name == path.Split('/').Last());
 			return g ?? throw new ArgumentException("no object " + path);
 		}
 
@@ -180,8 +182,9 @@ namespace Host
 			if (g.GetComponent<UIRect>() is { } w && w.alpha < 1f) sb.Append(" alpha=").Append(w.alpha.ToString("0.##", Inv));
 			if (g.GetComponent<UISlider>() is { } sl) sb.Append(" value=").Append(sl.value.ToString("0.##", Inv));
 			if (g.GetComponent<Camera>() is { } cam) sb.Append(" colour=").Append(cam.backgroundColor);
-			if (g.GetComponent<MeshFilter>() is { sharedMesh: { } mesh }) sb.Append(" vertices=").Append(mesh.vertices.Length);
+			if (g.GetComponent<MeshFilter>() is { sharedMesh.vertices.Length: > 0 and var n }) sb.Append(" vertices=").Append(n);
 			foreach (var a in g.GetComponents<AudioSource>().Where(a => a.isPlaying && a.clip != null)) sb.Append(" sound=").Append(a.clip.name);
+			if (g.GetComponent<SkeletonAnimation>() is { AnimationName: { } spine }) sb.Append(" spine=").Append(spine);
 			if (g.GetComponent<Animation>() is { isPlaying: true } anim) sb.Append(" anim=").Append(string.Join(",", anim.Cast<AnimationState>().Where(st => st.enabled).Select(st => st.name)));
 			if (g.transform.localRotation != Quaternion.identity) sb.Append(" rot=").Append(g.transform.localEulerAngles);
 			var p = g.transform.localPosition;

@@ -527,15 +527,21 @@ public class BundlesManager : MonoBehaviour
 
 			yield return StartCoroutine(_playgroundDownloader.Download());
 
-			yield return StartCoroutine(_downloaders["MemoryGame"].Download());
+			yield return StartCoroutine(_downloaders[SkinManager.Instance.GetSceneName(SceneData.SceneCategory.MemoryGame)].Download());
 
-			yield return StartCoroutine(_downloaders["AnimalsGame"].Download());
+			yield return StartCoroutine(_downloaders[SkinManager.Instance.GetSceneName(SceneData.SceneCategory.AnimalsGame)].Download());
 
-            yield return StartCoroutine(_downloaders["ConnectDotsGame"].Download());
+            yield return StartCoroutine(_downloaders[SkinManager.Instance.GetSceneName(SceneData.SceneCategory.ConnectDotsGame)].Download());
 
-            yield return StartCoroutine(_downloaders["MagicPianoGame"].Download());
+            yield return StartCoroutine(_downloaders[SkinManager.Instance.GetSceneName(SceneData.SceneCategory.MagicPianoGame)].Download());
 
-            yield return StartCoroutine(_downloaders["ShadowsGame"].Download());
+            yield return StartCoroutine(_downloaders[SkinManager.Instance.GetSceneName(SceneData.SceneCategory.ShadowsGame)].Download());
+
+            yield return StartCoroutine(_downloaders[SkinManager.Instance.GetSceneName(SceneData.SceneCategory.ColoringBookGame)].Download());
+
+            yield return StartCoroutine(_downloaders[SkinManager.Instance.GetSceneName(SceneData.SceneCategory.PuzzlesGame)].Download());
+
+            yield return StartCoroutine(_downloaders[SkinManager.Instance.GetSceneName(SceneData.SceneCategory.LearnToDrawGame)].Download());
 		}
 	}
 

@@ -108,7 +108,7 @@ public class NewPlaygroundController : MonoBehaviour, IDayCycleListener, ISceneL
 		string language = LocationProvider.Instance.CurrentContentLocation.LocationLanguage;
 		
 		foreach (PlaygroundGameButton btn in _minigameButtons) {
-			if (!btn.Scene.Equals ("LearnToDrawGame") || language.Equals ("pt-br") || language.Equals ("en-us")) {
+			if (!btn.Scene.Equals (SceneData.SceneCategory.LearnToDrawGame) || language.Equals ("pt-br") || language.Equals ("en-us")) {
 				btn.TouchNotification = OpenMiniGameHandler;
 				btn.Setup();
 			}

@@ -135,6 +135,7 @@ public class SceneManager : MonoBehaviour
 		_instance = this;
 		
 		AnalyticsManager.Instance.LogFlurryTimedEvent("Uso da App", 8);		
+		StartCoroutine(HandleUrlScheme(true));
     }
 	
 	void OnApplicationQuit() {				
@@ -166,6 +167,7 @@ public class SceneManager : MonoBehaviour
 			Thread.Sleep(1000);
 			
 			CheckAltLauncher();
+			StartCoroutine(HandleUrlScheme(false));
 			if(!_dontReturnToWorld && CanReturnToWorldFrom()) {
 				
 				if(AudioManager.Instance) {
@@ -189,6 +191,20 @@ public class SceneManager : MonoBehaviour
 			if(goingToBootGame) {
 				_dontReturnToWorld = true;
 			}						
+		}
+	}
+	
+	private IEnumerator HandleUrlScheme(bool launch) {
+		string url;
+		using(AndroidJavaClass actClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
+			url = actClass.GetStatic<AndroidJavaObject>("currentActivity").Call<string>("getIntentUrl");
+		}
+		UrlSchemeAction action = string.IsNullOrEmpty(url) ? null : UrlSchemeAction.BuildAction(url, launch);
+		while(action != null && !WorldManager.WorldStarted()) {
+			yield return null;
+		}
+		if(action != null && action.CanExecute()) {
+			action.Execute();
 		}
 	}
 	

@@ -104,7 +104,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 
         foreach (var character in characters)
         {
-            Directory.CreateDirectory(Application.persistentDataPath + "/" + ThumbsFolder + "/" + character.id);
+            Directory.CreateDirectory(Application.persistentDataPath + "/" + ThumbsFolder + "/" + character.id.Replace(" ", string.Empty));
         }
     }
 
@@ -122,6 +122,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
     private void CleanupWagon()
     {
         StopAllCoroutines();
+        _backButton.TouchNotification -= GoToWorld;
         if (_videoBoxController.Length > 0)
         {
             foreach (var t in _videoBoxController)
@@ -495,6 +496,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
     private void OnDestroy()
     {
         _instance = null;
+        _backButton.TouchNotification -= GoToWorld;
         StopAllCoroutines();
     }
 

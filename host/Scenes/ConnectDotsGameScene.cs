@@ -14,9 +14,9 @@ namespace Host
 		{
 			("Tent", new[] { 0f, 0.6f, 0.6f, -0.5f, -0.6f, -0.5f }),
 			("Box", new[] { -0.5f, 0.5f, 0.5f, 0.5f, 0.5f, -0.5f, -0.5f, -0.5f }),
-			("House", new[] { 0f, 0.7f, 0.55f, 0.2f, 0.55f, -0.6f, -0.55f, -0.6f, -0.55f, 0.2f }),
-			("Kite", new[] { 0f, 0.7f, 0.45f, 0f, 0f, -0.7f, -0.45f, 0f }),
-			("Fish", new[] { -0.7f, 0f, -0.2f, 0.4f, 0.4f, 0.2f, 0.7f, 0.45f, 0.7f, -0.45f, 0.4f, -0.2f, -0.2f, -0.4f }),
+			("House", new[] { 0f, 0.7f, 0.6f, 0.2f, 0.6f, -0.6f, -0.6f, -0.6f, -0.6f, 0.2f }),
+			("Kite", new[] { 0f, 0.7f, 0.5f, 0f, 0f, -0.7f, -0.5f, 0f }),
+			("Fish", new[] { -0.7f, 0f, -0.2f, 0.4f, 0.4f, 0.2f, 0.7f, 0.5f, 0.7f, -0.5f, 0.4f, -0.2f, -0.2f, -0.4f }),
 			("Boat", new[] { -0.7f, 0f, 0.7f, 0f, 0.4f, -0.4f, -0.4f, -0.4f }),
 		};
 
@@ -24,7 +24,7 @@ namespace Host
 		{
 			var root = new GameObject(Name);
 			var sounds = root.AddComponent<AudioDataCollection>();
-			sounds.Sounds = new[] { "ConnectDotsIntro", "Back", "Star01", "DrawingFinish" }.Concat(Enumerable.Range(1, 7).Select(i => "Dot" + i)).Concat(Levels.Select(l => l.name))
+			sounds.Sounds = new[] { "Back", "Star01", "DrawingFinish" }.Concat(Enumerable.Range(1, 7).Select(i => "Dot" + i)).Concat(Levels.Select(l => l.name))
 				.Select(id => new AudioData { Id = id, Audio = Scenes.Sound(id, 1f) }).ToArray();
 			var scene = root.AddComponent<SceneController>();
 			scene.Name = Name;

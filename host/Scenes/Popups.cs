@@ -63,6 +63,7 @@ namespace Host
 			w._fortumoFRCancelInfoPrefab = LegalText("FortumoFRCancelInfoPopup", Legal.LegalFortumoFr, "fr_cancel_info.txt");
 			w._bravaVoPopupPrefab = Popup<BravaVoPopup>("BravaVoPopup");
 			w._bravaVoCoPopupPrefab = Popup<BravaVoCoPopup>("BravaVoCoPopup");
+			SubscriptionPopups.Build(w);
 		}
 
 		// A prefab whose root holds a panel and the popup; SETUP places what the fields alone don't tell, then every field still empty is filled.

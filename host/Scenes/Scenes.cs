@@ -24,6 +24,7 @@ namespace Host
 			ColoringBookGameScene.Pages();
 			Add(LearnToDrawGameScene.Name, LearnToDrawGameScene.Build);
 			Add(WorldScene.Name, WorldScene.Build);
+			Add(PlaygroundScene.Name, PlaygroundScene.Build);
 			Add(VideoWagonScene.Name, VideoWagonScene.Build);
 		}
 

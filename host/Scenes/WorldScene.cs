@@ -26,8 +26,8 @@ namespace Host
 			camera.orthographicSize = 1f;
 			camera.transform.localPosition = new Vector3(0f, 2f, -10f);
 			var zoom = camera.gameObject.AddComponent<WorldCameraController>();
-			zoom._zoomIn = Scenes.Clip("ZoomIn", typeof(Camera), "orthographicSize", WrapMode.Once, new Keyframe(0f, 1f), new Keyframe(0.6f, 0.4f));
-			zoom._zoomOut = Scenes.Clip("ZoomOut", typeof(Camera), "orthographicSize", WrapMode.Once, new Keyframe(0f, 0.4f), new Keyframe(0.6f, 1f));
+			zoom._zoomIn = Scenes.Clip("ZoomIn", typeof(Transform), "localPosition.z", WrapMode.Once, new Keyframe(0f, -10f), new Keyframe(0.6f, -4f));
+			zoom._zoomOut = Scenes.Clip("ZoomOut", typeof(Transform), "localPosition.z", WrapMode.Once, new Keyframe(0f, -4f), new Keyframe(0.6f, -10f));
 			Scenes.Animate(camera.gameObject, zoom._zoomIn).AddClip(zoom._zoomOut, "ZoomOut");
 			Scenes.Child(root, "WorldLayersPivot");
 

@@ -21,21 +21,32 @@ namespace Android.com.syvelix.bravavo
 	class CarrierIABPlugin
 	{
 		const string M = "CarrierIABManager";
-		static void Fail(string method, string error) => Phone.Send(M, method, Application.internetReachability == NetworkReachability.NotReachable ? "NO_INTERNET" : error);
+		static bool Offline => Application.internetReachability == NetworkReachability.NotReachable;
+		static void Fail(string method, string error) => Phone.Send(M, method, Offline ? "NO_INTERNET" : error);
+		// The carrier texts a PIN code to the number; this phone's SMS are not caught, so once the capture window ends (the popup's 59 s countdown) the app asks for the code.
+		static void SendPin(string phoneJson, string failed, string timedOut, bool tryInterceptSms)
+		{
+			if (Offline) { Fail(failed, ""); return; }
+			Phone.Show("SMS from the carrier to " + phoneJson + ": your PIN code");
+			float at = Time.realtimeSinceStartup + (tryInterceptSms ? 60f : 0f);
+			void Wait() { if (Time.realtimeSinceStartup < at) EngineLoop.Later(1, Wait); else Phone.Send(M, timedOut, phoneJson); }
+			Wait();
+		}
 		public static CarrierIABPlugin instance() => new CarrierIABPlugin();
 		public void setLocationCode(string locationCode) { }
 		// Nothing is pending, so there is nothing to resolve.
 		public void resolvePendingSubscription() { }
-		public void subscribe(string phoneJson, string sku, bool tryInterceptSms) => Fail("SubscribeFailed", "USER_HAS_NO_CREDIT");
+		public void subscribe(string phoneJson, string sku, bool tryInterceptSms) => SendPin(phoneJson, "SubscribeFailed", "SubscribePinCodeCaptureTimedOut", tryInterceptSms);
 		public void presubscribeBySMS(string msisdn, string sku) => Fail("SubscribeFailed", "USER_HAS_NO_CREDIT");
 		public void subscribeInOneClick(string sku) => Phone.Send(M, "SubscribeInOneClickFail");
 		public void sendPincode(string phoneJson, string sku) => Phone.Send(M, "SendPincodeError");
-		public void restoreSubscription(string phoneJson, string sku, bool tryInterceptSms) => Fail("RestoreFailed", "SUBSCRIPTION_NOT_FOUND");
+		public void restoreSubscription(string phoneJson, string sku, bool tryInterceptSms) => SendPin(phoneJson, "RestoreFailed", "RestorePinCodeCaptureTimedOut", tryInterceptSms);
 		public void cancel(string phoneJson) => Fail("CancelFailed", "SUBSCRIPTION_NOT_FOUND");
-		public void getAsyncCarrierId(string msisdn) => Fail("GetCarrierFailed", "CARRIER_NOT_FOUND");
-		// No PIN code was ever sent, so none is valid.
-		public void subscribeSubmitPinCode(string pinCode) { Phone.Send(M, "InvalidPinCode"); Fail("SubscribeFailed", "INVALID_PIN_CODE"); }
-		public void restoreSubmitPinCode(string pinCode) { Phone.Send(M, "InvalidPinCode"); Fail("RestoreFailed", "INVALID_PIN_CODE"); }
+		// The carrier's server names the number's operator (the country's one here).
+		public void getAsyncCarrierId(string msisdn) { if (Offline) Fail("GetCarrierFailed", ""); else Phone.Send(M, "GetCarrierSuccess", "operator-" + (Environment.GetEnvironmentVariable("APP_COUNTRY") ?? "MX")); }
+		// The code is taken; then the charge finds no credit, and a restore finds no subscription on the number.
+		public void subscribeSubmitPinCode(string pinCode) { Phone.Send(M, "ValidPinCode"); Fail("SubscribeFailed", "USER_HAS_NO_CREDIT"); }
+		public void restoreSubmitPinCode(string pinCode) => Fail("RestoreFailed", "SUBSCRIPTION_NOT_FOUND");
 		public void sendSMS(string sku) { Phone.Show("sendSMS sku=" + sku + " failed: no credit"); Phone.Send(M, "SmsFailedEvent"); }
 		public void verifyMsisdnSilently(string locationCode) => Phone.Send(M, "VerifyMsisdnSilentlyFailed");
 		public void sendSms(string to, string text) => Phone.Show($"sendSms to={to} text={text}");

@@ -21,5 +21,10 @@ namespace Android.com.unity3d.player
 		public int getVersionCode() => 1;
 		// The carrier plugin keeps no unfinished subscription to offer again: billing never goes through here.
 		public bool showPopupOnNextOpen() => false;
+		// The link (bravavo://...) of the intent that launched the activity or brought it back, handed over once.
+		string _intentUrl;
+		public string getIntentUrl() { string url = _intentUrl; _intentUrl = null; return url; }
+		// A link opened on the phone reaches the running app as a new intent between onPause and onResume; one given before the app starts launches it.
+		public void onNewIntent(string url) { UnityEngine.EngineLoop.Pause(true); _intentUrl = url; UnityEngine.EngineLoop.Pause(false); }
 	}
 }

@@ -11,6 +11,8 @@ namespace UnityEngine
 	public sealed class AnimationClip : Object
 	{
 		internal readonly List<(string path, string prop, AnimationCurve curve)> _curves = new List<(string, string, AnimationCurve)>();
+		internal readonly List<AnimationEvent> _events = new List<AnimationEvent>();
+		public void AddEvent(AnimationEvent evt) => _events.Add(evt);
 		public float length { get; private set; }
 		public WrapMode wrapMode { get; set; }
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
@@ -20,6 +22,13 @@ namespace UnityEngine
 			if (curve != null) _curves.Add((relativePath, propertyName, curve));
 			length = _curves.Select(c => c.curve.length > 0 ? c.curve._keys[c.curve.length - 1].time : 0f).DefaultIfEmpty(0f).Max();
 		}
+	}
+
+	// Sent as a message to the animated object when its clip's time passes `time`.
+	public sealed class AnimationEvent
+	{
+		public string functionName { get; set; }
+		public float time { get; set; }
 	}
 
 	public sealed class AnimationState
@@ -84,8 +93,10 @@ namespace UnityEngine
 			foreach (var s in States.ToArray())
 			{
 				if (!s._on) continue;
-				float len = s.length;
+				float len = s.length, from = s.time;
 				s.time += dt * s.speed;
+				if (from < len) Fire(s.clip, from, s.time >= len ? float.MaxValue : s.time);
+				if (s.wrapMode == WrapMode.Loop && s.time >= len) Fire(s.clip, from - len, s.time - len);
 				if (s.time >= len)
 				{
 					if (s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong) s.time = len > 0f ? s.time % (s.wrapMode == WrapMode.Loop ? len : 2f * len) : 0f;
@@ -94,6 +105,11 @@ namespace UnityEngine
 				}
 				Apply(s.clip, s.wrapMode == WrapMode.PingPong ? Mathf.PingPong(s.time, len) : s.time);
 			}
+		}
+
+		void Fire(AnimationClip c, float from, float to)
+		{
+			foreach (var e in c._events.ToArray()) if (e.time >= from && e.time < to) gameObject.SendMessage(e.functionName);
 		}
 
 		void Apply(AnimationClip c, float t)

@@ -117,6 +117,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void VideoWagon_streams_the_free_videos_when_StreamVideos_is_on()
+		{
+			using var app = Start();
+			Enter(app, "bear");
+			VideoManager.Instance.StreamVideos = true;
+			app.Wait(0.5f);
+			Assert.True(Box(1)._playIcon.activeSelf);
+			Assert.True(Box(2)._lockIcon.activeSelf);
+			var shown = Output(() => { Shell.Tap(Box(1).gameObject); app.Wait(1f); });
+			Assert.Contains("[device] playStream autoRepeat=0 babyMode=0 start=1 urls=http://content.example/kids/mx/videos/bear01.mp4,http://content.example/kids/mx/videos/bear02.mp4,", shown);
+			Assert.False(File.Exists(app.Data + "/Videos/bear/bear02.mp4"));
+		}
+
+		[Fact]
 		public void VideoWagon_premium_video_without_subscription_fires_click_locked_video_and_is_not_played()
 		{
 			using var app = Start();
@@ -160,11 +174,32 @@ namespace Game.Tests
 			Download(app, 0);
 			Download(app, 1);
 			Back(app);
-			var tv = Object.FindObjectOfType<RandomTvButton>();
+			var tv = RandomTvButton.Instance;
 			Assert.True(app.WaitFor(() => tv.gameObject.activeInHierarchy, 5f));
 			var shown = Output(() => { Shell.Tap(tv.gameObject); app.Wait(1f); });
 			var line = shown.Split('\n').Single(l => l.StartsWith("[device] playVideo"));
 			Assert.Equal(new[] { "bear01.mp4", "bear02.mp4" }, line.Split("paths=")[1].Split(',').Select(Path.GetFileName).OrderBy(n => n));
+		}
+
+		[Fact]
+		public void FreeSpace_erases_the_downloaded_videos_and_their_badges()
+		{
+			using var app = Start();
+			Enter(app, "bear");
+			Download(app, 0);
+			Back(app);
+			Assert.Equal(WagonBadgeInfo.FlagState.Ready, BadgeManager.GetWagonState("bear"));
+			WindowsManager.Instance.ShowSettingsScreen();
+			app.Wait(1f);
+			Shell.Tap(Shell.Find("FreeSpace/Button"));
+			app.Wait(1f);
+			Shell.Tap(Shell.Find("AlertPopup(Clone)/RightButton"));
+			app.Wait(1f);
+			Assert.False(File.Exists(app.Data + "/Videos/bear/bear01.mp4"));
+			Assert.False(File.Exists(app.Data + "/Data/badge.info"));
+			Assert.Equal(WagonBadgeInfo.FlagState.None, BadgeManager.GetWagonState("bear"));
+			Assert.Equal(VideoBadgeInfo.BadgeState.None, VideoManager.Instance.GetVideoBadgeState("bear", 0));
+			Assert.False(RandomTvButton.Instance.gameObject.activeSelf);
 		}
 
 		[Fact]
@@ -177,6 +212,7 @@ namespace Game.Tests
 				Enter(app, "little fox");
 				Download(app, 0);
 				Assert.True(File.Exists(app.Data + "/Videos/littlefox/fox01.mp4"));
+				Assert.True(File.Exists(app.Data + "/Thumbs/littlefox/fox01.png"));
 			}
 			finally { server.Stop(); }
 		}

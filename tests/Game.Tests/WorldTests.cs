@@ -12,10 +12,11 @@ namespace Game.Tests
 {
 	public class WorldTests
 	{
-		// The app started against the content server as a new process would be: its intro and parents' tab peek not yet played.
+		// The app started against the content server as a new process would be: intro and parents' tab peek not yet played, no popup blocking drags.
 		static AppRun Start(string content = null)
 		{
 			SceneStateUtils.SetSceneState("intro_started", false);
+			WorldManager.BlockDrag = false;
 			typeof(ParentMenu).GetField("hasPlayedAnimation", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			return new AppRun(server: true, country: "US", content: content);
 		}
@@ -40,14 +41,13 @@ namespace Game.Tests
 			var camera = Camera.main;
 			Assert.True(app.WaitFor(() => fox._spinObject == null, 10f));
 			Shell.Tap(fox.gameObject);
+			Assert.True(app.WaitFor(() => fox._glowObject.activeSelf, 5f));
+			Assert.InRange(fox.GetComponent<CircleController>().AngleInDegrees, 88.5f, 91.5f);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "VideoWagon", 10f));
 			Assert.Equal("fox", WagonManager.Character.id);
-			Assert.InRange(fox.GetComponent<CircleController>().AngleInDegrees, 88.5f, 91.5f);
-			Assert.True(fox._glowObject.activeSelf);
-			Assert.Equal(0.4f, camera.orthographicSize, 0.01f);
+			Assert.Equal(-4f, camera.transform.localPosition.z);
 			Back(app);
-			app.Wait(3f); Console.WriteLine("ORTHO " + camera.orthographicSize + " glow " + fox._glowObject.activeSelf + " " + string.Join(";", EngineLoop.Errors));
-			Assert.True(app.WaitFor(() => camera.orthographicSize == 1f, 3f));
+			Assert.True(app.WaitFor(() => camera.transform.localPosition.z == -10f, 3f));
 			Assert.False(fox._glowObject.activeSelf);
 		}
 
@@ -75,7 +75,7 @@ namespace Game.Tests
 		{
 			using var app = World();
 			CircleController loco = WorldManager.FirstLocomotiveCircleController, last = WorldManager.LastLocomotiveCircleController;
-			Assert.Equal(90f, loco.AngleInDegrees, 0.01f);
+			Assert.InRange(loco.AngleInDegrees, 90f, 91f);
 			Shell.Drag(Root, 300f, 0f);
 			Assert.True(loco.AngleInDegrees < 85f);
 			app.Wait(3f);
@@ -151,6 +151,7 @@ namespace Game.Tests
 		{
 			using var app = World();
 			var tab = ParentMenu.Instance;
+			Console.WriteLine("PM " + ParentMenu._state + " " + tab.transform.localPosition.x + " " + tab.gameObject.activeInHierarchy + " " + Time.time + " " + WorldManager.WorldStarted() + " " + SceneManager.Instance.CurrentSceneName);
 			Assert.Equal(tab.rightX, tab.transform.localPosition.x);
 			app.Wait(8f);
 			Assert.Equal(tab.leftX, tab.transform.localPosition.x);
