@@ -106,6 +106,7 @@ namespace Host
 			w._sprite = Pic(g, "Body", "wagon_body");
 			w.SpriteWithWhiteBackground = Pic(g, "BodyWhite", "wagon_body_white");
 			w.SpriteWithWhiteBackground.gameObject.SetActive(false);
+			w.SpriteWithWhiteBackground.tag = "NotDisable";
 			w._imageObject = Mesh(g, "Image");
 			w._spinObject = Spinner(g);
 			w._reloadButtonObject = Pic(g, "Reload", "reload").gameObject;

@@ -19,6 +19,7 @@ namespace Game.Tests
 			EngineLoop.Reset();
 			// A phone starts each run in a new process; here src's statics outlive the last test, whose scene load may have been cut off mid-way.
 			typeof(SceneManager).GetField("_loadSceneSemaphore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
+			((System.Collections.IDictionary)typeof(Syvelix.BravaVo.BadgeManager).GetField("_wagons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 			Environment.SetEnvironmentVariable("APP_DATA", Data);
 			Environment.SetEnvironmentVariable("APP_COUNTRY", country);
 			Environment.SetEnvironmentVariable("APP_OFFLINE", offline ? "1" : null);

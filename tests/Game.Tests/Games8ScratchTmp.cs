@@ -28,6 +28,7 @@ namespace Game.Tests
 				app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(scene), 20f);
 			}
 			else app.Wait(4f);
+			foreach (var c in Camera.allCameras) Console.WriteLine("CAM " + c.transform.root.name + "/" + c.name + " " + c.transform.position.x + "," + c.transform.position.y + " tag=" + c.tag + " main=" + (Camera.main == c));
 			Application.LoadLevelAdditive(scene.ToString());
 			app.Wait(0.2f);
 			var b = Object.FindObjectOfType<BundlesManager>();
@@ -65,6 +66,8 @@ namespace Game.Tests
 				X("drag puzzle_01(Clone)/Pieces/Piece1 200 100"); X("show puzzle_01(Clone)/Pieces/Piece1"); X("wait 1"); X("show puzzle_01(Clone)/Pieces/Piece1");
 				for (int k = 1; k <= 3; k++) { X("drag puzzle_01(Clone)/Pieces/Piece" + k + " " + D(k)); X("wait 0.5"); X("show puzzle_01(Clone)/Pieces/Piece" + k); }
 				X("show AudioManager"); X("show puzzle_01(Clone)"); X("wait 9"); X("show PuzzlesGame/UI/PuzzleGame");
+				for (int t = 0; t < 40; t++) { Shell.Wait(0.5f); foreach (var a in Object.FindObjectsOfType<AntController>()) Console.WriteLine("F " + a.name + " " + string.Join(",", typeof(AntController).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Where(f => f.FieldType == typeof(float) || f.FieldType.IsEnum || f.FieldType == typeof(int)).Select(f => f.Name + "=" + f.GetValue(a)))); Console.WriteLine("T " + Time.time.ToString("0.0") + " " + string.Join(" | ", Object.FindObjectsOfType<AntController>().Select(a => a.name + " " + (a.transform.position.x.ToString("0.000") + "," + a.transform.position.y.ToString("0.000")) + " " + a.transform.localPosition.x.ToString("0")))); } X("show PuzzlesGame/UI/PuzzleGame/Ants"); var ant = Object.FindObjectOfType<AntController>(); if (ant) { X("tap PuzzlesGame/UI/PuzzleGame/Ants/" + ant.name); X("wait 0.5"); X("show PuzzlesGame/UI/PuzzleGame/Ants"); X("wait 3"); X("show PuzzlesGame/UI/PuzzleGame/Ants"); }
+				foreach (var e in EngineLoop.Errors) Console.WriteLine("ERR " + e.GetType().Name + " " + e.StackTrace?.Split('\n')[0]);
 				X("tap PuzzlesGame/UI/Back"); X("wait 1.5"); X("show PuzzlesGame/UI"); X("tap PuzzlesGame/UI/Back"); X("wait 2"); Console.WriteLine("current scene: " + SceneManager.Instance.CurrentSceneName);
 				return;
 			}

@@ -10,13 +10,13 @@ namespace Game.Tests
 {
 	public class MemoryShadowsAnimalsTests
 	{
-		// Shows the game as SceneManager does once FROM is up and the game's bundle is ready: loaded beside it, then made the current scene.
+		// Shows the game as SceneManager does once FROM is the one scene up and the game's bundle is ready: loaded beside it, then made the current scene.
 		// A phone starts each run in a new process: the games' static "awaked" flags are cleared as it would find them.
 		static void Open(AppRun app, Category scene, string from = "Loader")
 		{
 			foreach (var t in new[] { typeof(MemoryGameController), typeof(ShadowsGameController), typeof(AnimalsGameController) })
 				t.GetField("_awaked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == from && !SceneManager.IsLoading, 60f));
+			Assert.True(app.WaitFor(() => Object.FindObjectsOfType<SceneController>().Select(s => s.Name).SequenceEqual(new[] { from }) && !SceneManager.IsLoading, 60f));
 			Application.LoadLevelAdditive(scene.ToString());
 			app.Wait(0.2f);
 			Ready(() => SceneManager.Instance.LoadScene(scene, false));
@@ -128,7 +128,7 @@ namespace Game.Tests
 		static Toy[] Toys() => Shadows.PlayableToys.Take(Shadows.NumberOfPlayableToys).ToArray();
 
 		// Drags the toy by screen pixels until it is over the object.
-		static void DragTo(AppRun app, Toy toy, Component to)
+		static void DragTo(Toy toy, Component to)
 		{
 			var d = (to.transform.position - toy.transform.position) / ScreenUtils.MINIGAME_SCALE * (Screen.height / ScreenUtils.Instance.BaseHeight);
 			Shell.Drag(toy.gameObject, d.x, d.y);
@@ -144,7 +144,7 @@ namespace Game.Tests
 			for (int i = 0; i < 3; i++)
 			{
 				var shadow = Shadows.PlayableShadows.Single(s => s != null && s.State == Shadow.ShadowState.Ready);
-				DragTo(app, Toys().Single(t => t.Shadow == shadow), shadow);
+				DragTo(Toys().Single(t => t.Shadow == shadow), shadow);
 				app.Wait(1.5f);
 			}
 			Assert.Equal(1, Playing("Victory"));
@@ -163,7 +163,7 @@ namespace Game.Tests
 			var shadow = Shadows.PlayableShadows[0];
 			var toy = Toys().First(t => t.Shadow != shadow);
 			var home = toy.transform.localPosition;
-			DragTo(app, toy, shadow);
+			DragTo(toy, shadow);
 			Assert.Equal(1, Playing("UnmatchToy"));
 			app.Wait(1.5f);
 			Assert.Equal(home, toy.transform.localPosition);
@@ -181,11 +181,10 @@ namespace Game.Tests
 		public void AnimalsGame_tap_shows_the_next_photo_with_its_sound_and_closes_at_its_end_or_on_a_tap()
 		{
 			using var app = new AppRun(server: true);
-			Assert.True(app.WaitFor(() => { if (BundlesManager.Instance == null) System.Console.WriteLine("DBG null at " + Time.time + " " + string.Join(",", EngineLoop.Objects.Where(o => o.name == "BundlesManager").Select(o => o.activeInHierarchy + "/" + o.transform.parent?.name))); return BundlesManager.Instance.AnimalsResource != null; }, 30f));
+			Assert.True(app.WaitFor(() => BundlesManager.Instance.AnimalsResource != null, 30f));
 			BundlesManager.Instance.Load(Category.AnimalsGame);
 			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(Category.AnimalsGame), 30f));
 			Open(app, Category.AnimalsGame, "World");
-			System.Console.WriteLine("DBG " + SceneManager.Instance.CurrentSceneName + " " + Time.time + " " + string.Join(",", EngineLoop.Objects.Where(o => o.transform.parent == null).Select(o => o.name + "/" + o.activeSelf)));
 			var cat = Shell.Find("Cat").GetComponent<AnimalCard>();
 			var photo = Object.FindObjectOfType<RealAnimalCard>();
 			var fade = Object.FindObjectOfType<AnimalsGameController>()._fade;

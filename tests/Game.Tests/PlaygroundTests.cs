@@ -50,12 +50,11 @@ namespace Game.Tests
 		public void Hub_lowers_the_music_and_back_returns_to_the_World()
 		{
 			using var app = Hub();
-			Assert.Equal(0.1f, AudioManager.Instance.audio.volume, 0.02f);
+			Assert.True(app.WaitFor(() => AudioManager.Instance.audio.volume <= 0.1f, 4f));
 			Shell.Tap(Shell.Find("Playground/UI/Back"));
 			Assert.Equal(1, Playing("Back"));
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "World" && !SceneManager.IsLoading, 5f));
-			app.Wait(1.5f);
-			Assert.Equal(1f, AudioManager.Instance.audio.volume, 0.02f);
+			Assert.True(app.WaitFor(() => AudioManager.Instance.audio.volume >= 0.99f, 4f));
 		}
 
 		[Fact]

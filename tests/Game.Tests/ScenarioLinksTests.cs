@@ -60,7 +60,7 @@ namespace Game.Tests
 			ToWorld(app);
 			app.Wait(0.5f);
 			Assert.False(Offered());
-			Assert.False(ScenarioManager.Instance.HasOpenAction());
+			Assert.DoesNotContain(EngineLoop.Prefs.Keys, k => k.EndsWith("FirstOpenKey"));
 		}
 
 		// A scenario whose `open` event is the MX offer: it shows on an open at most every 3 hours.
@@ -81,7 +81,7 @@ namespace Game.Tests
 			Assert.Equal(2, Windows);
 		}
 
-		static string Mx() => ((System.Collections.Generic.Dictionary<string, LocationData>)typeof(LocationProvider).GetField("_locations", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LocationProvider.Instance))["MX"].EmbeddedScenario.text;
+		static string Mx() => LocationProvider.Instance._supportedLocations.Locations.Single(l => l.LocationCode == "MX").EmbeddedScenario.text;
 
 		[Fact]
 		public void Free_videos_are_the_allowed_ids_or_all_in_trial_mode()

@@ -1,10 +1,8 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using Host;
 using Syvelix.BravaVo;
 using UnityEngine;
@@ -16,13 +14,6 @@ namespace Game.Tests
 	public class VideoWagonTests
 	{
 		static string Scene => SceneManager.Instance.CurrentSceneName;
-
-		// A phone starts each run in a new process: the badge marks (a static map) start empty.
-		static AppRun Start(bool server = true)
-		{
-			((IDictionary)typeof(BadgeManager).GetField("_wagons", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			return new AppRun(server);
-		}
 
 		// A changed copy of the server's content, served on its own port.
 		static ContentServer Serve(AppRun app, string file, string from, string to)
@@ -64,14 +55,7 @@ namespace Game.Tests
 			Assert.True(app.WaitFor(() => Scene == "World" && !SceneManager.IsLoading, 10f));
 		}
 
-		static string Output(Action run)
-		{
-			var old = Console.Out;
-			var o = new StringWriter();
-			Console.SetOut(o);
-			try { run(); } finally { Console.SetOut(old); }
-			return o.ToString();
-		}
+		static string Output(Action run) => PopupsSettingsTests.Output(run);
 
 		static void Download(AppRun app, int video)
 		{
@@ -82,7 +66,7 @@ namespace Game.Tests
 		[Fact]
 		public void VideoWagon_shelf_shows_each_video_its_thumbnail_and_the_message_and_Back_returns_to_World()
 		{
-			using var app = Start();
+			using var app = new AppRun(server: true);
 			var wagon = Enter(app, "bear");
 			Assert.Equal(4, Object.FindObjectsOfType<VideoBoxController>().Length);
 			Assert.True(Box(0)._addIcon.activeSelf);
@@ -102,7 +86,7 @@ namespace Game.Tests
 		[Fact]
 		public void VideoWagon_downloads_a_video_with_its_subtitles_then_plays_it()
 		{
-			using var app = Start();
+			using var app = new AppRun(server: true);
 			Enter(app, "bear");
 			Shell.Tap(Box(0).gameObject);
 			Assert.Equal(VideoManager.VideoState.Downloading, VideoManager.Instance.GetVideoState("bear", 0));
@@ -119,7 +103,7 @@ namespace Game.Tests
 		[Fact]
 		public void VideoWagon_streams_the_free_videos_when_StreamVideos_is_on()
 		{
-			using var app = Start();
+			using var app = new AppRun(server: true);
 			Enter(app, "bear");
 			VideoManager.Instance.StreamVideos = true;
 			app.Wait(0.5f);
@@ -133,7 +117,7 @@ namespace Game.Tests
 		[Fact]
 		public void VideoWagon_premium_video_without_subscription_fires_click_locked_video_and_is_not_played()
 		{
-			using var app = Start();
+			using var app = new AppRun(server: true);
 			Enter(app, "bear");
 			var shown = Output(() => { Shell.Tap(Box(2).gameObject); app.Wait(2f); });
 			Assert.Contains("scenario_event: click_locked_video, character: bear", shown);
@@ -145,7 +129,7 @@ namespace Game.Tests
 		[Fact]
 		public void VideoWagon_New_badge_shows_until_the_video_is_watched()
 		{
-			using var app = Start(server: false);
+			using var app = new AppRun();
 			long now = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalMilliseconds;
 			var server = Serve(app, "bear.json", "\"publishDate\": 1420070400000,\n\t\t\t\t\"duration\": 60\n\t\t\t},\n\t\t\t{\n\t\t\t\t\"id\": \"bear02\"",
 				"\"publishDate\": " + now + ",\n\t\t\t\t\"duration\": 60\n\t\t\t},\n\t\t\t{\n\t\t\t\t\"id\": \"bear02\"");
@@ -169,7 +153,7 @@ namespace Game.Tests
 		[Fact]
 		public void TvButton_plays_the_downloaded_videos()
 		{
-			using var app = Start();
+			using var app = new AppRun(server: true);
 			Enter(app, "bear");
 			Download(app, 0);
 			Download(app, 1);
@@ -184,7 +168,7 @@ namespace Game.Tests
 		[Fact]
 		public void FreeSpace_erases_the_downloaded_videos_and_their_badges()
 		{
-			using var app = Start();
+			using var app = new AppRun(server: true);
 			Enter(app, "bear");
 			Download(app, 0);
 			Back(app);
@@ -205,7 +189,7 @@ namespace Game.Tests
 		[Fact]
 		public void VideoWagon_downloads_for_a_character_whose_id_has_spaces()
 		{
-			using var app = Start(server: false);
+			using var app = new AppRun();
 			var server = Serve(app, "bravavo_main.json", "\"id\": \"fox\"", "\"id\": \"little fox\"");
 			try
 			{
@@ -220,7 +204,7 @@ namespace Game.Tests
 		[Fact]
 		public void VideoWagon_downloads_at_most_three_videos_at_once()
 		{
-			using var app = Start();
+			using var app = new AppRun(server: true);
 			Enter(app, "bear");
 			SubscriptionManager.Instance.SetSubscribed(true);
 			var silent = new TcpListener(IPAddress.Loopback, 0);

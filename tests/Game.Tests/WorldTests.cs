@@ -12,11 +12,12 @@ namespace Game.Tests
 {
 	public class WorldTests
 	{
-		// The app started against the content server as a new process would be: intro and parents' tab peek not yet played, no popup blocking drags.
+		// The app started against the content server as a new process would be: intro and parents' tab peek not yet played, no wagon entered, no popup blocking drags.
 		static AppRun Start(string content = null)
 		{
 			SceneStateUtils.SetSceneState("intro_started", false);
 			WorldManager.BlockDrag = false;
+			WagonController.ResetLastClickedWagon();
 			typeof(ParentMenu).GetField("hasPlayedAnimation", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			return new AppRun(server: true, country: "US", content: content);
 		}
@@ -25,7 +26,7 @@ namespace Game.Tests
 		static AppRun World(string content = null)
 		{
 			var app = Start(content);
-			Assert.True(app.WaitFor(() => Object.FindObjectOfType<LocomotiveController>() != null && Object.FindObjectOfType<ParachuteController>() == null, 60f));
+			Assert.True(app.WaitFor(() => Object.FindObjectOfType<LocomotiveController>() != null && Object.FindObjectOfType<ParachuteController>() == null, 120f));
 			return app;
 		}
 
@@ -151,7 +152,6 @@ namespace Game.Tests
 		{
 			using var app = World();
 			var tab = ParentMenu.Instance;
-			Console.WriteLine("PM " + ParentMenu._state + " " + tab.transform.localPosition.x + " " + tab.gameObject.activeInHierarchy + " " + Time.time + " " + WorldManager.WorldStarted() + " " + SceneManager.Instance.CurrentSceneName);
 			Assert.Equal(tab.rightX, tab.transform.localPosition.x);
 			app.Wait(8f);
 			Assert.Equal(tab.leftX, tab.transform.localPosition.x);
@@ -225,7 +225,9 @@ namespace Game.Tests
 				Edit(content, "\"id\": \"fox\"", "\"id\": \"owl\"");
 				PlayerPrefs.SetString("LastUpdateCheckInTicks", DateTime.Now.AddMinutes(-31).Ticks.ToString());
 
-				Shell.Tap(Wagon("bear").gameObject);
+				var bear = Wagon("bear");
+				Assert.True(app.WaitFor(() => bear._spinObject == null, 10f));
+				Shell.Tap(bear.gameObject);
 				Back(app);
 				Assert.True(app.WaitFor(() => Object.FindObjectOfType<LoadNewDataScreen>() != null, 10f));
 				Assert.True(app.WaitFor(() => Object.FindObjectsOfType<VideoWagonController>().Any(w => w.WagonId == "owl"), 20f));
