@@ -112,7 +112,7 @@ public class CarrierBillingPhoneInputBluePopup : CarrierBillingPhoneInputPopup
 		
 		if (isValidMsisdn)
 		{
-			phone = _phoneInput.text;
+			phone = _phone.text;
 			
 			Debug.Log("phone: "+phone);
 			

@@ -1,15 +1,14 @@
 /*
  * Vertical colour gradients as meshes. Each stripe is a horizontal edge of two vertices at its
  * height (1 the top, 0 the bottom of the rectangle), coloured with its colour; consecutive edges are
- * joined by two triangles, so the colours blend between them. WorldBackground's stripes are the
- * same kind of mesh.
+ * joined by two triangles, so the colours blend between them. WorldBackground's stripes use it too.
  */
 using UnityEngine;
 
 public static class GraphicUtils
 {
 	// Inline ShaderLab that binds only position and vertex colour, so the gradient is drawn unlit.
-	private const string VertexColorShader = "Shader \"Vertex Color Only\"{Subshader{BindChannels{Bind \"vertex\", vertex Bind \"color\", color}Pass{}}}";
+	public const string VertexColorShader = "Shader \"Vertex Color Only\"{Subshader{BindChannels{Bind \"vertex\", vertex Bind \"color\", color}Pass{}}}";
 
 	public static Mesh CreateStripesMesh(Vector2 topLeft, Vector2 bottomRight, Color[] colors, float[] heights)
 	{

@@ -1,5 +1,5 @@
 // The MemoryGame scene: MemoryGameController with its card prefab (a back and a front picture in a holder that FlipUp/FlipDown turn over, a Mismatch shake),
-// the 20 pictures, the -/+ level buttons, the title and Back. UI units are ScreenUtils' design units (UIRoot 768 high), as in the other mini-games.
+// the 20 pictures, the -/+ level buttons, the title and Back. UI units are ScreenUtils' design units (UIRoot 768 high).
 using System.Linq;
 using Syvelix.BravaVo;
 using UnityEngine;

@@ -46,12 +46,14 @@ namespace Game.Tests
 
 		static string Spine(string name) => Shell.Find(name).GetComponent<SkeletonAnimation>().AnimationName;
 
-		[Fact]
-		public void Hub_lowers_the_music_and_back_returns_to_the_World()
+		[Theory]
+		[InlineData("tap Playground/UI/Back")]
+		[InlineData("key Escape")]
+		public void Hub_lowers_the_music_and_back_returns_to_the_World(string back)
 		{
 			using var app = Hub();
 			Assert.True(app.WaitFor(() => AudioManager.Instance.audio.volume <= 0.1f, 4f));
-			Shell.Tap(Shell.Find("Playground/UI/Back"));
+			Shell.Execute(back);
 			Assert.Equal(1, Playing("Back"));
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "World" && !SceneManager.IsLoading, 5f));
 			Assert.True(app.WaitFor(() => AudioManager.Instance.audio.volume >= 0.99f, 4f));
