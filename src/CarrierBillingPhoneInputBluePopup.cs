@@ -112,7 +112,7 @@ public class CarrierBillingPhoneInputBluePopup : CarrierBillingPhoneInputPopup
 		
 		if (isValidMsisdn)
 		{
-			phone = _phone.text;
+			phone = _phoneInput.text;
 			
 			Debug.Log("phone: "+phone);
 			

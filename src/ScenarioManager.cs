@@ -348,7 +348,7 @@ public class ScenarioManager : MonoBehaviour {
 
 	private bool ShowPopupNextOpenAction(bool subscribe) {
 		string dddVal = PlayerPrefs.GetString (SubscriptionControllerBravaVo.DDD_NINE_DIGITS_KEY, string.Empty);
-		List<string> dddList = MiniJSON.Json.Deserialize(dddVal) as List<string>;
+		List<string> dddList = (MiniJSON.Json.Deserialize(dddVal) as List<object>)?.ConvertAll(d => (string)d);
 
 		string skuVal = PlayerPrefs.GetString (SubscriptionControllerBravaVo.CARRIER_SKU_KEY, string.Empty);
 		string titleVal = PlayerPrefs.GetString(SubscriptionControllerBravaVo.WAITING_TITLE_KEY, string.Empty);

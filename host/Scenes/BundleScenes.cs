@@ -15,7 +15,8 @@ namespace Host
 		}
 
 		static void LocalizedAudio() => new GameObject("LocalizedAudio").AddComponent<LocalizedAudioDataCollection>().Sounds =
-			new[] { 1, 2, 3, 4, 5, 7, 9 }.Select(n => new AudioData { Id = "LupiSpeak0" + n, Audio = Scenes.Sound("LupiSpeak0" + n, 2f) }).ToArray();
+			new[] { 1, 2, 3, 4, 5, 7, 9 }.Select(n => "LupiSpeak0" + n).Concat(new[] { "MemoryIntro", "MatchShadowsIntro" })
+				.Select(id => new AudioData { Id = id, Audio = Scenes.Sound(id, 2f) }).ToArray();
 
 		static void Content()
 		{

@@ -14,7 +14,7 @@ namespace Host
 		{
 			var root = new GameObject(Name);
 			var sounds = root.AddComponent<AudioDataCollection>();
-			sounds.Sounds = System.Array.ConvertAll(new[] { "EnterWagon", "LupiWhistle", "LupiHumm", "LupiAham", "TrainLightOn", "TrainLightOff", "Select" },
+			sounds.Sounds = System.Array.ConvertAll(new[] { "EnterWagon", "LupiWhistle", "LupiHumm", "LupiAham", "TrainLightOn", "TrainLightOff", "Select", "ClickTv" },
 				id => new AudioData { Id = id, Audio = Scenes.Sound(id, 1f) });
 			var scene = root.AddComponent<SceneController>();
 			scene.Name = Name;

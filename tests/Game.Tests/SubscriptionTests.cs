@@ -113,6 +113,44 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void Cancel_in_Settings_asks_then_shows_the_carrier_error_and_when_unpaid_opens_the_store_popup()
+		{
+			using var app = new AppRun();
+			app.Wait(1f);
+			SubscriptionManager.Instance.SetSubscribed(true);
+			WindowsManager.Instance.ShowSettingsScreen();
+			app.Wait(1f);
+			Assert.Equal(Text("SettingsMenuItemIsSubscribedCarrier"), Popup<ListItemIsSubscribedPanel>()._statusContent.text);
+			Shell.Tap(Popup<ListItemSubscriptionPanel>()._button.gameObject);
+			app.Wait(1f);
+			Shell.Tap(Popup<AlertPopup>()._rightButton.gameObject);
+			app.Wait(1f);
+			Assert.Equal(Text("AlertPopupOneButtonSubscriptionErrorTitle"), Popup<AlertPopupOneButton>()._title.text);
+			Assert.Null(Object.FindObjectOfType<LoadingPopup>());
+			SubscriptionManager.Instance.SetSubscribed(false);
+			WindowsManager.Instance.ShowSettingsScreen();
+			app.Wait(1f);
+			Shell.Tap(Popup<ListItemSubscriptionPanel>()._button.gameObject);
+			app.Wait(1f);
+			Assert.NotNull(Popup<BravaVoPopup>());
+		}
+
+		[Fact]
+		public void Google_and_Fortumo_purchases_fail_and_leave_the_user_unpaid()
+		{
+			using var app = new AppRun();
+			app.Wait(1f);
+			string failed = null;
+			new SubscriptionGoogleFlow("midalia_google_weekly").Start();
+			new SubscriptionFortumoFlow("fortumo") { failEvent = e => failed = e }.Start();
+			app.Wait(0.5f);
+			Assert.Equal("", failed);
+			Assert.Equal(Text("KiwiSubscriptionFailedTitle"), Popup<MessagePopup>()._title.text);
+			Assert.Null(GoogleIABManager.purchaseFailedEvent);
+			Assert.False(SubscriptionManager.Instance.Subscribed);
+		}
+
+		[Fact]
 		public void Paid_state_set_by_a_test_unlocks_a_premium_video_and_a_puzzle()
 		{
 			using var app = World();
