@@ -70,7 +70,11 @@ public class PuzzlesGameController : MonoBehaviour, ISceneLifeCycleListener
 
 	// Update is called once per frame
 	void Update () {
-
+        if (Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape) && !_androidBackPressed)
+        {
+            _androidBackPressed = true;
+            GoToPlaygroundHandler();
+        }
     }
 
 
@@ -82,6 +86,7 @@ public class PuzzlesGameController : MonoBehaviour, ISceneLifeCycleListener
         }
         
         EnableInput();
+        _androidBackPressed = false;
 
         _board3Pieces.SetActive(false);
         _board4Pieces.SetActive(false);

@@ -15,7 +15,7 @@ namespace Host
 		}
 
 		static void LocalizedAudio() => new GameObject("LocalizedAudio").AddComponent<LocalizedAudioDataCollection>().Sounds =
-			new[] { 1, 2, 3, 4, 5, 7, 9 }.Select(n => "LupiSpeak0" + n).Concat(new[] { "MemoryIntro", "MatchShadowsIntro" })
+			new[] { 1, 2, 3, 4, 5, 7, 9 }.Select(n => "LupiSpeak0" + n).Concat(new[] { "MemoryIntro", "MatchShadowsIntro", "ConnectDotsIntro" })
 				.Select(id => new AudioData { Id = id, Audio = Scenes.Sound(id, 2f) }).ToArray();
 
 		static void Content()

@@ -119,6 +119,15 @@ namespace Game.Tests
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "Playground", 3f));
 		}
 
+		[Fact]
+		public void Puzzles_escape_returns_to_the_Playground()
+		{
+			using var app = new AppRun(server: true);
+			Puzzles(app);
+			Shell.Execute("key Escape");
+			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "Playground", 3f));
+		}
+
 		// With no free button the puzzle that ends starts again (the search for the next free one stops where it began).
 		[Fact]
 		public void Puzzles_end_with_no_free_puzzle_replays_the_same_one()
