@@ -1,6 +1,8 @@
 // Test helpers: start the app as the host does, on a fresh data folder, optionally against the content server.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -13,13 +15,20 @@ namespace Game.Tests
 	{
 		public readonly string Data = Path.Combine(Path.GetTempPath(), "app-test-" + Guid.NewGuid().ToString("N"));
 		ContentServer _server;
+		static System.Collections.Generic.List<(FieldInfo, object)> _initial;
 
 		public AppRun(bool server = false, string country = "MX", bool offline = false, string content = null)
 		{
 			EngineLoop.Reset();
-			// A phone starts each run in a new process; here src's statics outlive the last test, whose scene load may have been cut off mid-way.
-			typeof(SceneManager).GetField("_loadSceneSemaphore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
-			((System.Collections.IDictionary)typeof(Syvelix.BravaVo.BadgeManager).GetField("_wagons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+			// A phone starts each run in a new process: src's statics start over from their first values (the plugin
+			// handles that explicit static constructors set and the read-only tables stay).
+			const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			_initial ??= typeof(SceneManager).Assembly.GetTypes()
+				.Where(t => !t.ContainsGenericParameters && (t.Attributes & TypeAttributes.BeforeFieldInit) != 0)
+				.SelectMany(t => t.GetFields(statics)).Where(f => !f.IsLiteral && !f.IsInitOnly)
+				.Select(f => (f, f.GetValue(null))).ToList();
+			foreach (var (field, value) in _initial)
+				field.SetValue(null, value is Array a ? a.Clone() : value is System.Collections.ICollection c ? Activator.CreateInstance(value.GetType(), c) : value);
 			Environment.SetEnvironmentVariable("APP_DATA", Data);
 			Environment.SetEnvironmentVariable("APP_COUNTRY", country);
 			Environment.SetEnvironmentVariable("APP_OFFLINE", offline ? "1" : null);
