@@ -22,14 +22,7 @@ namespace Host
 
 		public static void Build()
 		{
-			var root = new GameObject(Name);
-			var sounds = root.AddComponent<AudioDataCollection>();
-			sounds.Sounds = new[] { "Back", "Star01", "DrawingFinish" }.Concat(Enumerable.Range(1, 7).Select(i => "Dot" + i)).Concat(Levels.Select(l => l.name))
-				.Select(id => new AudioData { Id = id, Audio = Scenes.Sound(id, 1f) }).ToArray();
-			var scene = root.AddComponent<SceneController>();
-			scene.Name = Name;
-			scene.PreLoadScenes = new SceneData.SceneCategory[0];
-			scene._audioDataCollection = sounds;
+			var root = Scenes.Root(Name, new[] { "Back", "Star01", "DrawingFinish" }.Concat(Enumerable.Range(1, 7).Select(i => "Dot" + i)).Concat(Levels.Select(l => l.name)), id => 1f);
 
 			var camera = Scenes.Camera(root);
 			camera.orthographicSize = 1f;

@@ -10,13 +10,7 @@ namespace Host
 
 		public static void Build()
 		{
-			var root = new GameObject(Name);
-			var sounds = root.AddComponent<AudioDataCollection>();
-			sounds.Sounds = new[] { new AudioData { Id = "Vignette", Audio = Scenes.Sound("Vignette", 2.5f) } };
-			var scene = root.AddComponent<SceneController>();
-			scene.Name = Name;
-			scene.PreLoadScenes = new SceneData.SceneCategory[0];
-			scene._audioDataCollection = sounds;
+			var root = Scenes.Root(Name, new[] { "Vignette" }, id => 2.5f);
 
 			var camera = Scenes.Camera(root);
 			var ui = Scenes.Child(root, "UI");

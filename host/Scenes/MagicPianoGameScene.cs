@@ -20,14 +20,8 @@ namespace Host
 
 		public static void Build()
 		{
-			var root = new GameObject(Name);
-			var sounds = root.AddComponent<AudioDataCollection>();
-			sounds.Sounds = new[] { "Back", "CarouselSelect", "Number03", "Number02", "Number01", "SongButton", "SongEnded" }
-				.Concat(Modes.SelectMany(m => Pitches.Select(p => Title(m) + p))).Select(id => new AudioData { Id = id, Audio = Scenes.Sound(id, 1f) }).ToArray();
-			var scene = root.AddComponent<SceneController>();
-			scene.Name = Name;
-			scene.PreLoadScenes = new SceneData.SceneCategory[0];
-			scene._audioDataCollection = sounds;
+			var root = Scenes.Root(Name, new[] { "Back", "CarouselSelect", "Number03", "Number02", "Number01", "SongButton", "SongEnded" }
+				.Concat(Modes.SelectMany(m => Pitches.Select(p => Title(m) + p))), id => 1f);
 
 			var camera = Scenes.Camera(root);
 			camera.orthographicSize = 1f;

@@ -27,13 +27,7 @@ namespace Host
 		// A mini-game scene's root (its sounds, each SECONDS long, with Back; its SceneController and camera) and the UI root that holds the game.
 		internal static GameObject Root(string name, float seconds, params string[] sounds)
 		{
-			var root = new GameObject(name);
-			var audio = root.AddComponent<AudioDataCollection>();
-			audio.Sounds = sounds.Append("Back").Select(id => new AudioData { Id = id, Audio = Scenes.Sound(id, seconds) }).ToArray();
-			var scene = root.AddComponent<SceneController>();
-			scene.Name = name;
-			scene.PreLoadScenes = new SceneData.SceneCategory[0];
-			scene._audioDataCollection = audio;
+			var root = Scenes.Root(name, sounds.Append("Back"), id => seconds);
 			Scenes.Camera(root).orthographicSize = 1f;
 			var ui = Scenes.Child(root, "UI");
 			var r = ui.AddComponent<UIRoot>();

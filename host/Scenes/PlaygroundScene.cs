@@ -15,13 +15,7 @@ namespace Host
 
 		public static void Build()
 		{
-			var root = new GameObject(Name);
-			var sounds = root.AddComponent<AudioDataCollection>();
-			sounds.Sounds = new[] { "Back", "Confirm", "Select", "AquariumTap", "FishUp", "FishRoll", "FishDown" }.Select(id => new AudioData { Id = id, Audio = Scenes.Sound(id, 0.5f) }).ToArray();
-			var scene = root.AddComponent<SceneController>();
-			scene.Name = Name;
-			scene.PreLoadScenes = new Category[0];
-			scene._audioDataCollection = sounds;
+			var root = Scenes.Root(Name, new[] { "Back", "Confirm", "Select", "AquariumTap", "FishUp", "FishRoll", "FishDown" }, id => 0.5f);
 
 			var camera = Scenes.Camera(root);
 			camera.orthographicSize = 1f;

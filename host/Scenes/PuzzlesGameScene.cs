@@ -23,14 +23,7 @@ namespace Host
 
 		public static void Build()
 		{
-			var root = new GameObject(Name);
-			var sounds = root.AddComponent<AudioDataCollection>();
-			sounds.Sounds = new[] { "Back", "Select", "PiecePop", "Grab", "Match", "Mismatch", "ReturnToOrigin", "Victory", "AntPressed01", "AntPressed02", "AntRunning" }
-				.Select(id => new AudioData { Id = id, Audio = Scenes.Sound(id, id == "Victory" ? 2f : 0.5f) }).ToArray();
-			var scene = root.AddComponent<SceneController>();
-			scene.Name = Name;
-			scene.PreLoadScenes = new SceneData.SceneCategory[0];
-			scene._audioDataCollection = sounds;
+			var root = Scenes.Root(Name, new[] { "Back", "Select", "PiecePop", "Grab", "Match", "Mismatch", "ReturnToOrigin", "Victory", "AntPressed01", "AntPressed02", "AntRunning" }, id => id == "Victory" ? 2f : 0.5f);
 
 			Scenes.Camera(root).orthographicSize = 1f;
 			var ui = Scenes.Child(root, "UI");

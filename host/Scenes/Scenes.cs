@@ -1,5 +1,8 @@
 // The scene builders by scene name (Unity's build settings), and the small makers of objects and placeholder art that they share.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Syvelix.BravaVo;
 using UnityEngine;
 
 namespace Host
@@ -33,6 +36,19 @@ namespace Host
 			Console.WriteLine("[scene] " + name + " at " + Time.time.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + "s");
 			build();
 		};
+
+		// A scene's root, named after it, with its SceneController and the sounds it plays, each as long as seconds(id) says.
+		public static GameObject Root(string name, IEnumerable<string> sounds, Func<string, float> seconds)
+		{
+			var root = new GameObject(name);
+			var audio = root.AddComponent<AudioDataCollection>();
+			audio.Sounds = sounds.Select(id => new AudioData { Id = id, Audio = Sound(id, seconds(id)) }).ToArray();
+			var scene = root.AddComponent<SceneController>();
+			scene.Name = name;
+			scene.PreLoadScenes = new SceneData.SceneCategory[0];
+			scene._audioDataCollection = audio;
+			return root;
+		}
 
 		public static GameObject Child(GameObject parent, string name, float x = 0f, float y = 0f)
 		{

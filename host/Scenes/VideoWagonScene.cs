@@ -11,13 +11,7 @@ namespace Host
 
 		public static void Build()
 		{
-			var root = new GameObject(Name);
-			var sounds = root.AddComponent<AudioDataCollection>();
-			sounds.Sounds = System.Array.ConvertAll(new[] { "Back", "Select", "Confirm" }, id => new AudioData { Id = id, Audio = Scenes.Sound(id, 0.5f) });
-			var scene = root.AddComponent<SceneController>();
-			scene.Name = Name;
-			scene.PreLoadScenes = new SceneData.SceneCategory[0];
-			scene._audioDataCollection = sounds;
+			var root = Scenes.Root(Name, new[] { "Back", "Select", "Confirm" }, id => 0.5f);
 
 			var wagon = Scenes.Add<WagonManager>(root, "WagonManager");
 			wagon._camera = Scenes.Camera(root);

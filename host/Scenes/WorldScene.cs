@@ -12,14 +12,7 @@ namespace Host
 
 		public static void Build()
 		{
-			var root = new GameObject(Name);
-			var sounds = root.AddComponent<AudioDataCollection>();
-			sounds.Sounds = System.Array.ConvertAll(new[] { "EnterWagon", "LupiWhistle", "LupiHumm", "LupiAham", "TrainLightOn", "TrainLightOff", "Select", "ClickTv" },
-				id => new AudioData { Id = id, Audio = Scenes.Sound(id, 1f) });
-			var scene = root.AddComponent<SceneController>();
-			scene.Name = Name;
-			scene.PreLoadScenes = new SceneData.SceneCategory[0];
-			scene._audioDataCollection = sounds;
+			var root = Scenes.Root(Name, new[] { "EnterWagon", "LupiWhistle", "LupiHumm", "LupiAham", "TrainLightOn", "TrainLightOff", "Select", "ClickTv" }, id => 1f);
 			root.AddComponent<WorldManager>();
 
 			var camera = Scenes.Camera(root);
