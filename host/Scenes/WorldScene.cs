@@ -1,5 +1,6 @@
 // The World scene (plain forms: LocomotiveController, VideoWagonController, PlaygroundWagonController, LupiController, LightController, ParachuteController):
 // the camera with its zooms, the pivot the circles turn around, sky, mountains, gradients and layers for day and night, the train and its prefabs, the TV button and the parents' tab.
+using System.Linq;
 using Syvelix.BravaVo;
 using UnityEngine;
 
@@ -77,6 +78,8 @@ namespace Host
 			tab.speed = 4f;
 			var settings = Scenes.Sprite(tab.gameObject, "SettingsButton", "settings").gameObject.AddComponent<SettingsButton>();
 			settings.sprites = new[] { new GraphicalButton.SpritePair { normal = Scenes.Sprite(settings.gameObject, "Normal", "settings_normal"), pressed = Scenes.Sprite(settings.gameObject, "Pressed", "settings_pressed") } };
+			var volume = Scenes.Sprite(tab.gameObject, "VolumeButton", "volume", 0f, -0.3f).gameObject.AddComponent<VolumeButton>();
+			volume.sprites = new[] { "sound_on", "sound_off" }.Select(n => new GraphicalButton.SpritePair { normal = Scenes.Sprite(volume.gameObject, n, n), pressed = Scenes.Sprite(volume.gameObject, n + "_pressed", n + "_pressed") }).ToArray();
 		}
 
 		static GameObject Locomotive()

@@ -193,5 +193,17 @@ namespace Game.Tests
 			Assert.Equal(1, ran);
 			Assert.Null(Object.FindObjectOfType<InformationTimerPopup>());
 		}
+
+		[Fact]
+		public void VolumeButton_on_the_parents_tab_mutes_and_unmutes_the_sounds()
+		{
+			using var app = new AppRun(server: true, country: "US");
+			Assert.True(app.WaitFor(() => Object.FindObjectOfType<WorldManager>() != null && Object.FindObjectOfType<ParachuteController>() == null && !SceneManager.IsLoading, 90f));
+			var sources = AudioManager.Instance.GetComponents<AudioSource>();
+			Tap("VolumeButton");
+			Assert.All(sources, a => Assert.True(a.mute));
+			Tap("VolumeButton");
+			Assert.All(sources, a => Assert.False(a.mute));
+		}
 	}
 }
