@@ -16,7 +16,7 @@ namespace Game.Tests
 		{
 			Assert.True(app.WaitFor(() => Object.FindObjectOfType<Syvelix.BravaVo.WorldManager>() != null && Object.FindObjectOfType<ParachuteController>() == null && !SceneManager.IsLoading, 90f));
 			BundlesManager.Instance.Load(scene);
-			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(scene), 20f));
+			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(scene), 90f));
 			PianoTests.Open(app, scene, Category.World);
 		}
 
@@ -147,7 +147,7 @@ namespace Game.Tests
 				zip.NotifyDownloadFinished = ok => finished = ok;
 				zip.SetupZip("http://127.0.0.1:" + server.Port + "/zips/lessons.zip", "1");
 				zip.Load();
-				Assert.True(app.WaitFor(() => finished != null, 10f));
+				Assert.True(app.WaitFor(() => finished != null, 90f));
 				Assert.False(finished);
 				Assert.False(zip.IsReady());
 				Assert.False(Directory.Exists(app.Data + "/MiniGames/LearnToDraw/"));

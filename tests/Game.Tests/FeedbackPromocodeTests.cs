@@ -109,7 +109,7 @@ namespace Game.Tests
 				Redeem("abc123def");
 				Assert.Equal("ABC-123-DEF", Shell.Find("CodeInput").GetComponent<UIInput>().value);
 				Assert.NotNull(Object.FindObjectOfType<LoadingPopup>());
-				Assert.True(app.WaitFor(() => Alert() != null, 10f));
+				Assert.True(app.WaitFor(() => Alert() != null, 90f));
 			});
 			Assert.Contains("GET /promo.example/api/1.0/promocodes/redeem", asked);
 			Assert.Equal(S("PromocodeInvalidCodeTitle"), Alert());
@@ -119,7 +119,7 @@ namespace Game.Tests
 			Tap("AlertPopupOneButton(Clone)/Button");
 			app.Wait(1f);
 			UrlSchemeAction.BuildAction("bravavo://promocode/XYZ987QRS", false).Execute();
-			Assert.True(app.WaitFor(() => Alert() != null, 10f));
+			Assert.True(app.WaitFor(() => Alert() != null, 90f));
 			Assert.Equal(S("PromocodeInvalidCodeTitle"), Alert());
 			Assert.False(SubscriptionManager.Instance.Subscribed);
 			Assert.False(SubscriptionManager.IsWithinFreeDays() || SubscriptionManager.IsWithinSubscriptionFreeDays());

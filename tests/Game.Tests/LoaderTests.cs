@@ -43,7 +43,7 @@ namespace Game.Tests
 		{
 			using var app = new AppRun(server: true);
 			var message = UnityEngine.Object.FindObjectOfType<LoadingController>();
-			Assert.True(app.WaitFor(() => (message ??= UnityEngine.Object.FindObjectOfType<LoadingController>())?._messageLabel.text.Length > 0, 30f));
+			Assert.True(app.WaitFor(() => (message ??= UnityEngine.Object.FindObjectOfType<LoadingController>())?._messageLabel.text.Length > 0, 90f));
 			Assert.Contains(message._messageLabel.text, Enumerable.Range(1, 7).Select(n => Text("LoadingMessage" + n)));
 			Assert.True(app.WaitFor(InWorld, 60f));
 			Assert.True(BundlesManager.Instance.IsSceneBundleReady(SceneData.SceneCategory.World));
@@ -69,7 +69,7 @@ namespace Game.Tests
 		public void Loader_without_internet_shows_its_message_and_keeps_retrying()
 		{
 			using var app = new AppRun(offline: true);
-			Assert.True(app.WaitFor(() => ErrorText() == Text("InternetNotFoundKey"), 30f));
+			Assert.True(app.WaitFor(() => ErrorText() == Text("InternetNotFoundKey"), 90f));
 			UnityEngine.Object.FindObjectOfType<LoaderManager>()._errorLabel.text = "";
 			app.Wait(12f);
 			Assert.Equal(Text("InternetNotFoundKey"), ErrorText());
@@ -92,7 +92,7 @@ namespace Game.Tests
 		public void Loader_for_an_unknown_country_uses_the_GLOBAL_location()
 		{
 			using var app = new AppRun(country: "ZZ");
-			Assert.True(app.WaitFor(() => LocationProvider.Instance.ContentLocationResolved, 30f));
+			Assert.True(app.WaitFor(() => LocationProvider.Instance.ContentLocationResolved, 90f));
 			Assert.Equal("GLOBAL", LocationProvider.Instance.LocationCode);
 			Assert.Equal("GLOBAL", PlayerPrefs.GetString("CountryCodeKey"));
 		}

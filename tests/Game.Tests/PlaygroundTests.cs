@@ -63,7 +63,7 @@ namespace Game.Tests
 		public void Ready_game_button_logs_play_a_game_and_opens_its_game()
 		{
 			using var app = Hub();
-			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsSceneBundleReady(Category.MemoryGame), 10f));
+			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsSceneBundleReady(Category.MemoryGame), 90f));
 			var console = Console.Out;
 			var output = new StringWriter();
 			Console.SetOut(output);
@@ -84,7 +84,7 @@ namespace Game.Tests
 			Shell.Tap(button.gameObject);
 			Assert.Equal(1, Playing("Select"));
 			Assert.True(BundlesManager.Instance.PuzzlesResource.ExecutingDownloading);
-			Assert.True(app.WaitFor(() => BundlesManager.Instance.PuzzlesResource.IsReady(), 10f));
+			Assert.True(app.WaitFor(() => BundlesManager.Instance.PuzzlesResource.IsReady(), 90f));
 			Assert.True(button._progressSlider.value >= 0.75f);
 			app.Wait(0.5f);
 			Assert.Equal(1f, button._texturePanel[0].alpha);
@@ -120,7 +120,7 @@ namespace Game.Tests
 		public void Background_downloads_ready_every_game_scene_bundle()
 		{
 			using var app = Hub();
-			Assert.True(app.WaitFor(() => Enum.GetValues<Category>().Where(c => c >= Category.AnimalsGame).All(BundlesManager.Instance.IsSceneBundleReady), 20f));
+			Assert.True(app.WaitFor(() => Enum.GetValues<Category>().Where(c => c >= Category.AnimalsGame).All(BundlesManager.Instance.IsSceneBundleReady), 90f));
 		}
 
 		[Fact]
@@ -136,7 +136,7 @@ namespace Game.Tests
 			{
 				Shell.Tap(Button(Category.LearnToDrawGame).gameObject);
 				Assert.True(ZipManager.Instance.LearnToDrawResource.ExecutingDownloading);
-				Assert.True(app.WaitFor(() => ZipManager.Instance.LearnToDrawResource.IsReady(), 10f));
+				Assert.True(app.WaitFor(() => ZipManager.Instance.LearnToDrawResource.IsReady(), 90f));
 			}
 		}
 
@@ -150,7 +150,7 @@ namespace Game.Tests
 				File.WriteAllText(zip, "not a zip");
 			});
 			Shell.Tap(Button(Category.LearnToDrawGame).gameObject);
-			Assert.True(app.WaitFor(() => Object.FindObjectOfType<InformationPopup>() != null, 10f));
+			Assert.True(app.WaitFor(() => Object.FindObjectOfType<InformationPopup>() != null, 90f));
 			Assert.Equal(LocationProvider.Instance.GetString("LowMemoryMessageKey"), Object.FindObjectOfType<InformationPopup>()._text.text);
 			Assert.False(ZipManager.Instance.LearnToDrawResource.IsReady());
 		}

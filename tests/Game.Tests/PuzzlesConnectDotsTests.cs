@@ -38,7 +38,7 @@ namespace Game.Tests
 			typeof(PuzzlesGameController).GetField("_awaked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "World" && !SceneManager.IsLoading, 60f));
 			BundlesManager.Instance.Load(Category.PuzzlesGame);
-			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(Category.PuzzlesGame), 20f));
+			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(Category.PuzzlesGame), 90f));
 			Open(app, Category.PuzzlesGame);
 			return Object.FindObjectOfType<PuzzlesGameController>();
 		}

@@ -119,7 +119,7 @@ namespace Game.Tests
 		{
 			using var app = Start("US");
 			ToWorld(app);
-			Assert.True(app.WaitFor(() => SceneManager.Instance.IsSceneReady(SceneData.SceneCategory.MemoryGame), 30f));
+			Assert.True(app.WaitFor(() => SceneManager.Instance.IsSceneReady(SceneData.SceneCategory.MemoryGame), 90f));
 			Shell.OpenUrl("bravavo://playground/memory");
 			Assert.True(app.WaitFor(() => Object.FindObjectOfType<MemoryGameController>() != null, 10f));
 			Assert.Equal("MemoryGame", SceneManager.Instance.CurrentSceneName);

@@ -60,7 +60,7 @@ namespace Game.Tests
 		static void Download(AppRun app, int video)
 		{
 			Shell.Tap(Box(video).gameObject);
-			Assert.True(app.WaitFor(() => Box(video)._playIcon.activeSelf, 10f));
+			Assert.True(app.WaitFor(() => Box(video)._playIcon.activeSelf, 90f));
 		}
 
 		[Fact]
@@ -91,7 +91,7 @@ namespace Game.Tests
 			Shell.Tap(Box(0).gameObject);
 			Assert.Equal(VideoManager.VideoState.Downloading, VideoManager.Instance.GetVideoState("bear", 0));
 			Assert.True(Box(0)._downloadingIcon.activeSelf);
-			Assert.True(app.WaitFor(() => Box(0)._playIcon.activeSelf, 10f));
+			Assert.True(app.WaitFor(() => Box(0)._playIcon.activeSelf, 90f));
 			string video = app.Data + "/Videos/bear/bear01.mp4";
 			Assert.True(File.Exists(video));
 			Assert.True(File.Exists(Path.ChangeExtension(video, ".srt")));

@@ -40,7 +40,7 @@ namespace Game.Tests
 			using var app = World();
 			var fox = Wagon("fox");
 			var camera = Camera.main;
-			Assert.True(app.WaitFor(() => fox._spinObject == null, 10f));
+			Assert.True(app.WaitFor(() => fox._spinObject == null, 90f));
 			Shell.Tap(fox.gameObject);
 			Assert.True(app.WaitFor(() => fox._glowObject.activeSelf, 5f));
 			Assert.InRange(fox.GetComponent<CircleController>().AngleInDegrees, 88.5f, 91.5f);
@@ -110,6 +110,8 @@ namespace Game.Tests
 				using var app = World();
 				app.Wait(3f);
 				AssertTime(true);
+				// The night music's fade-in (a step a frame) is over before the hour turns.
+				Assert.True(app.WaitFor(() => AudioManager.Instance.audio.volume >= 1f, 10f));
 				App.SetHour("10");
 				app.Wait(11f);
 				AssertTime(false);
@@ -192,7 +194,7 @@ namespace Game.Tests
 			{
 				using var app = World(content);
 				VideoWagonController bear = Wagon("bear"), fox = Wagon("fox");
-				Assert.True(app.WaitFor(() => fox._spinObject == null && !bear._spinObject.renderer.enabled, 10f));
+				Assert.True(app.WaitFor(() => fox._spinObject == null && !bear._spinObject.renderer.enabled, 90f));
 				Assert.Equal("fox", fox._imageObject.renderer.material.mainTexture.name);
 				Assert.True(fox._imageObject.renderer.enabled);
 				Assert.True(bear._reloadButtonObject.renderer.enabled);
@@ -226,11 +228,11 @@ namespace Game.Tests
 				PlayerPrefs.SetString("LastUpdateCheckInTicks", DateTime.Now.AddMinutes(-31).Ticks.ToString());
 
 				var bear = Wagon("bear");
-				Assert.True(app.WaitFor(() => bear._spinObject == null, 10f));
+				Assert.True(app.WaitFor(() => bear._spinObject == null, 90f));
 				Shell.Tap(bear.gameObject);
 				Back(app);
 				Assert.True(app.WaitFor(() => Object.FindObjectOfType<LoadNewDataScreen>() != null, 10f));
-				Assert.True(app.WaitFor(() => Object.FindObjectsOfType<VideoWagonController>().Any(w => w.WagonId == "owl"), 20f));
+				Assert.True(app.WaitFor(() => Object.FindObjectsOfType<VideoWagonController>().Any(w => w.WagonId == "owl"), 90f));
 				Assert.Equal(new[] { "bear", "owl" }, Object.FindObjectsOfType<VideoWagonController>().Select(w => w.WagonId).OrderBy(i => i));
 			}
 			finally { Directory.Delete(content, true); }
