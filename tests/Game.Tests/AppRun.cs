@@ -45,6 +45,24 @@ namespace Game.Tests
 
 		public void Wait(float seconds) => Shell.Wait(seconds);
 
+		// ACT (a scene load) while the scene bundles count as downloaded.
+		public static void Bundled(Action act)
+		{
+			var bundles = UnityEngine.Object.FindObjectOfType<BundlesManager>();
+			bundles._disableBundles = true;
+			act();
+			bundles._disableBundles = false;
+		}
+
+		// Shows a game scene as SceneManager does: its bundle's scene loaded beside the current one, then LoadScene makes it the current one.
+		public void OpenGame(SceneData.SceneCategory scene)
+		{
+			Application.LoadLevelAdditive(scene.ToString());
+			Wait(0.2f);
+			Bundled(() => SceneManager.Instance.LoadScene(scene, false));
+			Wait(0.3f);
+		}
+
 		public bool WaitFor(Func<bool> done, float seconds)
 		{
 			for (float t = 0f; t < seconds; t += 0.5f)

@@ -17,19 +17,7 @@ namespace Game.Tests
 			foreach (var t in new[] { typeof(MemoryGameController), typeof(ShadowsGameController), typeof(AnimalsGameController) })
 				t.GetField("_awaked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Assert.True(app.WaitFor(() => Object.FindObjectsOfType<SceneController>().Select(s => s.Name).SequenceEqual(new[] { from }) && !SceneManager.IsLoading, 60f));
-			Application.LoadLevelAdditive(scene.ToString());
-			app.Wait(0.2f);
-			Ready(() => SceneManager.Instance.LoadScene(scene, false));
-			app.Wait(0.3f);
-		}
-
-		// While the scene bundles count as downloaded.
-		static void Ready(System.Action a)
-		{
-			var bundles = Object.FindObjectOfType<BundlesManager>();
-			bundles._disableBundles = true;
-			a();
-			bundles._disableBundles = false;
+			app.OpenGame(scene);
 		}
 
 		static int Playing(string clip) => AudioManager.Instance.GetComponents<AudioSource>().Count(a => a.isPlaying && a.clip.name == clip);
@@ -216,7 +204,7 @@ namespace Game.Tests
 		{
 			using var app = new AppRun();
 			Open(app, game);
-			Ready(() => Shell.Execute(command));
+			AppRun.Bundled(() => Shell.Execute(command));
 			Assert.Equal(1, Playing("Back"));
 			app.Wait(1.5f);
 			Assert.Equal("Playground", SceneManager.Instance.CurrentSceneName);

@@ -14,19 +14,14 @@ namespace Game.Tests
 		{
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == from.ToString() && !SceneManager.IsLoading, 40f));
 			app.Wait(2f);
-			Application.LoadLevelAdditive(scene.ToString());
-			app.Wait(0.2f);
-			Go(app, scene);
+			app.OpenGame(scene);
 			return Object.FindObjectsOfType<SceneController>().Single(s => s.Name == scene.ToString());
 		}
 
 		// SceneManager.LoadScene while the scene's bundle counts as downloaded.
 		internal static void Go(AppRun app, Category scene)
 		{
-			var bundles = Object.FindObjectOfType<BundlesManager>();
-			bundles._disableBundles = true;
-			SceneManager.Instance.LoadScene(scene, false);
-			bundles._disableBundles = false;
+			AppRun.Bundled(() => SceneManager.Instance.LoadScene(scene, false));
 			app.Wait(0.3f);
 		}
 

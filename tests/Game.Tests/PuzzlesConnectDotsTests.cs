@@ -13,18 +13,8 @@ namespace Game.Tests
 		// Shows a game scene as SceneManager does: loaded additively beside the current one, then LoadScene makes it current while its bundle counts as downloaded.
 		static void Open(AppRun app, Category scene)
 		{
-			Application.LoadLevelAdditive(scene.ToString());
+			app.OpenGame(scene);
 			app.Wait(0.2f);
-			Bundled(() => SceneManager.Instance.LoadScene(scene, false));
-			app.Wait(0.5f);
-		}
-
-		static void Bundled(System.Action act)
-		{
-			var bundles = Object.FindObjectOfType<BundlesManager>();
-			bundles._disableBundles = true;
-			act();
-			bundles._disableBundles = false;
 		}
 
 		static bool Near(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-3f;
@@ -255,7 +245,7 @@ namespace Game.Tests
 			app.Wait(3f);
 			Assert.NotSame(first, Level());
 			Assert.Equal(0f, Level().transform.position.x);
-			Bundled(() => Shell.Tap(Shell.Find("ConnectDotsGame/UI/Back")));
+			AppRun.Bundled(() => Shell.Tap(Shell.Find("ConnectDotsGame/UI/Back")));
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "Playground", 3f));
 		}
 		#endregion
