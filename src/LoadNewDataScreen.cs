@@ -136,6 +136,7 @@ public class LoadNewDataScreen : AbstractPopup
     private IEnumerator ResetTrain()
     {
         yield return(StartCoroutine(LocomotiveController.ResetLocomotive()));
+        DownloadManager.Instance.LoadCharactersThumbs();
 
         RandomTvButton.Instance.Disable();
         RandomTvButton.Instance.Enable();    

@@ -234,6 +234,8 @@ namespace Game.Tests
 				Assert.True(app.WaitFor(() => Object.FindObjectOfType<LoadNewDataScreen>() != null, 10f));
 				Assert.True(app.WaitFor(() => Object.FindObjectsOfType<VideoWagonController>().Any(w => w.WagonId == "owl"), 90f));
 				Assert.Equal(new[] { "bear", "owl" }, Object.FindObjectsOfType<VideoWagonController>().Select(w => w.WagonId).OrderBy(i => i));
+				var owl = Wagon("owl");
+				Assert.True(app.WaitFor(() => owl._spinObject == null, 90f));
 			}
 			finally { Directory.Delete(content, true); }
 		}
