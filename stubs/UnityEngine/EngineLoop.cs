@@ -80,7 +80,7 @@ namespace UnityEngine
 
 		public static void Frame(float dt = 1f / 30f)
 		{
-			Thread.Sleep(1);
+			Thread.Sleep(3);
 			_frame++;
 			Time._frames = _frame;
 			Time._unscaledDelta = dt;
