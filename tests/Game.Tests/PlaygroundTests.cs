@@ -79,8 +79,8 @@ namespace Game.Tests
 		{
 			using var app = Hub();
 			var button = Button(Category.PuzzlesGame);
+			Assert.True(app.WaitFor(() => button._arrowPanel[0].alpha == 1f, 10f));
 			Assert.Equal(0.5f, button._texturePanel[0].alpha);
-			Assert.Equal(1f, button._arrowPanel[0].alpha);
 			Shell.Tap(button.gameObject);
 			Assert.Equal(1, Playing("Select"));
 			Assert.True(BundlesManager.Instance.PuzzlesResource.ExecutingDownloading);
