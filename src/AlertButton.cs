@@ -1,19 +1,4 @@
-using UnityEngine;
-
-public class AlertButton : MonoBehaviour
+// An alert's button: it plays "Select" and fires TouchNotification on a click, as a settings list button does.
+public class AlertButton : SettingsScreenListButton
 {
-	public System.Action TouchNotification;
-
-	void OnClick()
-	{
-		if (TouchNotification != null)
-		{
-			if (AudioManager.Instance != null)
-			{
-				AudioManager.Instance.Play("Select");
-			}
-
-			TouchNotification();
-		}
-	}
 }
