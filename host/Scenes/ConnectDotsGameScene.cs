@@ -26,12 +26,7 @@ namespace Host
 
 			var camera = Scenes.Camera(root);
 			camera.orthographicSize = 1f;
-			var ui = Scenes.Child(root, "UI");
-			var uiRoot = ui.AddComponent<UIRoot>();
-			uiRoot.scalingStyle = UIRoot.Scaling.FixedSize;
-			uiRoot.manualHeight = 768;
-			ui.transform.localScale = Vector3.one * ScreenUtils.MINIGAME_SCALE;
-			ui.AddComponent<UIPanel>();
+			var ui = Scenes.GameUI(root);
 
 			var game = Scenes.Add<ConnectDotsGameController>(root, "Game");
 			game._camera = camera;

@@ -29,13 +29,7 @@ namespace Host
 		{
 			var root = Scenes.Root(name, sounds.Append("Back"), id => seconds);
 			Scenes.Camera(root).orthographicSize = 1f;
-			var ui = Scenes.Child(root, "UI");
-			var r = ui.AddComponent<UIRoot>();
-			r.scalingStyle = UIRoot.Scaling.FixedSize;
-			r.manualHeight = 768;
-			ui.transform.localScale = Vector3.one * ScreenUtils.MINIGAME_SCALE;
-			ui.AddComponent<UIPanel>();
-			return ui;
+			return Scenes.GameUI(root);
 		}
 
 		internal static BackButton Back(GameObject ui)

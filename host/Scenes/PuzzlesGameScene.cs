@@ -26,12 +26,7 @@ namespace Host
 			var root = Scenes.Root(Name, new[] { "Back", "Select", "PiecePop", "Grab", "Match", "Mismatch", "ReturnToOrigin", "Victory", "AntPressed01", "AntPressed02", "AntRunning" }, id => id == "Victory" ? 2f : 0.5f);
 
 			Scenes.Camera(root).orthographicSize = 1f;
-			var ui = Scenes.Child(root, "UI");
-			var uiRoot = ui.AddComponent<UIRoot>();
-			uiRoot.scalingStyle = UIRoot.Scaling.FixedSize;
-			uiRoot.manualHeight = 768;
-			ui.transform.localScale = Vector3.one * ScreenUtils.MINIGAME_SCALE;
-			ui.AddComponent<UIPanel>();
+			var ui = Scenes.GameUI(root);
 
 			var game = Scenes.Add<PuzzlesGameController>(ui, "Game");
 			game._title = Scenes.Label(ui, "Title", 0f, 340f);

@@ -50,6 +50,18 @@ namespace Host
 			return root;
 		}
 
+		// A mini-game's UI root, in the 768-high design units that the games' own position maths uses.
+		public static GameObject GameUI(GameObject root)
+		{
+			var ui = Child(root, "UI");
+			var uiRoot = ui.AddComponent<UIRoot>();
+			uiRoot.scalingStyle = UIRoot.Scaling.FixedSize;
+			uiRoot.manualHeight = 768;
+			ui.transform.localScale = Vector3.one * ScreenUtils.MINIGAME_SCALE;
+			ui.AddComponent<UIPanel>();
+			return ui;
+		}
+
 		public static GameObject Child(GameObject parent, string name, float x = 0f, float y = 0f)
 		{
 			var g = new GameObject(name);
