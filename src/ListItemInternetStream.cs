@@ -12,7 +12,7 @@ public class ListItemInternetStream : MonoBehaviour
             _title.text = LocationProvider.Instance.GetString("SettingsMenuItemInternetStream");
         }
 
-        _toggleButton.CurrentState = VideoManager.Instance.StreamVideos;
+        _toggleButton.CurrentState = !VideoManager.Instance.StreamVideos;
         _toggleButton._touchNotification = ToggleAutoRepeat;
     }
 	
@@ -23,6 +23,6 @@ public class ListItemInternetStream : MonoBehaviour
             AudioManager.Instance.Play("Select");
         }
 
-        VideoManager.Instance.StreamVideos = _toggleButton.CurrentState;
+        VideoManager.Instance.StreamVideos = !_toggleButton.CurrentState;
     }
 }

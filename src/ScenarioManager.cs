@@ -116,6 +116,7 @@ public class ScenarioManager : MonoBehaviour {
 		if (_verboseMode) {
 			Debug.Log ("EmbeddedScenario : " + _currentScenario.Id);
 		}
+		_scenarioProcessed = true;
 	}
 
 	private void UpdateScenarioCallback(string error) {
@@ -143,6 +144,7 @@ public class ScenarioManager : MonoBehaviour {
 
 	public void ProcessScenario(string error) {
 		_currentScenario = new Scenario (GetEmbeddedScenario (), string.Empty);
+		_scenarioProcessed = true;
 	}
 
 	public void HermesInstallErrorCallback(string error) {

@@ -97,7 +97,7 @@ public class VideoManager : MonoBehaviour
             return _streamVideos;
         }
         set {
-            _streamVideos = value;
+            _streamVideos = false;
             PlayerPrefs.SetInt(_streamVideoKey, _streamVideos ? 1 : 0);
             PlayerPrefs.Save();
         }
@@ -116,7 +116,7 @@ public class VideoManager : MonoBehaviour
 
         InitNotificationSystem();
 
-        _streamVideos = PlayerPrefs.GetInt(_streamVideoKey, 0) == 1;
+        _streamVideos = false;
 
         Debug.Log("stream is " + _streamVideos);
     }

@@ -48,6 +48,11 @@ namespace Game.Tests
 			Assert.True(app.WaitFor(InWorld, 60f));
 			Assert.True(BundlesManager.Instance.IsSceneBundleReady(SceneData.SceneCategory.World));
 			Assert.Equal("MX", LocationProvider.Instance.LocationCode);
+			// The super properties wait for the processed scenario, then are registered with the install date (for this build's product).
+			var analytics = AnalyticsManager.Instance;
+			var registered = PopupsSettingsTests.Output(() => { analytics.StartCoroutine(analytics.SetSuperProperties(AnalyticsManager.PRODUCT_MIDALIA_MX)); app.Wait(0.5f); });
+			Assert.Contains("[analytics] setMixpanelSuperProperty {", registered);
+			Assert.Contains("[analytics] setMixpanelSuperPropertyOnce {install_date: ", registered);
 		}
 
 		[Fact]

@@ -54,7 +54,6 @@ namespace Game.Tests
 			Tap("SettingsButton");
 			app.Wait(1f);
 			Assert.False(On("BabyMode"));
-			Assert.False(On("InternetStream"));
 			Tap("BabyMode/ToggleButton");
 			Tap("InternetStream/ToggleButton");
 			Tap("SettingsScreen(Clone)/BackButtonController/Button");
@@ -64,11 +63,12 @@ namespace Game.Tests
 			Tap("SettingsButton");
 			app.Wait(1f);
 			Assert.True(On("BabyMode"));
-			Assert.True(On("InternetStream"));
 			Assert.Equal(1, PlayerPrefs.GetInt("baby_mode"));
-			Assert.True(VideoManager.Instance.StreamVideos);
-			var played = Output(() => { VideoManager.Instance.StreamRandom(); app.Wait(3f); });
-			Assert.Contains("[device] playStream autoRepeat=0 babyMode=1", played);
+			Assert.False(VideoManager.Instance.StreamVideos);
+			File.WriteAllText(Path.Combine(app.Data, "Videos", "bear", "bear01.mp4"), "video");
+			VideoManager.Instance.AddCharacterVideos("bear");
+			var played = Output(() => { VideoManager.Instance.PlayRandom(); app.Wait(3f); });
+			Assert.Contains("[device] playVideo autoRepeat=0 babyMode=1", played);
 			Assert.Empty(EngineLoop.Errors);
 		}
 

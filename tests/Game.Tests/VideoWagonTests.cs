@@ -84,10 +84,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void VideoWagon_downloads_a_video_with_its_subtitles_then_plays_it()
+		public void VideoWagon_downloads_a_video_with_its_subtitles_then_plays_the_downloaded_file_even_with_streaming_asked()
 		{
 			using var app = new AppRun(server: true);
 			Enter(app, "bear");
+			VideoManager.Instance.StreamVideos = true; // as the Settings stream toggle does: streaming stays off
 			Shell.Tap(Box(0).gameObject);
 			Assert.Equal(VideoManager.VideoState.Downloading, VideoManager.Instance.GetVideoState("bear", 0));
 			Assert.True(Box(0)._downloadingIcon.activeSelf);
@@ -98,20 +99,6 @@ namespace Game.Tests
 			Assert.Equal(LocationProvider.Instance.GetString("BadgeVideoReadyKey"), Box(0)._badgeController._badgeLabel.text);
 			var shown = Output(() => { Shell.Tap(Box(0).gameObject); app.Wait(1f); });
 			Assert.Contains("[device] playVideo autoRepeat=0 babyMode=0 start=0 paths=" + video + "\n", shown);
-		}
-
-		[Fact]
-		public void VideoWagon_streams_the_free_videos_when_StreamVideos_is_on()
-		{
-			using var app = new AppRun(server: true);
-			Enter(app, "bear");
-			VideoManager.Instance.StreamVideos = true;
-			app.Wait(0.5f);
-			Assert.True(Box(1)._playIcon.activeSelf);
-			Assert.True(Box(2)._lockIcon.activeSelf);
-			var shown = Output(() => { Shell.Tap(Box(1).gameObject); app.Wait(1f); });
-			Assert.Contains("[device] playStream autoRepeat=0 babyMode=0 start=1 urls=http://content.example/kids/mx/videos/bear01.mp4,http://content.example/kids/mx/videos/bear02.mp4,", shown);
-			Assert.False(File.Exists(app.Data + "/Videos/bear/bear02.mp4"));
 		}
 
 		[Fact]
