@@ -13,6 +13,7 @@ namespace Host
 			var root = Scenes.Root(Name, new[] { "Vignette" }, id => 2.5f);
 
 			var camera = Scenes.Camera(root);
+			camera.tag = "Untagged";
 			var ui = Scenes.Child(root, "UI");
 			ui.AddComponent<UIRoot>();
 			ui.AddComponent<UIPanel>();

@@ -111,6 +111,9 @@ namespace Host
 			w.FlagReadyAndNewVideoAvailable = Pic(g, "FlagReadyAndNew", "flag_ready_new", 0f, 0.2f);
 			w._badge = Scenes.Sprite(g, "Badge", "badge_new", 0.15f, 0.15f).gameObject;
 			w._badgeLabel = Scenes.Label(w._badge, "BadgeLabel");
+			// The flags and the badge that the wagon switches on stay as it leaves them when the World becomes current again.
+			foreach (var flag in new[] { w.FlagNewVideoAvailable.gameObject, w.FlagReadyVideoAvailable.gameObject, w.FlagReadyAndNewVideoAvailable.gameObject, w._badge, w._badgeLabel.gameObject })
+				flag.tag = "NotDisable";
 			w._glowObject = Glow(g);
 			return g;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: legacy Animation (a clip plays for its length, its Transform curves applied) and audio (a clip plays for its length).
+// Stand-in for Unity's engine: legacy Animation (a clip plays for its length, its Transform and widget alpha curves applied) and audio (a clip plays for its length).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,16 +10,15 @@ namespace UnityEngine
 
 	public sealed class AnimationClip : Object
 	{
-		internal readonly List<(string path, string prop, AnimationCurve curve)> _curves = new List<(string, string, AnimationCurve)>();
+		internal readonly List<(string path, Type type, string prop, AnimationCurve curve)> _curves = new List<(string, Type, string, AnimationCurve)>();
 		internal readonly List<AnimationEvent> _events = new List<AnimationEvent>();
 		public void AddEvent(AnimationEvent evt) => _events.Add(evt);
 		public float length { get; private set; }
 		public WrapMode wrapMode { get; set; }
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
 		{
-			if (type != typeof(Transform)) return;
-			_curves.RemoveAll(c => c.path == relativePath && c.prop == propertyName);
-			if (curve != null) _curves.Add((relativePath, propertyName, curve));
+			_curves.RemoveAll(c => c.path == relativePath && c.type == type && c.prop == propertyName);
+			if (curve != null) _curves.Add((relativePath, type, propertyName, curve));
 			length = _curves.Select(c => c.curve.length > 0 ? c.curve._keys[c.curve.length - 1].time : 0f).DefaultIfEmpty(0f).Max();
 		}
 	}
@@ -114,11 +113,12 @@ namespace UnityEngine
 
 		void Apply(AnimationClip c, float t)
 		{
-			foreach (var (path, prop, curve) in c._curves)
+			foreach (var (path, type, prop, curve) in c._curves)
 			{
 				var target = path == "" ? transform : transform.Find(path);
 				if (target == null) continue;
 				float v = curve.Evaluate(t);
+				if (type != typeof(Transform)) { if (prop == "alpha" && target.GetComponent(type) is UIRect r) r.alpha = v; continue; }
 				int axis = "xyz".IndexOf(prop[prop.Length - 1]);
 				if (prop.Contains("Position")) { var p = target.localPosition; p[axis] = v; target.localPosition = p; }
 				else if (prop.Contains("Scale")) { var p = target.localScale; p[axis] = v; target.localScale = p; }

@@ -34,7 +34,7 @@ namespace Game.Tests
 		internal static AppRun App(bool server = false)
 		{
 			var app = new AppRun(server);
-			app.Wait(3f);
+			Assert.True(app.WaitFor(() => LocationProvider.Instance.ContentLocationResolved, 60f));
 			return app;
 		}
 

@@ -80,8 +80,7 @@ namespace Game.Tests
 		[Fact]
 		public void Carrier_flow_refuses_a_short_number_and_a_short_PIN()
 		{
-			using var app = new AppRun();
-			app.Wait(1f);
+			using var app = PopupsSettingsTests.App();
 			string sent = null;
 			var phone = (CarrierBillingPhoneInputBluePopup)WindowsManager.Instance.CreateCarrierBillingPhoneInputPopup("", "551234", null, true, (d, p) => sent = p, null, SubscriptionAction.SubscriptionPopupFlowTemplate.Blue, "midalia_mx_weekly");
 			Assert.Null(sent);
@@ -97,8 +96,7 @@ namespace Game.Tests
 		[Fact]
 		public void Orange_keypad_types_ten_digits_at_most_deletes_and_submits_them()
 		{
-			using var app = new AppRun();
-			app.Wait(1f);
+			using var app = PopupsSettingsTests.App();
 			string sent = null;
 			var phone = (CarrierBillingPhoneInputOrangePopup)WindowsManager.Instance.CreateCarrierBillingPhoneInputPopup("", "", null, false, (d, p) => sent = p, null, SubscriptionAction.SubscriptionPopupFlowTemplate.Orange);
 			void Key(string k) { Shell.Press(phone._keyboard.transform.Find("Key" + k).gameObject); Shell.Release(phone._keyboard.transform.Find("Key" + k).gameObject); }
@@ -115,8 +113,7 @@ namespace Game.Tests
 		[Fact]
 		public void Cancel_in_Settings_asks_then_shows_the_carrier_error_and_when_unpaid_opens_the_store_popup()
 		{
-			using var app = new AppRun();
-			app.Wait(1f);
+			using var app = PopupsSettingsTests.App();
 			SubscriptionManager.Instance.SetSubscribed(true);
 			WindowsManager.Instance.ShowSettingsScreen();
 			app.Wait(1f);
@@ -138,8 +135,7 @@ namespace Game.Tests
 		[Fact]
 		public void Google_and_Fortumo_purchases_fail_and_leave_the_user_unpaid()
 		{
-			using var app = new AppRun();
-			app.Wait(1f);
+			using var app = PopupsSettingsTests.App();
 			string failed = null;
 			new SubscriptionGoogleFlow("midalia_google_weekly").Start();
 			new SubscriptionFortumoFlow("fortumo") { failEvent = e => failed = e }.Start();
@@ -184,8 +180,7 @@ namespace Game.Tests
 		[Fact]
 		public void Retry_on_open_finds_the_carrier_parameters_a_failed_subscription_left()
 		{
-			using var app = new AppRun();
-			app.Wait(1f);
+			using var app = PopupsSettingsTests.App();
 			new SubscriptionControllerBravaVo("midalia_mx_weekly", null, new List<string> { "55" }, "Un momento", "Activando", true, false, null, null, SubscriptionAction.SubscriptionPopupFlowTemplate.Blue);
 			Assert.True((bool)typeof(ScenarioManager).GetMethod("CheckCarrierBillingParameters", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ScenarioManager.Instance, null));
 		}
@@ -193,8 +188,7 @@ namespace Game.Tests
 		[Fact]
 		public void Parental_gate_goes_on_with_the_digits_shown_and_shakes_on_wrong_ones()
 		{
-			using var app = new AppRun();
-			app.Wait(1f);
+			using var app = PopupsSettingsTests.App();
 			bool next = false;
 			var gate = WindowsManager.Instance.CreateParentalGateBluePopup("", null, false, null, null);
 			gate.Next = () => next = true;

@@ -96,7 +96,7 @@ namespace Game.Tests
 			string video = app.Data + "/Videos/bear/bear01.mp4";
 			Assert.True(File.Exists(video));
 			Assert.True(File.Exists(Path.ChangeExtension(video, ".srt")));
-			Assert.Equal(LocationProvider.Instance.GetString("BadgeVideoReadyKey"), Box(0)._badgeController._badgeLabel.text);
+			Assert.True(app.WaitFor(() => Box(0)._badgeController._badgeLabel.text == LocationProvider.Instance.GetString("BadgeVideoReadyKey"), 10f));
 			var shown = Output(() => { Shell.Tap(Box(0).gameObject); app.Wait(1f); });
 			Assert.Contains("[device] playVideo autoRepeat=0 babyMode=0 start=0 paths=" + video + "\n", shown);
 		}
@@ -114,20 +114,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void VideoWagon_New_badge_shows_until_the_video_is_watched()
+		public void VideoWagon_New_badge_and_the_World_wagon_flags_show_until_the_video_is_watched()
 		{
 			using var app = new AppRun();
-			long now = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalMilliseconds;
+			long dayAgo = (long)(DateTime.Now.AddDays(-1) - new DateTime(1970, 1, 1)).TotalMilliseconds;
 			var server = Serve(app, "bear.json", "\"publishDate\": 1420070400000,\n\t\t\t\t\"duration\": 60\n\t\t\t},\n\t\t\t{\n\t\t\t\t\"id\": \"bear02\"",
-				"\"publishDate\": " + now + ",\n\t\t\t\t\"duration\": 60\n\t\t\t},\n\t\t\t{\n\t\t\t\t\"id\": \"bear02\"");
+				"\"publishDate\": " + dayAgo + ",\n\t\t\t\t\"duration\": 60\n\t\t\t},\n\t\t\t{\n\t\t\t\t\"id\": \"bear02\"");
+			static VideoWagonController Wagon() => Object.FindObjectsOfType<VideoWagonController>().FirstOrDefault(w => w.WagonId == "bear");
 			try
 			{
+				Assert.True(app.WaitFor(() => Scene == "World" && !SceneManager.IsLoading && Wagon()?.FlagNewVideoAvailable.gameObject.activeInHierarchy == true, 120f));
+				Assert.True(Wagon()._badge.activeInHierarchy);
 				Enter(app, "bear");
 				Assert.True(Box(0)._badgeController._badgeNew.activeSelf);
 				Assert.False(Box(1)._badgeController._badgeNew.activeSelf);
 				Assert.Equal(WagonBadgeInfo.FlagState.New, BadgeManager.GetWagonState("bear"));
 				Download(app, 0);
 				Assert.False(Box(0)._badgeController._badgeNew.activeSelf);
+				Back(app);
+				Assert.True(Wagon().FlagReadyVideoAvailable.gameObject.activeInHierarchy);
+				Enter(app, "bear");
 				Shell.Tap(Box(0).gameObject);
 				app.Wait(1f);
 				Assert.Equal(VideoBadgeInfo.BadgeState.None, BadgeManager.GetVideoState("bear", "bear01"));

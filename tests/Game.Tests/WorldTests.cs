@@ -141,12 +141,19 @@ namespace Game.Tests
 		static string[] AudioManagerClips() => AudioManager.Instance.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying && a.clip != null).Select(a => a.clip.name).ToArray();
 
 		[Fact]
-		public void Intro_sky_fades_out_to_clear()
+		public void Intro_sky_fades_out_to_clear_and_the_camera_descends_with_Lupi_on_his_parachute()
 		{
 			using var app = Start();
 			Renderer sky = null;
 			Assert.True(app.WaitFor(() => (sky = Object.FindObjectOfType<ParachuteController>()?._background.renderer) is { enabled: false }, 60f));
 			Assert.Equal(0f, sky.material.color.a);
+			var camera = Shell.Find(WorldScene.Name + "/Camera").transform;
+			var lupi = Shell.Find("ParachuteLupi").transform;
+			float y = camera.position.y;
+			Vector3 at = lupi.position;
+			app.Wait(1f);
+			Assert.InRange(camera.position.y, 0.01f, y - 0.1f);
+			Assert.NotEqual(at, lupi.position);
 		}
 
 		[Fact]
