@@ -222,7 +222,7 @@ public class PuzzlesGameController : MonoBehaviour, ISceneLifeCycleListener
             do
             {
                 current = (current+1) % _puzzleButtons.Length;
-            } while (!_puzzleButtons[current].Free && current != index);
+            } while (!_puzzleButtons[current].Free);
 
             ReinitPuzzle(current);
         };

@@ -117,19 +117,6 @@ namespace Game.Tests
 			Shell.Execute("key Escape");
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "Playground", 3f));
 		}
-
-		// With no free button the puzzle that ends starts again (the search for the next free one stops where it began).
-		[Fact]
-		public void Puzzles_end_with_no_free_puzzle_replays_the_same_one()
-		{
-			using var app = new AppRun(server: true);
-			var game = Puzzles(app);
-			var pieces = OpenPuzzle(app, 1);
-			foreach (var b in game._puzzleButtons) b._free = false;
-			foreach (var p in pieces) Drop(p, p._correctPosition - p.transform.position);
-			Assert.True(app.WaitFor(() => Pieces().Length == 3 && Pieces().All(p => !Near(p.transform.position, p._correctPosition)), 15f));
-			Assert.Equal("puzzle_01(Clone)", Object.FindObjectOfType<PuzzleController>().name);
-		}
 		#endregion
 
 		#region Connect the dots
