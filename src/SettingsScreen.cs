@@ -69,7 +69,10 @@ public class SettingsScreen : AbstractPopup
 	
     void CloseSettingsHandler ()
     {
-        if (ChangeState(ScreenState.FadeOut)) WindowsManager.Instance.HideSettingsScreen();
+        if (ChangeState(ScreenState.FadeOut))
+        {
+            WindowsManager.Instance.HideSettingsScreen();
+        }
     }
 	
 	public bool ChangeState (ScreenState state)
