@@ -1,4 +1,4 @@
-// The console: typed commands stand in for the phone's screen, touches and keys (GUIDE.md "The console").
+// The console: typed commands stand in for the phone's screen, touches and keys (README.md, "Console", lists them).
 using System;
 using System.Globalization;
 using System.IO;
