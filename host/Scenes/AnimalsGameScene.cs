@@ -24,7 +24,7 @@ namespace Host
 		{
 			var ui = MemoryGameScene.Root(Name, 2f, Animals.SelectMany(a => Enumerable.Range(1, 5).Select(n => a + "_" + n)).Append("Select").ToArray());
 			var game = Scenes.Add<AnimalsGameController>(ui, "Game");
-			game._backButton = MemoryGameScene.Back(ui);
+			game._backButton = Scenes.Back(ui, -530f);
 			game._title = Scenes.Label(ui, "Title", 0f, 330f);
 			var list = game._listParent = Scenes.Child(game.gameObject, "List");
 			list.AddComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 1228f, 420f);

@@ -31,10 +31,7 @@ namespace Host
 			var game = Scenes.Add<ConnectDotsGameController>(root, "Game");
 			game._camera = camera;
 			game._title = Scenes.Label(ui, "Title", 0f, 340f);
-			game._backButton = Scenes.Add<BackButton>(ui, "Back", -560f, 320f);
-			game._backButton._sprite = game._backButton.gameObject.AddComponent<UISprite>();
-			game._backButton._sprite.spriteName = "back";
-			game._backButton.gameObject.AddComponent<BoxCollider>();
+			game._backButton = Scenes.Back(ui);
 			game._backwardButton = Button(ui, "Backward", -560f);
 			game._forwardButton = Button(ui, "Forward", 560f);
 			game._levelAnimationCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 2f), new Keyframe(1f, 1f));

@@ -19,10 +19,7 @@ namespace Host
 			ui.AddComponent<UIPanel>();
 			var game = Scenes.Add<LearnToDrawGameController>(ui, "Game");
 			game._title = Scenes.Label(ui, "Title", 0f, 320f);
-			game._backButton = Scenes.Add<BackButton>(ui, "Back", -560f, 320f);
-			game._backButton._sprite = game._backButton.gameObject.AddComponent<UISprite>();
-			game._backButton._sprite.spriteName = "back";
-			game._backButton.gameObject.AddComponent<BoxCollider>();
+			game._backButton = Scenes.Back(ui);
 			game._listParent = Scenes.Child(ui, "List");
 			game._listParent.AddComponent<UIPanel>();
 			game._listParent.AddComponent<UIScrollView>();

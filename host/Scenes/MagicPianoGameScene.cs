@@ -31,10 +31,7 @@ namespace Host
 			var panel = ui.AddComponent<UIPanel>();
 			var game = Scenes.Add<MagicPianoGameController>(ui, "Game");
 			game._camera = camera;
-			game._backButton = Scenes.Add<BackButton>(ui, "Back", -560f, 320f);
-			game._backButton._sprite = game._backButton.gameObject.AddComponent<UISprite>();
-			game._backButton._sprite.spriteName = "back";
-			game._backButton.gameObject.AddComponent<BoxCollider>();
+			game._backButton = Scenes.Back(ui);
 
 			var carousel = game._carouselController = Scenes.Add<CarouselController>(ui, "Carousel", 0f, 480f);
 			carousel._camera = camera;

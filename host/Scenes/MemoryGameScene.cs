@@ -15,7 +15,7 @@ namespace Host
 		{
 			var ui = Root(Name, 1f, "Handing", "Flip", "Right", "Wrong", "Victory", "Withdraw");
 			var game = Scenes.Add<MemoryGameController>(ui, "Game");
-			game._backButton = Back(ui);
+			game._backButton = Scenes.Back(ui, -530f);
 			game._title = Scenes.Label(ui, "Title", 0f, 330f);
 			game._sprites = Enumerable.Range(1, 20).Select(i => Sprite.Create(new Texture2D(2, 2) { name = "memory_" + i.ToString("00") }, new Rect(0f, 0f, 2f, 2f), new Vector2(0.5f, 0.5f))).ToArray();
 			game._prefabCard = EngineLoop.Prefab(Card).GetComponent<MemoryCard>();
@@ -30,15 +30,6 @@ namespace Host
 			var root = Scenes.Root(name, sounds.Append("Back"), id => seconds);
 			Scenes.Camera(root).orthographicSize = 1f;
 			return Scenes.GameUI(root);
-		}
-
-		internal static BackButton Back(GameObject ui)
-		{
-			var back = Scenes.Add<BackButton>(ui, "Back", -530f, 320f);
-			back._sprite = back.gameObject.AddComponent<UISprite>();
-			back._sprite.spriteName = "back";
-			back.gameObject.AddComponent<BoxCollider>();
-			return back;
 		}
 
 		static MemoryGameLevelButton LevelButton(GameObject level, string name, float x)

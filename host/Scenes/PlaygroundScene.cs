@@ -27,8 +27,7 @@ namespace Host
 			hub._camera = camera;
 			hub._dayColor = new Color(0.38f, 0.86f, 0.91f);
 			hub._nightColor = new Color(0.04f, 0.06f, 0.32f);
-			hub._backButton = Scenes.Add<BackButton>(ui, "Back", -560f, 320f);
-			hub._backButton._sprite = Tappable(hub._backButton.gameObject, "back");
+			hub._backButton = Scenes.Back(ui);
 			hub._minigameButtons = Games.Select((g, i) => Button(ui, g, -450f + 300f * (i % 4), 120f - 280f * (i / 4))).ToArray();
 
 			var aquarium = Scenes.Add<AquariumController>(root, "Aquarium", -0.6f, -0.6f);

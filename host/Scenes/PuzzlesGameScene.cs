@@ -30,10 +30,7 @@ namespace Host
 
 			var game = Scenes.Add<PuzzlesGameController>(ui, "Game");
 			game._title = Scenes.Label(ui, "Title", 0f, 340f);
-			game._backButton = Scenes.Add<BackButton>(ui, "Back", -560f, 320f);
-			game._backButton._sprite = game._backButton.gameObject.AddComponent<UISprite>();
-			game._backButton._sprite.spriteName = "back";
-			game._backButton.gameObject.AddComponent<BoxCollider>();
+			game._backButton = Scenes.Back(ui);
 
 			game._puzzleHub = Scenes.Add<UIPanel>(ui, "Hub");
 			game._listParent = Scenes.Child(game._puzzleHub.gameObject, "List");

@@ -62,6 +62,16 @@ namespace Host
 			return ui;
 		}
 
+		// A scene's back button, at X on the top left of its UI.
+		public static BackButton Back(GameObject ui, float x = -560f)
+		{
+			var back = Add<BackButton>(ui, "Back", x, 320f);
+			back._sprite = back.gameObject.AddComponent<UISprite>();
+			back._sprite.spriteName = "back";
+			back.gameObject.AddComponent<BoxCollider>();
+			return back;
+		}
+
 		public static GameObject Child(GameObject parent, string name, float x = 0f, float y = 0f)
 		{
 			var g = new GameObject(name);

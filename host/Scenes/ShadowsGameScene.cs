@@ -14,7 +14,7 @@ namespace Host
 		{
 			var ui = MemoryGameScene.Root(Name, 1f, "GrabToy", "ReturnToOrigin", "UnmatchToy", "MatchToy", "ShadowPop", "Victory");
 			var game = Scenes.Add<ShadowsGameController>(ui, "Game");
-			game._backButton = MemoryGameScene.Back(ui);
+			game._backButton = Scenes.Back(ui, -530f);
 			var level = game._levelController = game.gameObject.AddComponent<ShadowsGameLevelController>();
 			level._toyPositions = Enumerable.Range(0, 10).Select(i => Scenes.Child(game.gameObject, "ToyPosition" + i, 240f * (i % 5) - 480f, i < 5 ? -100f : -290f).transform).ToArray();
 			level._shadowPositions = Enumerable.Range(1, 3).Select(n => new ShadowPositionsStructure { _name = n + " shadows",
