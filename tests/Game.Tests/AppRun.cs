@@ -1,4 +1,4 @@
-// Test helpers: start the app as the host does, on a fresh data folder, optionally against the content server.
+// Test helpers: start the app as the host does, on a fresh data folder, optionally against the content server or a changed copy of its content.
 using System;
 using System.IO;
 using System.Linq;
@@ -17,7 +17,7 @@ namespace Game.Tests
 		ContentServer _server;
 		static System.Collections.Generic.List<(FieldInfo, object)> _initial;
 
-		public AppRun(bool server = false, string country = "MX", bool offline = false, string content = null)
+		public AppRun(bool server = false, string country = "MX", bool offline = false, Action<string> content = null)
 		{
 			EngineLoop.Reset();
 			// A phone starts each run in a new process: src's statics start over from their first values (the plugin
@@ -33,14 +33,28 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("APP_COUNTRY", country);
 			Environment.SetEnvironmentVariable("APP_OFFLINE", offline ? "1" : null);
 			Environment.SetEnvironmentVariable("APP_SERVER", null);
-			if (server)
+			if (server || content != null)
 			{
-				_server = new ContentServer(content);
+				_server = new ContentServer(content == null ? null : Copy(content));
 				_server.Start(0);
 				Environment.SetEnvironmentVariable("APP_SERVER", "http://127.0.0.1:" + _server.Port);
 			}
 			else Environment.SetEnvironmentVariable("APP_SERVER", "http://127.0.0.1:9");
 			App.Start();
+		}
+
+		// A copy of the server's content under the data folder, as CHANGE (given the copy's folder) leaves it.
+		string Copy(Action<string> change)
+		{
+			string from = Path.Combine(AppContext.BaseDirectory, "content"), root = Path.Combine(Data, "server");
+			foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			{
+				var to = Path.Combine(root, Path.GetRelativePath(from, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(f, to);
+			}
+			change(root);
+			return root;
 		}
 
 		public void Wait(float seconds) => Shell.Wait(seconds);

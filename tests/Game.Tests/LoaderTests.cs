@@ -21,23 +21,6 @@ namespace Game.Tests
 			return LocationProvider.Instance.GetString(key);
 		}
 
-		// A copy of the server's content under the app's data folder, served on its own port, for a test that changes it.
-		static ContentServer Serve(AppRun app, Action<string> change)
-		{
-			string from = Path.Combine(AppContext.BaseDirectory, "content"), root = Path.Combine(app.Data, "server");
-			foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-			{
-				var to = Path.Combine(root, Path.GetRelativePath(from, f));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(f, to);
-			}
-			change(root);
-			var server = new ContentServer(root);
-			server.Start(0);
-			App.Redirect("http://127.0.0.1:" + server.Port);
-			return server;
-		}
-
 		[Fact]
 		public void Loader_shows_its_messages_and_reaches_World_with_the_World_bundle()
 		{
@@ -53,16 +36,13 @@ namespace Game.Tests
 		[Fact]
 		public void Loader_on_a_second_run_takes_the_World_bundle_from_the_cache()
 		{
-			using var app = new AppRun();
 			string root = null;
-			var server = Serve(app, r => root = r);
+			using var app = new AppRun(content: r => root = r);
 			Assert.True(app.WaitFor(() => InWorld() && !SceneManager.IsLoading, 60f));
 			File.Delete(Path.Combine(root, WorldFolder, "midaliaWorld.unity3d"));
 			EngineLoop.Reset();
 			App.Start();
-			App.Redirect("http://127.0.0.1:" + server.Port);
 			Assert.True(app.WaitFor(InWorld, 60f));
-			server.Stop();
 		}
 
 		[Fact]
@@ -79,13 +59,11 @@ namespace Game.Tests
 		[Fact]
 		public void Loader_refuses_a_World_bundle_whose_CRC_does_not_match()
 		{
-			using var app = new AppRun();
-			var server = Serve(app, root => File.WriteAllText(Path.Combine(root, WorldFolder, "midaliaWorld.json"), "{\"version\":1,\"fileCrc\":1,\"bundleCrc\":1}"));
+			using var app = new AppRun(content: root => File.WriteAllText(Path.Combine(root, WorldFolder, "midaliaWorld.json"), "{\"version\":1,\"fileCrc\":1,\"bundleCrc\":1}"));
 			Assert.True(app.WaitFor(() => ErrorText() == Text("CorruptedFileErrorKey"), 60f));
 			app.Wait(10f);
 			Assert.False(BundlesManager.Instance.IsSceneBundleReady(SceneData.SceneCategory.World));
 			Assert.Equal("Loader", SceneManager.Instance.CurrentSceneName);
-			server.Stop();
 		}
 
 		[Fact]

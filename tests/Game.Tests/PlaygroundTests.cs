@@ -12,24 +12,11 @@ namespace Game.Tests
 {
 	public class PlaygroundTests
 	{
-		// The app on the content server (CONTENT: a changed copy of it), in the Playground opened by a tap on the games wagon; a new process has no hub awake yet.
+		// The app on the content server (CONTENT: a change to a copy of it), in the Playground opened by a tap on the games wagon; a new process has no hub awake yet.
 		static AppRun Hub(string country = "MX", Action<string> content = null)
 		{
 			typeof(NewPlaygroundController).GetField("_awaked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			string dir = null;
-			if (content != null)
-			{
-				dir = Path.Combine(Path.GetTempPath(), "pg-content-" + Guid.NewGuid().ToString("N"));
-				string src = Path.Combine(AppContext.BaseDirectory, "content");
-				foreach (var f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
-				{
-					string to = Path.Combine(dir, Path.GetRelativePath(src, f));
-					Directory.CreateDirectory(Path.GetDirectoryName(to));
-					File.Copy(f, to);
-				}
-				content(dir);
-			}
-			var app = new AppRun(server: true, country: country, content: dir);
+			var app = new AppRun(server: true, country: country, content: content);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "World" && !SceneManager.IsLoading && Object.FindObjectOfType<ParachuteController>() == null && BundlesManager.Instance.IsPlaygroundBundleReady(), 90f));
 			app.Wait(1f);
 			Shell.Tap(Object.FindObjectOfType<PlaygroundWagonController>().gameObject);

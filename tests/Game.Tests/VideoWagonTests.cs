@@ -15,23 +15,12 @@ namespace Game.Tests
 	{
 		static string Scene => SceneManager.Instance.CurrentSceneName;
 
-		// A changed copy of the server's content, served on its own port.
-		static ContentServer Serve(AppRun app, string file, string from, string to)
+		// The app on a copy of the server's content whose data FILE has FROM replaced by TO.
+		static AppRun Changed(string file, string from, string to) => new AppRun(content: root =>
 		{
-			string src = Path.Combine(AppContext.BaseDirectory, "content"), root = Path.Combine(app.Data, "server");
-			foreach (var f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
-			{
-				var copy = Path.Combine(root, Path.GetRelativePath(src, f));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(f, copy);
-			}
 			var path = Path.Combine(root, "content.example/kids/mx/data", file);
 			File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
-			var server = new ContentServer(root);
-			server.Start(0);
-			App.Redirect("http://127.0.0.1:" + server.Port);
-			return server;
-		}
+		});
 
 		// From the World, a tap on the character's wagon until its shelf is up.
 		static WagonManager Enter(AppRun app, string id)
@@ -129,25 +118,20 @@ namespace Game.Tests
 		[Fact]
 		public void VideoWagon_New_badge_shows_until_the_video_is_watched()
 		{
-			using var app = new AppRun();
 			long now = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalMilliseconds;
-			var server = Serve(app, "bear.json", "\"publishDate\": 1420070400000,\n\t\t\t\t\"duration\": 60\n\t\t\t},\n\t\t\t{\n\t\t\t\t\"id\": \"bear02\"",
+			using var app = Changed("bear.json", "\"publishDate\": 1420070400000,\n\t\t\t\t\"duration\": 60\n\t\t\t},\n\t\t\t{\n\t\t\t\t\"id\": \"bear02\"",
 				"\"publishDate\": " + now + ",\n\t\t\t\t\"duration\": 60\n\t\t\t},\n\t\t\t{\n\t\t\t\t\"id\": \"bear02\"");
-			try
-			{
-				Enter(app, "bear");
-				Assert.True(Box(0)._badgeController._badgeNew.activeSelf);
-				Assert.False(Box(1)._badgeController._badgeNew.activeSelf);
-				Assert.Equal(WagonBadgeInfo.FlagState.New, BadgeManager.GetWagonState("bear"));
-				Download(app, 0);
-				Assert.False(Box(0)._badgeController._badgeNew.activeSelf);
-				Shell.Tap(Box(0).gameObject);
-				app.Wait(1f);
-				Assert.Equal(VideoBadgeInfo.BadgeState.None, BadgeManager.GetVideoState("bear", "bear01"));
-				Assert.False(Box(0)._badgeController._badgeReady.activeSelf);
-				Assert.Contains("{\"id\":\"bear01\",\"state\":2}", File.ReadAllText(app.Data + "/Data/badge.info"));
-			}
-			finally { server.Stop(); }
+			Enter(app, "bear");
+			Assert.True(Box(0)._badgeController._badgeNew.activeSelf);
+			Assert.False(Box(1)._badgeController._badgeNew.activeSelf);
+			Assert.Equal(WagonBadgeInfo.FlagState.New, BadgeManager.GetWagonState("bear"));
+			Download(app, 0);
+			Assert.False(Box(0)._badgeController._badgeNew.activeSelf);
+			Shell.Tap(Box(0).gameObject);
+			app.Wait(1f);
+			Assert.Equal(VideoBadgeInfo.BadgeState.None, BadgeManager.GetVideoState("bear", "bear01"));
+			Assert.False(Box(0)._badgeController._badgeReady.activeSelf);
+			Assert.Contains("{\"id\":\"bear01\",\"state\":2}", File.ReadAllText(app.Data + "/Data/badge.info"));
 		}
 
 		[Fact]
@@ -189,16 +173,11 @@ namespace Game.Tests
 		[Fact]
 		public void VideoWagon_downloads_for_a_character_whose_id_has_spaces()
 		{
-			using var app = new AppRun();
-			var server = Serve(app, "bravavo_main.json", "\"id\": \"fox\"", "\"id\": \"little fox\"");
-			try
-			{
-				Enter(app, "little fox");
-				Download(app, 0);
-				Assert.True(File.Exists(app.Data + "/Videos/littlefox/fox01.mp4"));
-				Assert.True(File.Exists(app.Data + "/Thumbs/littlefox/fox01.png"));
-			}
-			finally { server.Stop(); }
+			using var app = Changed("bravavo_main.json", "\"id\": \"fox\"", "\"id\": \"little fox\"");
+			Enter(app, "little fox");
+			Download(app, 0);
+			Assert.True(File.Exists(app.Data + "/Videos/littlefox/fox01.mp4"));
+			Assert.True(File.Exists(app.Data + "/Thumbs/littlefox/fox01.png"));
 		}
 
 		[Fact]

@@ -13,7 +13,7 @@ namespace Game.Tests
 	public class WorldTests
 	{
 		// The app started against the content server as a new process would be: intro and parents' tab peek not yet played, no wagon entered, no popup blocking drags.
-		static AppRun Start(string content = null)
+		static AppRun Start(Action<string> content = null)
 		{
 			SceneStateUtils.SetSceneState("intro_started", false);
 			WorldManager.BlockDrag = false;
@@ -23,7 +23,7 @@ namespace Game.Tests
 		}
 
 		// ... once the World's intro has run.
-		static AppRun World(string content = null)
+		static AppRun World(Action<string> content = null)
 		{
 			var app = Start(content);
 			Assert.True(app.WaitFor(() => Object.FindObjectOfType<LocomotiveController>() != null && Object.FindObjectOfType<ParachuteController>() == null, 120f));
@@ -166,19 +166,7 @@ namespace Game.Tests
 			Assert.True(app.WaitFor(() => Object.FindObjectOfType<SettingsScreen>() != null, 3f));
 		}
 
-		// A copy of the content server's files, whose main JSON a test may change.
-		static string Content()
-		{
-			string from = Path.Combine(AppContext.BaseDirectory, "content"), content = Path.Combine(Path.GetTempPath(), "world-content-" + Guid.NewGuid().ToString("N"));
-			foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-			{
-				var to = Path.Combine(content, Path.GetRelativePath(from, f));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(f, to);
-			}
-			return content;
-		}
-
+		// Replaces FROM by TO in the main JSON of the content copy at CONTENT.
 		static void Edit(string content, string from, string to)
 		{
 			string main = Path.Combine(content, "content.example/kids/mx/data/bravavo_main.json");
@@ -188,19 +176,13 @@ namespace Game.Tests
 		[Fact]
 		public void Wagons_show_the_image_when_downloaded_and_the_retry_button_when_it_fails()
 		{
-			string content = Content();
-			Edit(content, "images/bear.png", "images/none.png");
-			try
-			{
-				using var app = World(content);
-				VideoWagonController bear = Wagon("bear"), fox = Wagon("fox");
-				Assert.True(app.WaitFor(() => fox._spinObject == null && !bear._spinObject.renderer.enabled, 90f));
-				Assert.Equal("fox", fox._imageObject.renderer.material.mainTexture.name);
-				Assert.True(fox._imageObject.renderer.enabled);
-				Assert.True(bear._reloadButtonObject.renderer.enabled);
-				Assert.False(bear._imageObject.renderer.enabled);
-			}
-			finally { Directory.Delete(content, true); }
+			using var app = World(content => Edit(content, "images/bear.png", "images/none.png"));
+			VideoWagonController bear = Wagon("bear"), fox = Wagon("fox");
+			Assert.True(app.WaitFor(() => fox._spinObject == null && !bear._spinObject.renderer.enabled, 90f));
+			Assert.Equal("fox", fox._imageObject.renderer.material.mainTexture.name);
+			Assert.True(fox._imageObject.renderer.enabled);
+			Assert.True(bear._reloadButtonObject.renderer.enabled);
+			Assert.False(bear._imageObject.renderer.enabled);
 		}
 
 		[Fact]
@@ -219,25 +201,21 @@ namespace Game.Tests
 		[Fact]
 		public void Refresh_after_30_minutes_rebuilds_the_train_from_the_new_main_json()
 		{
-			string content = Content();
-			try
-			{
-				using var app = World(content);
-				Assert.Equal(new[] { "bear", "fox" }, Object.FindObjectsOfType<VideoWagonController>().Select(w => w.WagonId).OrderBy(i => i));
-				Edit(content, "\"id\": \"fox\"", "\"id\": \"owl\"");
-				PlayerPrefs.SetString("LastUpdateCheckInTicks", DateTime.Now.AddMinutes(-31).Ticks.ToString());
+			string content = null;
+			using var app = World(c => content = c);
+			Assert.Equal(new[] { "bear", "fox" }, Object.FindObjectsOfType<VideoWagonController>().Select(w => w.WagonId).OrderBy(i => i));
+			Edit(content, "\"id\": \"fox\"", "\"id\": \"owl\"");
+			PlayerPrefs.SetString("LastUpdateCheckInTicks", DateTime.Now.AddMinutes(-31).Ticks.ToString());
 
-				var bear = Wagon("bear");
-				Assert.True(app.WaitFor(() => bear._spinObject == null, 90f));
-				Shell.Tap(bear.gameObject);
-				Back(app);
-				Assert.True(app.WaitFor(() => Object.FindObjectOfType<LoadNewDataScreen>() != null, 10f));
-				Assert.True(app.WaitFor(() => Object.FindObjectsOfType<VideoWagonController>().Any(w => w.WagonId == "owl"), 90f));
-				Assert.Equal(new[] { "bear", "owl" }, Object.FindObjectsOfType<VideoWagonController>().Select(w => w.WagonId).OrderBy(i => i));
-				var owl = Wagon("owl");
-				Assert.True(app.WaitFor(() => owl._spinObject == null, 90f));
-			}
-			finally { Directory.Delete(content, true); }
+			var bear = Wagon("bear");
+			Assert.True(app.WaitFor(() => bear._spinObject == null, 90f));
+			Shell.Tap(bear.gameObject);
+			Back(app);
+			Assert.True(app.WaitFor(() => Object.FindObjectOfType<LoadNewDataScreen>() != null, 10f));
+			Assert.True(app.WaitFor(() => Object.FindObjectsOfType<VideoWagonController>().Any(w => w.WagonId == "owl"), 90f));
+			Assert.Equal(new[] { "bear", "owl" }, Object.FindObjectsOfType<VideoWagonController>().Select(w => w.WagonId).OrderBy(i => i));
+			var owl = Wagon("owl");
+			Assert.True(app.WaitFor(() => owl._spinObject == null, 90f));
 		}
 	}
 }
