@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Host;
@@ -115,16 +114,12 @@ namespace Game.Tests
 			string dir = app.Data + "/MiniGames/LearnToDraw/";
 			Assert.True(File.Exists(dir + "house.mp4"));
 			Assert.Equal("Aprende a dibujar", Shell.Find("LearnToDrawGame/UI/Title").GetComponent<UILabel>().text);
-			var output = new StringWriter();
-			var console = Console.Out;
-			Console.SetOut(output);
-			try
+			var output = PopupsSettingsTests.Output(() =>
 			{
 				Shell.Tap(Shell.Find("LearnToDrawGame/UI/List/Lesson2"));
 				app.Wait(1f);
-			}
-			finally { Console.SetOut(console); }
-			var line = output.ToString().Split('\n').Single(l => l.StartsWith("[device] startLearnToDrawActivity"));
+			});
+			var line = output.Split('\n').Single(l => l.StartsWith("[device] startLearnToDrawActivity"));
 			Assert.Contains("\"title\":\"House\"", line);
 			Assert.Contains("\"fileName\":\"house.mp4\"", line);
 			Assert.Contains(dir, line.Replace("\\/", "/"));

@@ -5,6 +5,7 @@ using UnityEngine;
 using Xunit;
 using Category = SceneData.SceneCategory;
 using Object = UnityEngine.Object;
+using static Game.Tests.PianoTests;
 
 namespace Game.Tests
 {
@@ -19,8 +20,6 @@ namespace Game.Tests
 			Assert.True(app.WaitFor(() => Object.FindObjectsOfType<SceneController>().Select(s => s.Name).SequenceEqual(new[] { from }) && !SceneManager.IsLoading, 60f));
 			app.OpenGame(scene);
 		}
-
-		static int Playing(string clip) => AudioManager.Instance.GetComponents<AudioSource>().Count(a => a.isPlaying && a.clip.name == clip);
 
 		#region Memory
 		static MemoryCard[] Dealt() => Object.FindObjectsOfType<MemoryCard>().Where(c => c.State != MemoryCard.CardState.None).ToArray();

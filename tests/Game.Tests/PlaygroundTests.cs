@@ -7,6 +7,7 @@ using UnityEngine;
 using Xunit;
 using Category = SceneData.SceneCategory;
 using Object = UnityEngine.Object;
+using static Game.Tests.PianoTests;
 
 namespace Game.Tests
 {
@@ -29,8 +30,6 @@ namespace Game.Tests
 
 		static PlaygroundGameButton Button(Category game) => Shell.Find(game + "Button").GetComponent<PlaygroundGameButton>();
 
-		static int Playing(string clip) => AudioManager.Instance.GetComponents<AudioSource>().Count(a => a.isPlaying && a.clip != null && a.clip.name == clip);
-
 		static string Spine(string name) => Shell.Find(name).GetComponent<SkeletonAnimation>().AnimationName;
 
 		[Theory]
@@ -51,13 +50,9 @@ namespace Game.Tests
 		{
 			using var app = Hub();
 			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsSceneBundleReady(Category.MemoryGame), 90f));
-			var console = Console.Out;
-			var output = new StringWriter();
-			Console.SetOut(output);
-			try { Shell.Tap(Button(Category.MemoryGame).gameObject); }
-			finally { Console.SetOut(console); }
-			Assert.Contains("play_a_game {game_name: Memory, game_type: downloaded", output.ToString());
-			Assert.Contains("MemoryGame opened", output.ToString());
+			var output = PopupsSettingsTests.Output(() => Shell.Tap(Button(Category.MemoryGame).gameObject));
+			Assert.Contains("play_a_game {game_name: Memory, game_type: downloaded", output);
+			Assert.Contains("MemoryGame opened", output);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "MemoryGame", 5f));
 		}
 

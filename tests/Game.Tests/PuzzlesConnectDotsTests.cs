@@ -5,6 +5,7 @@ using UnityEngine;
 using Xunit;
 using Category = SceneData.SceneCategory;
 using Object = UnityEngine.Object;
+using static Game.Tests.PianoTests;
 
 namespace Game.Tests
 {
@@ -18,8 +19,6 @@ namespace Game.Tests
 		}
 
 		static bool Near(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-3f;
-
-		static int Playing(string clip) => AudioManager.Instance.GetComponents<AudioSource>().Count(a => a.isPlaying && a.clip != null && a.clip.name == clip);
 
 		#region Puzzles
 		// The app on the content server in World, with the puzzles resource bundle downloaded as the Playground's button has it, then the game; a new process has no puzzles game awake yet.
