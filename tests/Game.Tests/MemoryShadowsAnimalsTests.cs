@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -12,11 +11,8 @@ namespace Game.Tests
 	public class MemoryShadowsAnimalsTests
 	{
 		// Shows the game as SceneManager does once FROM is the one scene up and the game's bundle is ready: loaded beside it, then made the current scene.
-		// A phone starts each run in a new process: the games' static "awaked" flags are cleared as it would find them.
 		static void Open(AppRun app, Category scene, string from = "Loader")
 		{
-			foreach (var t in new[] { typeof(MemoryGameController), typeof(ShadowsGameController), typeof(AnimalsGameController) })
-				t.GetField("_awaked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Assert.True(app.WaitFor(() => Object.FindObjectsOfType<SceneController>().Select(s => s.Name).SequenceEqual(new[] { from }) && !SceneManager.IsLoading, 60f));
 			app.OpenGame(scene);
 		}

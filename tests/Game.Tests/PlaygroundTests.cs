@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -13,10 +12,9 @@ namespace Game.Tests
 {
 	public class PlaygroundTests
 	{
-		// The app on the content server (CONTENT: a change to a copy of it), in the Playground opened by a tap on the games wagon; a new process has no hub awake yet.
+		// The app on the content server (CONTENT: a change to a copy of it), in the Playground opened by a tap on the games wagon.
 		static AppRun Hub(string country = "MX", Action<string> content = null)
 		{
-			typeof(NewPlaygroundController).GetField("_awaked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			var app = new AppRun(server: true, country: country, content: content);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "World" && !SceneManager.IsLoading && Object.FindObjectOfType<ParachuteController>() == null && BundlesManager.Instance.IsPlaygroundBundleReady(), 90f));
 			app.Wait(1f);

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -21,10 +20,9 @@ namespace Game.Tests
 		static bool Near(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-3f;
 
 		#region Puzzles
-		// The app on the content server in World, with the puzzles resource bundle downloaded as the Playground's button has it, then the game; a new process has no puzzles game awake yet.
+		// The app on the content server in World, with the puzzles resource bundle downloaded as the Playground's button has it, then the game.
 		static PuzzlesGameController Puzzles(AppRun app)
 		{
-			typeof(PuzzlesGameController).GetField("_awaked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "World" && !SceneManager.IsLoading, 60f));
 			BundlesManager.Instance.Load(Category.PuzzlesGame);
 			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(Category.PuzzlesGame), 90f));

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Host;
 using Syvelix.BravaVo;
 using UnityEngine;
@@ -12,15 +11,8 @@ namespace Game.Tests
 {
 	public class WorldTests
 	{
-		// The app started against the content server as a new process would be: intro and parents' tab peek not yet played, no wagon entered, no popup blocking drags.
-		static AppRun Start(Action<string> content = null)
-		{
-			SceneStateUtils.SetSceneState("intro_started", false);
-			WorldManager.BlockDrag = false;
-			WagonController.ResetLastClickedWagon();
-			typeof(ParentMenu).GetField("hasPlayedAnimation", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			return new AppRun(server: true, country: "US", content: content);
-		}
+		// The app started against the content server.
+		static AppRun Start(Action<string> content = null) => new AppRun(server: true, country: "US", content: content);
 
 		// ... once the World's intro has run.
 		static AppRun World(Action<string> content = null)
