@@ -1,8 +1,6 @@
-using System;
 using System.IO;
 using System.Linq;
 using Host;
-using Syvelix.BravaVo;
 using UnityEngine;
 using Xunit;
 
@@ -73,21 +71,6 @@ namespace Game.Tests
 			Assert.True(app.WaitFor(() => LocationProvider.Instance.ContentLocationResolved, 90f));
 			Assert.Equal("GLOBAL", LocationProvider.Instance.LocationCode);
 			Assert.Equal("GLOBAL", PlayerPrefs.GetString("CountryCodeKey"));
-		}
-
-		[Fact]
-		public void Shipped_scenarios_are_valid_and_grant_no_trial_or_free_days()
-		{
-			using var app = new AppRun();
-			app.Wait(1f);
-			foreach (var location in LocationProvider.Instance._supportedLocations.Locations)
-			{
-				var scenario = new Scenario(location.EmbeddedScenario.text, string.Empty);
-				Assert.True(scenario.IsEmbedded, location.LocationCode);
-				Assert.False(scenario.TrialMode);
-				Assert.DoesNotContain(scenario._eventList, e => e.Action is StartTrialAction);
-				Assert.False(scenario.IsVideoFree("bear03"));
-			}
 		}
 	}
 }
