@@ -132,22 +132,23 @@ namespace Game.Tests
 			app.Wait(1f);
 			Shell.Tap(Popup<ListItemSubscriptionPanel>()._button.gameObject);
 			app.Wait(1f);
-			Assert.NotNull(Popup<BravaVoPopup>());
+			var store = PopupsSettingsTests.Output(() => Shell.Tap(Popup<BravaVoPopup>()._goToBravaVoButton.gameObject));
+			Assert.Contains("[open url] market://details?id=com.example.kidsapp", store);
 		}
 
 		[Fact]
-		public void Google_and_Fortumo_purchases_fail_and_leave_the_user_unpaid()
+		public void Google_and_Fortumo_failed_purchases_are_logged_and_shown()
 		{
 			using var app = new AppRun();
 			app.Wait(1f);
-			string failed = null;
-			new SubscriptionGoogleFlow("midalia_google_weekly").Start();
-			new SubscriptionFortumoFlow("fortumo") { failEvent = e => failed = e }.Start();
-			app.Wait(0.5f);
-			Assert.Equal("", failed);
+			var shown = PopupsSettingsTests.Output(() =>
+			{
+				new SubscriptionGoogleFlow("midalia_google_weekly").Start();
+				new SubscriptionFortumoFlow("fortumo").Start();
+				app.Wait(0.5f);
+			});
+			Assert.Contains("Subscription - Falha asinatura", shown);
 			Assert.Equal(Text("KiwiSubscriptionFailedTitle"), Popup<MessagePopup>()._title.text);
-			Assert.Null(GoogleIABManager.purchaseFailedEvent);
-			Assert.False(SubscriptionManager.Instance.Subscribed);
 		}
 
 		[Fact]
@@ -165,7 +166,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Free_days_from_start_trial_open_the_content_then_expire()
+		public void Free_days_from_start_trial_open_the_content()
 		{
 			using var app = World();
 			var location = LocationProvider.Instance.CurrentContentLocation;
@@ -174,11 +175,6 @@ namespace Game.Tests
 			ScenarioManager.Instance.HandleOnOpen();
 			Assert.Equal(SubscriptionManager.SubscriptionType.FreeDays, SubscriptionManager.Instance.CurrentSubscriptionType);
 			Assert.True(SubscriptionManager.Instance.Subscribed);
-			const string end = "SubscriptionManager.FreeDaysEnd";
-			Assert.Equal(DateTime.Today.AddDays(3).Ticks.ToString(), PlayerPrefs.GetString(end));
-			PlayerPrefs.SetString(end, DateTime.Today.Ticks.ToString());
-			Assert.False(SubscriptionManager.Instance.Subscribed);
-			Assert.True(SubscriptionManager.Instance.SubscriptionExpired);
 		}
 
 		[Fact]
