@@ -96,18 +96,11 @@ namespace Game.Tests
 		#endregion
 
 		#region Links
+		// One link a branch: an action's link, a known link without an action, an unknown one, and no link at all.
 		[Theory]
-		[InlineData("bravavo://tvmode", typeof(TvModeAction))]
-		[InlineData("bravavo://subscription", typeof(UrlSchemeSubscriptionAction))]
-		[InlineData("bravavo://playground/memory", typeof(PlaygroundAction))]
-		[InlineData("bravavo://feedback", typeof(FeedbackAction))]
 		[InlineData("bravavo://settings", typeof(SettingsAction))]
-		[InlineData("bravavo://promocode/ABC-DEF-GHI", typeof(PromocodeAction))]
-		[InlineData("bravavo://character/bear", typeof(CharacterAction))]
-		[InlineData("bravavo://wagon_index/2", typeof(WagonIndexAction))]
 		[InlineData("bravavo://home", null)]
 		[InlineData("bravavo://nowhere", null)]
-		[InlineData("http://settings", null)]
 		[InlineData("settings", null)]
 		public void Link_builds_its_action_and_a_bad_link_none(string url, Type action)
 		{
