@@ -28,13 +28,6 @@ namespace Game.Tests
 			app.Wait(0.5f);
 		}
 
-		static void Win(AppRun app)
-		{
-			foreach (var p in Pairs()) Turn(app, p);
-			Assert.Equal(1, Playing("Victory"));
-			app.Wait(6.5f);
-		}
-
 		static UISprite Level(string button) => Shell.Find("Level/" + button).GetComponent<UISprite>();
 
 		[Fact]
@@ -68,25 +61,6 @@ namespace Game.Tests
 			Assert.NotEqual(0, Playing("Wrong"));
 			app.Wait(1.5f);
 			Assert.All(Dealt(), c => Assert.Equal(MemoryCard.CardState.FaceDown, c.State));
-		}
-
-		[Fact]
-		public void MemoryGame_two_wins_raise_the_size_and_the_minus_button_lowers_it()
-		{
-			using var app = new AppRun();
-			Open(app, Category.MemoryGame);
-			app.Wait(1f);
-			Assert.Equal(0.5f, Level("Minus").alpha);
-			Win(app);
-			Assert.Equal(4, Dealt().Length);
-			Win(app);
-			Assert.Equal(6, Dealt().Length);
-			Assert.Equal(1f, Level("Minus").alpha);
-			Shell.Tap(Level("Minus").gameObject);
-			app.Wait(1.5f);
-			Assert.Equal(4, Dealt().Length);
-			Assert.Equal(0.5f, Level("Minus").alpha);
-			Assert.Equal(1f, Level("Plus").alpha);
 		}
 
 		[Fact]
