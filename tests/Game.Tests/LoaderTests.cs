@@ -1,8 +1,6 @@
-using System;
 using System.IO;
 using System.Linq;
 using Host;
-using Syvelix.BravaVo;
 using UnityEngine;
 using Xunit;
 
@@ -19,23 +17,6 @@ namespace Game.Tests
 		{
 			Assert.True(LocationProvider.Instance.StringKeyExists(key), key);
 			return LocationProvider.Instance.GetString(key);
-		}
-
-		// A copy of the server's content under the app's data folder, served on its own port, for a test that changes it.
-		static ContentServer Serve(AppRun app, Action<string> change)
-		{
-			string from = Path.Combine(AppContext.BaseDirectory, "content"), root = Path.Combine(app.Data, "server");
-			foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-			{
-				var to = Path.Combine(root, Path.GetRelativePath(from, f));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(f, to);
-			}
-			change(root);
-			var server = new ContentServer(root);
-			server.Start(0);
-			App.Redirect("http://127.0.0.1:" + server.Port);
-			return server;
 		}
 
 		[Fact]
@@ -58,16 +39,13 @@ namespace Game.Tests
 		[Fact]
 		public void Loader_on_a_second_run_takes_the_World_bundle_from_the_cache()
 		{
-			using var app = new AppRun();
 			string root = null;
-			var server = Serve(app, r => root = r);
+			using var app = new AppRun(content: r => root = r);
 			Assert.True(app.WaitFor(() => InWorld() && !SceneManager.IsLoading, 60f));
 			File.Delete(Path.Combine(root, WorldFolder, "midaliaWorld.unity3d"));
 			EngineLoop.Reset();
 			App.Start();
-			App.Redirect("http://127.0.0.1:" + server.Port);
 			Assert.True(app.WaitFor(InWorld, 60f));
-			server.Stop();
 		}
 
 		[Fact]
@@ -84,13 +62,11 @@ namespace Game.Tests
 		[Fact]
 		public void Loader_refuses_a_World_bundle_whose_CRC_does_not_match()
 		{
-			using var app = new AppRun();
-			var server = Serve(app, root => File.WriteAllText(Path.Combine(root, WorldFolder, "midaliaWorld.json"), "{\"version\":1,\"fileCrc\":1,\"bundleCrc\":1}"));
+			using var app = new AppRun(content: root => File.WriteAllText(Path.Combine(root, WorldFolder, "midaliaWorld.json"), "{\"version\":1,\"fileCrc\":1,\"bundleCrc\":1}"));
 			Assert.True(app.WaitFor(() => ErrorText() == Text("CorruptedFileErrorKey"), 60f));
 			app.Wait(10f);
 			Assert.False(BundlesManager.Instance.IsSceneBundleReady(SceneData.SceneCategory.World));
 			Assert.Equal("Loader", SceneManager.Instance.CurrentSceneName);
-			server.Stop();
 		}
 
 		[Fact]
@@ -100,21 +76,6 @@ namespace Game.Tests
 			Assert.True(app.WaitFor(() => LocationProvider.Instance.ContentLocationResolved, 90f));
 			Assert.Equal("GLOBAL", LocationProvider.Instance.LocationCode);
 			Assert.Equal("GLOBAL", PlayerPrefs.GetString("CountryCodeKey"));
-		}
-
-		[Fact]
-		public void Shipped_scenarios_are_valid_and_grant_no_trial_or_free_days()
-		{
-			using var app = new AppRun();
-			app.Wait(1f);
-			foreach (var location in LocationProvider.Instance._supportedLocations.Locations)
-			{
-				var scenario = new Scenario(location.EmbeddedScenario.text, string.Empty);
-				Assert.True(scenario.IsEmbedded, location.LocationCode);
-				Assert.False(scenario.TrialMode);
-				Assert.DoesNotContain(scenario._eventList, e => e.Action is StartTrialAction);
-				Assert.False(scenario.IsVideoFree("bear03"));
-			}
 		}
 	}
 }

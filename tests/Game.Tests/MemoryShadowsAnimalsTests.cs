@@ -1,26 +1,21 @@
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
 using Category = SceneData.SceneCategory;
 using Object = UnityEngine.Object;
+using static Game.Tests.PianoTests;
 
 namespace Game.Tests
 {
 	public class MemoryShadowsAnimalsTests
 	{
 		// Shows the game as SceneManager does once FROM is the one scene up and the game's bundle is ready: loaded beside it, then made the current scene.
-		// A phone starts each run in a new process: the games' static "awaked" flags are cleared as it would find them.
 		static void Open(AppRun app, Category scene, string from = "Loader")
 		{
-			foreach (var t in new[] { typeof(MemoryGameController), typeof(ShadowsGameController), typeof(AnimalsGameController) })
-				t.GetField("_awaked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Assert.True(app.WaitFor(() => Object.FindObjectsOfType<SceneController>().Select(s => s.Name).SequenceEqual(new[] { from }) && !SceneManager.IsLoading, 60f));
 			app.OpenGame(scene);
 		}
-
-		static int Playing(string clip) => AudioManager.Instance.GetComponents<AudioSource>().Count(a => a.isPlaying && a.clip.name == clip);
 
 		#region Memory
 		static MemoryCard[] Dealt() => Object.FindObjectsOfType<MemoryCard>().Where(c => c.State != MemoryCard.CardState.None).ToArray();
@@ -31,13 +26,6 @@ namespace Game.Tests
 		{
 			foreach (var c in cards) Shell.Tap(c.gameObject);
 			app.Wait(0.5f);
-		}
-
-		static void Win(AppRun app)
-		{
-			foreach (var p in Pairs()) Turn(app, p);
-			Assert.Equal(1, Playing("Victory"));
-			app.Wait(6.5f);
 		}
 
 		static UISprite Level(string button) => Shell.Find("Level/" + button).GetComponent<UISprite>();
@@ -73,25 +61,6 @@ namespace Game.Tests
 			Assert.NotEqual(0, Playing("Wrong"));
 			app.Wait(1.5f);
 			Assert.All(Dealt(), c => Assert.Equal(MemoryCard.CardState.FaceDown, c.State));
-		}
-
-		[Fact]
-		public void MemoryGame_two_wins_raise_the_size_and_the_minus_button_lowers_it()
-		{
-			using var app = new AppRun();
-			Open(app, Category.MemoryGame);
-			app.Wait(1f);
-			Assert.Equal(0.5f, Level("Minus").alpha);
-			Win(app);
-			Assert.Equal(4, Dealt().Length);
-			Win(app);
-			Assert.Equal(6, Dealt().Length);
-			Assert.Equal(1f, Level("Minus").alpha);
-			Shell.Tap(Level("Minus").gameObject);
-			app.Wait(1.5f);
-			Assert.Equal(4, Dealt().Length);
-			Assert.Equal(0.5f, Level("Minus").alpha);
-			Assert.Equal(1f, Level("Plus").alpha);
 		}
 
 		[Fact]

@@ -1,35 +1,21 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
 using Category = SceneData.SceneCategory;
 using Object = UnityEngine.Object;
+using static Game.Tests.PianoTests;
 
 namespace Game.Tests
 {
 	public class PlaygroundTests
 	{
-		// The app on the content server (CONTENT: a changed copy of it), in the Playground opened by a tap on the games wagon; a new process has no hub awake yet.
+		// The app on the content server (CONTENT: a change to a copy of it), in the Playground opened by a tap on the games wagon.
 		static AppRun Hub(string country = "MX", Action<string> content = null)
 		{
-			typeof(NewPlaygroundController).GetField("_awaked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			string dir = null;
-			if (content != null)
-			{
-				dir = Path.Combine(Path.GetTempPath(), "pg-content-" + Guid.NewGuid().ToString("N"));
-				string src = Path.Combine(AppContext.BaseDirectory, "content");
-				foreach (var f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
-				{
-					string to = Path.Combine(dir, Path.GetRelativePath(src, f));
-					Directory.CreateDirectory(Path.GetDirectoryName(to));
-					File.Copy(f, to);
-				}
-				content(dir);
-			}
-			var app = new AppRun(server: true, country: country, content: dir);
+			var app = new AppRun(server: true, country: country, content: content);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "World" && !SceneManager.IsLoading && Object.FindObjectOfType<ParachuteController>() == null && BundlesManager.Instance.IsPlaygroundBundleReady(), 90f));
 			app.Wait(1f);
 			Shell.Tap(Object.FindObjectOfType<PlaygroundWagonController>().gameObject);
@@ -41,8 +27,6 @@ namespace Game.Tests
 		static string Bundles(string dir) => Path.Combine(dir, "assets.example/midalia_unity/bundles/android/1");
 
 		static PlaygroundGameButton Button(Category game) => Shell.Find(game + "Button").GetComponent<PlaygroundGameButton>();
-
-		static int Playing(string clip) => AudioManager.Instance.GetComponents<AudioSource>().Count(a => a.isPlaying && a.clip != null && a.clip.name == clip);
 
 		static string Spine(string name) => Shell.Find(name).GetComponent<SkeletonAnimation>().AnimationName;
 
@@ -64,13 +48,9 @@ namespace Game.Tests
 		{
 			using var app = Hub();
 			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsSceneBundleReady(Category.MemoryGame), 90f));
-			var console = Console.Out;
-			var output = new StringWriter();
-			Console.SetOut(output);
-			try { Shell.Tap(Button(Category.MemoryGame).gameObject); }
-			finally { Console.SetOut(console); }
-			Assert.Contains("play_a_game {game_name: Memory, game_type: downloaded", output.ToString());
-			Assert.Contains("MemoryGame opened", output.ToString());
+			var output = PopupsSettingsTests.Output(() => Shell.Tap(Button(Category.MemoryGame).gameObject));
+			Assert.Contains("play_a_game {game_name: Memory, game_type: downloaded", output);
+			Assert.Contains("MemoryGame opened", output);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "MemoryGame", 5f));
 		}
 

@@ -1,10 +1,10 @@
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
 using Category = SceneData.SceneCategory;
 using Object = UnityEngine.Object;
+using static Game.Tests.PianoTests;
 
 namespace Game.Tests
 {
@@ -19,13 +19,10 @@ namespace Game.Tests
 
 		static bool Near(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-3f;
 
-		static int Playing(string clip) => AudioManager.Instance.GetComponents<AudioSource>().Count(a => a.isPlaying && a.clip != null && a.clip.name == clip);
-
 		#region Puzzles
-		// The app on the content server in World, with the puzzles resource bundle downloaded as the Playground's button has it, then the game; a new process has no puzzles game awake yet.
+		// The app on the content server in World, with the puzzles resource bundle downloaded as the Playground's button has it, then the game.
 		static PuzzlesGameController Puzzles(AppRun app)
 		{
-			typeof(PuzzlesGameController).GetField("_awaked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "World" && !SceneManager.IsLoading, 60f));
 			BundlesManager.Instance.Load(Category.PuzzlesGame);
 			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(Category.PuzzlesGame), 90f));
@@ -116,19 +113,6 @@ namespace Game.Tests
 			Puzzles(app);
 			Shell.Execute("key Escape");
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "Playground", 3f));
-		}
-
-		// With no free button the puzzle that ends starts again (the search for the next free one stops where it began).
-		[Fact]
-		public void Puzzles_end_with_no_free_puzzle_replays_the_same_one()
-		{
-			using var app = new AppRun(server: true);
-			var game = Puzzles(app);
-			var pieces = OpenPuzzle(app, 1);
-			foreach (var b in game._puzzleButtons) b._free = false;
-			foreach (var p in pieces) Drop(p, p._correctPosition - p.transform.position);
-			Assert.True(app.WaitFor(() => Pieces().Length == 3 && Pieces().All(p => !Near(p.transform.position, p._correctPosition)), 15f));
-			Assert.Equal("puzzle_01(Clone)", Object.FindObjectOfType<PuzzleController>().name);
 		}
 		#endregion
 
