@@ -14,7 +14,7 @@ namespace Host
 		public const float Dt = 1f / 30f;
 
 		// What the phone does with a link handed to the app (`open URL`): the activity gets it as its new intent.
-		public static Action<string> OpenUrl = url => { using (var p = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) p.GetStatic<AndroidJavaObject>("currentActivity").Call("onNewIntent", url); Frames(1); };
+		public static Action<string> OpenUrl = url => { App.Activity("onNewIntent", url); Frames(1); };
 
 		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 		static GameObject _pressed;

@@ -23,13 +23,21 @@ namespace Host
 
 		static string Env(string name) => Environment.GetEnvironmentVariable(name) is { Length: > 0 } v ? v : null;
 
-		// Settings, content hosts, scene builders, then the first scene, as the phone starts the app.
+		// Settings, content hosts, scene builders, the activity with the intent that launches it (APP_LINK), then the first scene, as the phone starts the app.
 		public static void Start()
 		{
 			SetHour(Env("APP_HOUR"));
 			Redirect(Env("APP_SERVER") ?? Server);
 			Scenes.Register();
+			Activity("onCreate");
 			EngineLoop.Build(FirstScene.Build, Scenes.First);
+		}
+
+		// Calls METHOD of the app's Android activity, as the phone does.
+		public static void Activity(string method, params object[] args)
+		{
+			using var player = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			player.GetStatic<AndroidJavaObject>("currentActivity").Call(method, args);
 		}
 
 		// Points every *.example host that src names at the content server, which keeps the host as the first path segment.

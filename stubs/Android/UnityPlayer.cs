@@ -24,7 +24,9 @@ namespace Android.com.unity3d.player
 		// The link (bravavo://...) of the intent that launched the activity or brought it back, handed over once.
 		string _intentUrl;
 		public string getIntentUrl() { string url = _intentUrl; _intentUrl = null; return url; }
-		// A link opened on the phone reaches the running app as a new intent between onPause and onResume; one given before the app starts launches it.
+		// The phone creates the activity with the intent that launches the app: its link is the setting APP_LINK (none when unset).
+		public void onCreate() => _intentUrl = System.Environment.GetEnvironmentVariable("APP_LINK") is { Length: > 0 } url ? url : null;
+		// A link opened on the phone reaches the running app as a new intent between onPause and onResume.
 		public void onNewIntent(string url) { UnityEngine.EngineLoop.Pause(true); _intentUrl = url; UnityEngine.EngineLoop.Pause(false); }
 	}
 }

@@ -13,7 +13,8 @@ namespace UnityEngine
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static bool isPlaying => true;
 		public static string persistentDataPath { get { var p = Path.GetFullPath(Env("APP_DATA") ?? "appdata"); Directory.CreateDirectory(p); return p; } }
-		public static NetworkReachability internetReachability => Env("APP_OFFLINE") != null ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static NetworkReachability internetReachability => Env("APP_OFFLINE") != null ? NetworkReachability.NotReachable
+			: Env("APP_MOBILE_DATA") != null ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage systemLanguage => (Env("APP_COUNTRY") ?? "MX").ToUpperInvariant() switch
 		{
 			"US" or "GB" or "CA" or "AU" => SystemLanguage.English, "BR" or "PT" => SystemLanguage.Portuguese, "FR" => SystemLanguage.French,

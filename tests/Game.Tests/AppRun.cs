@@ -17,7 +17,7 @@ namespace Game.Tests
 		ContentServer _server;
 		static System.Collections.Generic.List<(FieldInfo, object)> _initial;
 
-		public AppRun(bool server = false, string country = "MX", bool offline = false, string content = null)
+		public AppRun(bool server = false, string country = "MX", bool offline = false, string content = null, bool mobileData = false, string link = null)
 		{
 			EngineLoop.Reset();
 			// A phone starts each run in a new process: src's statics start over from their first values (the plugin
@@ -32,6 +32,8 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("APP_DATA", Data);
 			Environment.SetEnvironmentVariable("APP_COUNTRY", country);
 			Environment.SetEnvironmentVariable("APP_OFFLINE", offline ? "1" : null);
+			Environment.SetEnvironmentVariable("APP_MOBILE_DATA", mobileData ? "1" : null);
+			Environment.SetEnvironmentVariable("APP_LINK", link);
 			Environment.SetEnvironmentVariable("APP_SERVER", null);
 			if (server)
 			{

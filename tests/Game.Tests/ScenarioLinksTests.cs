@@ -20,11 +20,11 @@ namespace Game.Tests
 			SceneStateUtils.SetSceneState("intro_started", false);
 		}
 
+		// LINK: the link whose intent launches the app.
 		static AppRun Start(string country, string link = null)
 		{
 			Fresh();
-			if (link != null) Shell.OpenUrl(link);
-			return new AppRun(server: true, country: country);
+			return new AppRun(server: true, country: country, link: link);
 		}
 
 		static void ToWorld(AppRun app) => Assert.True(app.WaitFor(WorldManager.WorldStarted, 60f));

@@ -15,11 +15,11 @@ namespace Game.Tests
 		static string Text(string key) => LocationProvider.Instance.GetString(key);
 
 		// The app on the content server (MX) once its World is up and the first-open offer is shown.
-		static AppRun World()
+		static AppRun World(bool mobileData = false)
 		{
 			SceneStateUtils.SetSceneState("intro_started", false);
 			typeof(ParentMenu).GetField("hasPlayedAnimation", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			var app = new AppRun(server: true);
+			var app = new AppRun(server: true, mobileData: mobileData);
 			Assert.True(app.WaitFor(() => Object.FindObjectOfType<SubscriptionPopupWhite>() != null && !SceneManager.IsLoading, 60f));
 			app.Wait(1f);
 			return app;
@@ -206,6 +206,19 @@ namespace Game.Tests
 			Assert.False(next);
 			Type(right);
 			Assert.True(next);
+		}
+
+		// On mobile data the offer buys in one click behind the waiting popup; the carrier's failure closes it and the flow falls back to the phone number.
+		[Fact]
+		public void Offer_on_mobile_data_buys_in_one_click_and_falls_back_to_the_phone_number_unpaid()
+		{
+			using var app = World(mobileData: true);
+			Shell.Tap(Popup<SubscriptionPopupWhite>()._singleButton.gameObject);
+			Assert.NotNull(Object.FindObjectOfType<WaitingPopup>());
+			app.Wait(1f);
+			Assert.Null(Object.FindObjectOfType<WaitingPopup>());
+			Assert.NotNull(Object.FindObjectOfType<CarrierBillingPhoneInputBluePopup>());
+			Assert.False(SubscriptionManager.Instance.Subscribed);
 		}
 	}
 }
