@@ -1,5 +1,6 @@
 // The console: typed commands stand in for the phone's screen, touches and keys (GUIDE.md "The console").
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -19,7 +20,8 @@ namespace Host
 		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 		static GameObject _pressed;
 		static Vector3 _at;
-		static bool _dragged;
+		static Vector2 _finger;
+		static bool _down, _dragged;
 
 		// Runs commands until the end of input, `quit` or Application.Quit, then sends OnApplicationQuit.
 		public static void Run(TextReader input)
@@ -49,9 +51,9 @@ namespace Host
 				case "press": Press(Find(arg)); Frames(1); break;
 				case "release": Release(Find(arg)); Frames(1); break;
 				case "drag": Drag(Find(string.Join(' ', a.SkipLast(2))), Num(a, a.Length - 2), Num(a, a.Length - 1)); break;
-				case "touch": EngineLoop.TouchDown(new Vector2(Num(a, 0), Num(a, 1))); Frames(1); break;
-				case "move": EngineLoop.TouchMove(new Vector2(Num(a, 0), Num(a, 1))); Frames(1); break;
-				case "lift": EngineLoop.TouchUp(); Frames(1); break;
+				case "touch": TouchDown(new Vector2(Num(a, 0), Num(a, 1))); Frames(1); break;
+				case "move": TouchMove(new Vector2(Num(a, 0), Num(a, 1))); Frames(1); break;
+				case "lift": TouchUp(); Frames(1); break;
 				case "key": EngineLoop.KeyPress(Enum.Parse<KeyCode>(arg, true)); Frames(1); break;
 				case "type": var t = arg.Split(' ', 2); Type(t[0], t.Length > 1 ? t[1] : ""); break;
 				case "open": if (OpenUrl != null) OpenUrl(arg); else Console.WriteLine("no handler for " + arg); break;
@@ -83,18 +85,78 @@ namespace Host
 		}
 
 		#region NGUI events
-		static void Touch(GameObject g, Vector2 delta)
+		// Touches land as a finger would, as NGUI's UICamera delivers them: each camera, the one drawn last first, casts a ray at the screen point into
+		// the colliders on the layers it draws, and the first collider met takes the events.
+		static IEnumerable<(Camera cam, Ray ray, RaycastHit[] hits)> Rays(Vector2 pos) => Camera.allCameras.OrderByDescending(c => c.depth)
+			.Select(c => { var ray = c.ScreenPointToRay(pos); return (c, ray, Physics.RaycastAll(ray, c.farClipPlane - c.nearClipPlane, c.cullingMask)); });
+
+		// The front-most enabled collider's object at a screen point, and where the ray met it.
+		static (GameObject, Vector3) Under(Vector2 pos) => Rays(pos).Where(r => r.hits.Length > 0).Select(r => (r.hits[0].collider.gameObject, r.hits[0].point)).FirstOrDefault();
+
+		// What takes a finger on G (at AT, in its own units from its centre) at its screen point, as the camera that draws G's layer shows it: G, unless a collider
+		// meets the ray in front of it (on a camera drawn above G's, or nearer on the same one; G without a collider of its own is met at its point). A disabled
+		// collider lets the finger through to what lies behind it, if anything; then and when another object takes it, one line `[blocked] NAME by OTHER`.
+		static GameObject Target(GameObject g, Vector3 at, bool quiet, out Vector2 pos)
 		{
-			var cam = g.GetComponentInParent<Camera>() ?? Camera.main;
-			Vector2 pos = cam != null ? cam.WorldToScreenPoint(g.transform.position) : new Vector2(Screen.width / 2f, Screen.height / 2f);
+			var point = g.transform.TransformPoint(at);
+			var own = g.GetComponents<Collider>();
+			bool through = own.Length > 0 && own.All(c => !c.enabled);
+			pos = ScreenPoint(g, point, out var home);
+			GameObject taker = through ? null : g;
+			if (home != null)
+				foreach (var (cam, ray, hits) in Rays(pos).Where(r => through || r.cam == home || r.cam.depth > home.depth))
+				{
+					if (hits.Length == 0) continue;
+					float mine = cam != home || through ? float.PositiveInfinity
+						: hits.Where(h => h.collider.gameObject == g).Select(h => h.distance).DefaultIfEmpty(Vector3.Dot(point - ray.origin, ray.direction)).First();
+					if (hits[0].distance < mine - 1e-4f) taker = hits[0].collider.gameObject;
+					break;
+				}
+			if (taker != g && !quiet) Console.WriteLine("[blocked] " + g.name + " by " + (taker != null ? taker.name : "nothing"));
+			return taker;
+		}
+
+		// Where the world POINT on G is on the screen, as the camera that draws G's layer (HOME) shows it.
+		static Vector2 ScreenPoint(GameObject g, Vector3 point, out Camera home)
+		{
+			home = NGUITools.FindCameraForLayer(g.layer);
+			return home != null ? home.WorldToScreenPoint(point) : new Vector2(Screen.width / 2f, Screen.height / 2f);
+		}
+
+		// The touch that UICamera delivers: its screen point, its movement, the object under it and where the finger met it.
+		static void Touch(GameObject over, Vector2 pos, Vector2 delta, Vector3 point)
+		{
 			var t = UICamera.currentTouch ??= new UICamera.MouseOrTouch();
 			t.lastPos = t.pos;
-			t.pos = pos + delta;
+			t.pos = pos;
 			t.delta = delta;
 			t.totalDelta += delta;
-			t.current = g;
-			UICamera.lastTouchPosition = t.pos;
-			UICamera.lastHit = new RaycastHit { point = g.transform.TransformPoint(_at), collider = g.GetComponent<Collider>(), normal = Vector3.back };
+			t.current = over;
+			UICamera.lastTouchPosition = pos;
+			UICamera.lastHit = new RaycastHit { point = point, collider = over != null ? over.GetComponent<Collider>() : null, normal = Vector3.back };
+		}
+
+		// The finger goes down on OVER (none: on nothing): OnPress(true).
+		static void Down(GameObject over, Vector2 pos, Vector3 point)
+		{
+			UICamera.currentTouch = null;
+			Touch(over, pos, Vector2.zero, point);
+			UICamera.currentTouch.pressed = _pressed = over;
+			_down = true;
+			_dragged = false;
+			if (over != null) over.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		}
+
+		// The finger comes up over OVER: OnPress(false) to what it held (without a press, to OVER), and a click when it comes up on that, without a drag.
+		static void Up(GameObject over, Vector2 pos, Vector3 point)
+		{
+			Touch(over, pos, Vector2.zero, point);
+			var held = _down ? _pressed : over;
+			if (held != null) held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			if (_down && held != null && held == over && !_dragged) held.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			_pressed = null;
+			_down = false;
+			UICamera.currentTouch.pressed = null;
 		}
 
 		// DX, DY: where on the object the finger lands, in its own units (pixels for a widget) from its centre; it is the hit point (UICamera.lastHit).
@@ -102,24 +164,17 @@ namespace Host
 		public static void Press(GameObject g, float dx = 0f, float dy = 0f)
 		{
 			_at = new Vector3(dx, dy, 0f);
-			UICamera.currentTouch = null;
-			Touch(g, Vector2.zero);
-			UICamera.currentTouch.pressed = _pressed = g;
-			_dragged = false;
-			EngineLoop.MousePosition = UICamera.currentTouch.pos;
+			Down(Target(g, _at, false, out var pos), pos, g.transform.TransformPoint(_at));
+			EngineLoop.MousePosition = pos;
 			EngineLoop.MouseButton(0, true);
-			g.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// Releasing where it was pressed, without a drag, is a click.
 		public static void Release(GameObject g)
 		{
-			Touch(g, Vector2.zero);
+			var over = Target(g, _at, _down, out var pos);
 			EngineLoop.MouseButton(0, false);
-			g.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			if (g == _pressed && !_dragged) g.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-			_pressed = null;
-			if (UICamera.currentTouch != null) UICamera.currentTouch.pressed = null;
+			Up(over, pos, g.transform.TransformPoint(_at));
 		}
 
 		public static void Tap(GameObject g, float dx = 0f, float dy = 0f)
@@ -130,24 +185,49 @@ namespace Host
 			Frames(1);
 		}
 
-		// Press, a few OnDrag steps that add up to (dx, dy) screen pixels (a scroll view above the object moves with them), release.
+		// Press, a few OnDrag steps that add up to (dx, dy) screen pixels (a scroll view above the pressed object moves with them), release.
 		public static void Drag(GameObject g, float dx, float dy, int steps = 5)
 		{
 			Press(g);
-			var scroll = g.GetComponentInParent<UIScrollView>();
+			var held = _pressed;
+			var scroll = held != null ? held.GetComponentInParent<UIScrollView>() : null;
 			for (int i = 0; i < steps; i++)
 			{
 				Frames(1);
 				var d = new Vector2(dx, dy) / steps;
-				Touch(g, d);
+				var point = g.transform.TransformPoint(_at);
+				Touch(held, ScreenPoint(g, point, out _) + d, d, point);
 				EngineLoop.MousePosition += new Vector3(d.x, d.y, 0f);
 				_dragged = true;
-				g.SendMessage("OnDrag", d, SendMessageOptions.DontRequireReceiver);
+				if (held != null) held.SendMessage("OnDrag", d, SendMessageOptions.DontRequireReceiver);
 				if (scroll != null) scroll.Drag();
 			}
 			Frames(1);
 			Release(g);
 			Frames(1);
+		}
+
+		// A finger on the screen (`touch`, `move`, `lift`): Input's touch, and UICamera's OnPress and OnClick to the front-most collider under it.
+		public static void TouchDown(Vector2 pos)
+		{
+			EngineLoop.TouchDown(_finger = pos);
+			var (over, point) = Under(pos);
+			Down(over, pos, point);
+		}
+
+		public static void TouchMove(Vector2 pos)
+		{
+			EngineLoop.TouchMove(pos);
+			if (_down) Touch(_pressed, pos, pos - _finger, UICamera.lastHit.point);
+			_dragged = true;
+			_finger = pos;
+		}
+
+		public static void TouchUp()
+		{
+			EngineLoop.TouchUp();
+			var (over, point) = Under(_finger);
+			Up(over, _finger, point);
 		}
 		#endregion
 

@@ -37,6 +37,9 @@ namespace Host
 			var windows = Manager<WindowsManager>();
 			windows._camera = Scenes.Camera(windows.gameObject);
 			windows._camera.tag = "Untagged";
+			// The popups' camera draws their layer over the scenes' cameras; SceneManager's startup camera draws under those.
+			windows._camera.cullingMask = 1 << Popups.Layer;
+			windows._camera.depth = 1f;
 			Popups.Build(windows);
 
 			var scenes = Manager<SceneManager>();
@@ -49,6 +52,7 @@ namespace Host
 				return g;
 			}).GetComponent<FadeController>();
 			scenes._camera = Scenes.Camera(scenes.gameObject);
+			scenes._camera.depth = -1f;
 			scenes._verboseMode = true;
 
 			var startup = Manager<ApplicationStartup>();

@@ -148,6 +148,7 @@ namespace Host
 			count._carouselController = carousel;
 			count._inputBlocker = Scenes.Add<BoxCollider>(count.gameObject, "InputBlocker").gameObject;
 			count._inputBlocker.GetComponent<BoxCollider>().size = new Vector3(1280f, 800f, 1f);
+			count._inputBlocker.transform.localPosition = new Vector3(0f, 0f, -1f);
 			count._inputBlocker.SetActive(false);
 			(count._number3Scale, count._number3Alpha) = Number(count, 3);
 			(count._number2Scale, count._number2Alpha) = Number(count, 2);

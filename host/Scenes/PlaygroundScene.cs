@@ -31,7 +31,9 @@ namespace Host
 			hub._backButton._sprite = Tappable(hub._backButton.gameObject, "back");
 			hub._minigameButtons = Games.Select((g, i) => Button(ui, g, -450f + 300f * (i % 4), 120f - 280f * (i / 4))).ToArray();
 
+			// The decorations stand a unit behind the UI.
 			var aquarium = Scenes.Add<AquariumController>(root, "Aquarium", -0.6f, -0.6f);
+			aquarium.transform.localPosition += Vector3.forward;
 			Tappable(aquarium.gameObject, "aquarium");
 			var fish = Scenes.Sprite(aquarium.gameObject, "Fish", "fish").gameObject;
 			fish.AddComponent<FishJumpSoundController>();
@@ -92,6 +94,7 @@ namespace Host
 		static SkeletonAnimation Spine(GameObject parent, string name, string first, bool loop, float x, float y, params (string name, float seconds)[] animations)
 		{
 			var s = Scenes.Add<SkeletonAnimation>(parent, name, x, y);
+			s.transform.localPosition += Vector3.forward;
 			s.gameObject.AddComponent<BoxCollider>();
 			s.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
 			foreach (var (n, d) in animations) s.skeletonDataAsset.durations[n] = d;

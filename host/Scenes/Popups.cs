@@ -11,6 +11,8 @@ namespace Host
 	public static class Popups
 	{
 		static readonly Assembly Game = typeof(WindowsManager).Assembly;
+		// The layer of the popups, which WindowsManager's camera alone draws.
+		public const int Layer = 8;
 
 		static readonly Type[] SettingsItems = { typeof(ListItemAutoRepeat), typeof(ListItemBabyMode), typeof(ListItemInternetStream), typeof(ListItemVideoQuality), typeof(ListItemNotification),
 			typeof(ListItemFreeSpace), typeof(ListItemDataUsage), typeof(ListItemTermsAndConditions), typeof(ListItemQualification), typeof(ListItemSupport), typeof(ListItemPromocodeScreen),
@@ -18,7 +20,13 @@ namespace Host
 
 		public static void Build(WindowsManager w)
 		{
-			w._windowWrapperPrefab = Popup<WindowWrapper>("WindowWrapper").GetComponent<WindowWrapper>();
+			// The wrapper's collider covers the screen behind its popup (its scale is the camera's orthographic size).
+			w._windowWrapperPrefab = Popup<WindowWrapper>("WindowWrapper", p =>
+			{
+				var box = p.gameObject.AddComponent<BoxCollider>();
+				box.size = new Vector3(4f, 4f, 1f);
+				p._collider = box;
+			}).GetComponent<WindowWrapper>();
 			w._subscriptionPopupWhitePrefab = Subscription<SubscriptionPopupWhite, SubscriptionButtonWhite>("SubscriptionPopupWhite");
 			w._subscriptionPopupPurplePrefab = Subscription<SubscriptionPopupPurple, SubscriptionButtonPurple>("SubscriptionPopupPurple");
 			w._subscriptionPopupOrangePrefab = Subscription<SubscriptionPopupOrange, SubscriptionButtonOrange>("SubscriptionPopupOrange");
@@ -66,10 +74,10 @@ namespace Host
 			SubscriptionPopups.Build(w);
 		}
 
-		// A prefab whose root holds a panel and the popup; SETUP places what the fields alone don't tell, then every field still empty is filled.
+		// A prefab on the popups' layer whose root holds a panel and the popup; SETUP places what the fields alone don't tell, then every field still empty is filled.
 		static GameObject Popup<T>(string name, Action<T> setup = null) where T : Component => EngineLoop.Prefab(() =>
 		{
-			var g = new GameObject(name);
+			var g = new GameObject(name) { layer = Layer };
 			g.AddComponent<UIPanel>();
 			var p = g.AddComponent<T>();
 			setup?.Invoke(p);

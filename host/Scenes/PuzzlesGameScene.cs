@@ -75,7 +75,9 @@ namespace Host
 				return ant;
 			}).ToArray();
 
+			// The input blocker stands in front of the hub and the board.
 			game._inputBlocker = Scenes.Child(ui, "InputBlocker");
+			game._inputBlocker.transform.localPosition = new Vector3(0f, 0f, -1f);
 			game._inputBlocker.AddComponent<BoxCollider>().size = new Vector3(1366f, 768f, 1f);
 		}
 

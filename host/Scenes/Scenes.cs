@@ -62,9 +62,10 @@ namespace Host
 			return ui;
 		}
 
+		// A child on its parent's layer, as NGUI adds one.
 		public static GameObject Child(GameObject parent, string name, float x = 0f, float y = 0f)
 		{
-			var g = new GameObject(name);
+			var g = new GameObject(name) { layer = parent.layer };
 			g.transform.SetParent(parent.transform, false);
 			g.transform.localPosition = new Vector3(x, y, 0f);
 			return g;
@@ -72,11 +73,14 @@ namespace Host
 
 		public static T Add<T>(GameObject parent, string name, float x = 0f, float y = 0f) where T : Component => Child(parent, name, x, y).AddComponent<T>();
 
+		// A scene's camera, as NGUI sets up a UI camera (its view starts 10 units behind it); it draws every layer but the popups'.
 		public static Camera Camera(GameObject parent, string name = "Camera")
 		{
 			var c = Add<Camera>(parent, name);
 			c.tag = "MainCamera";
 			c.orthographic = true;
+			c.nearClipPlane = -10f;
+			c.cullingMask = ~(1 << Popups.Layer);
 			return c;
 		}
 

@@ -18,7 +18,7 @@ namespace Host
 			return null;
 		});
 
-		// Digits 1-9 and 0 in rows of three, then the delete key (an empty input).
+		// Digits 1-9 and 0 in rows of three, then the delete key (an empty input), each a button with its collider.
 		static void Keypad(GameObject keyboard, Key.KeyboardMode mode, UILabel hint, System.Action<Key> labels)
 		{
 			var panel = keyboard.GetComponentInParent<UIPanel>();
@@ -30,6 +30,7 @@ namespace Host
 				k._input = input;
 				k._panel = panel;
 				k._hint = hint;
+				k.gameObject.AddComponent<BoxCollider>();
 				k._buttonLabel = Scenes.Label(k.gameObject, "Label", 0f, 0f, input == "" ? "<" : input);
 				k._normal = Scenes.Sprite(k.gameObject, "Normal", "key_normal");
 				k._pressed = Scenes.Sprite(k.gameObject, "Pressed", "key_pressed");

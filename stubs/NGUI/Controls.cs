@@ -1,6 +1,7 @@
 // Stand-in for the NGUI UI kit: controls (UIScrollView, UIGrid, UIInput, UISlider, UIToggle, UIImageButton), UICamera, NGUITools and EventDelegate.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -289,6 +290,9 @@ public static class NGUITools
 	}
 
 	public static void MarkParentAsChanged(GameObject go) { }
+
+	// The camera that draws LAYER: of the enabled cameras whose culling mask holds it, the one drawn last (highest depth).
+	public static Camera FindCameraForLayer(int layer) => Camera.allCameras.Where(c => (c.cullingMask & 1 << layer) != 0).OrderByDescending(c => c.depth).FirstOrDefault();
 }
 
 [Serializable]

@@ -136,14 +136,25 @@ public class UIAnchor : MonoBehaviour
 
 	public void forceUpdate() => Update();
 
+	// Under a UIRoot: at that side of the root's area; else at that side of the screen as the camera that draws this layer shows it.
 	void Update()
 	{
 		var root = GetComponentInParent<UIRoot>();
-		float h = root != null ? root.activeHeight : Screen.height, w = h * Screen.width / Screen.height, px = h / Screen.height;
+		var cam = root == null ? NGUITools.FindCameraForLayer(gameObject.layer) : null;
 		float ax = side == Side.BottomLeft || side == Side.Left || side == Side.TopLeft ? 0f : side == Side.TopRight || side == Side.Right || side == Side.BottomRight ? 1f : 0.5f;
 		float ay = side == Side.BottomLeft || side == Side.Bottom || side == Side.BottomRight ? 0f : side == Side.TopLeft || side == Side.Top || side == Side.TopRight ? 1f : 0.5f;
-		var p = new Vector3((ax - 0.5f + relativeOffset.x) * w + pixelOffset.x * px, (ay - 0.5f + relativeOffset.y) * h + pixelOffset.y * px, 0f);
-		if (root != null) p = root.transform.TransformPoint(p);
+		Vector3 p;
+		if (cam != null)
+		{
+			var r = cam.pixelRect;
+			p = cam.ScreenToWorldPoint(new Vector3(r.x + (ax + relativeOffset.x) * r.width + pixelOffset.x, r.y + (ay + relativeOffset.y) * r.height + pixelOffset.y, cam.WorldToScreenPoint(transform.position).z));
+		}
+		else
+		{
+			float h = root != null ? root.activeHeight : Screen.height, w = h * Screen.width / Screen.height, px = h / Screen.height;
+			p = new Vector3((ax - 0.5f + relativeOffset.x) * w + pixelOffset.x * px, (ay - 0.5f + relativeOffset.y) * h + pixelOffset.y * px, 0f);
+			if (root != null) p = root.transform.TransformPoint(p);
+		}
 		p.z = transform.position.z;
 		transform.position = p;
 		if (runOnlyOnce) enabled = false;

@@ -65,6 +65,17 @@ namespace Game.Tests
 			Wait(0.3f);
 		}
 
+		// Once the World has started, closes the offers that it opens with in MX (the subscription offer over the app's own) by their buttons when they
+		// have come in, as a user does: they block the screen.
+		public void CloseOffers()
+		{
+			Assert.True(WaitFor(Syvelix.BravaVo.WorldManager.WorldStarted, 90f));
+			Wait(1f);
+			var buttons = UnityEngine.Object.FindObjectsOfType<SubscriptionPopup>().Select(p => p._closeButton).Concat(UnityEngine.Object.FindObjectsOfType<BravaVoPopup>().Select(p => p._backButton)).ToArray();
+			foreach (var b in buttons) Shell.Tap(b.gameObject);
+			if (buttons.Length > 0) Wait(1f);
+		}
+
 		public bool WaitFor(Func<bool> done, float seconds)
 		{
 			for (float t = 0f; t < seconds; t += 0.5f)

@@ -15,6 +15,7 @@ namespace Game.Tests
 		static void Open(AppRun app, Category scene)
 		{
 			Assert.True(app.WaitFor(() => Object.FindObjectOfType<Syvelix.BravaVo.WorldManager>() != null && Object.FindObjectOfType<ParachuteController>() == null && !SceneManager.IsLoading, 90f));
+			app.CloseOffers();
 			BundlesManager.Instance.Load(scene);
 			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(scene), 90f));
 			PianoTests.Open(app, scene, Category.World);

@@ -178,5 +178,24 @@ namespace Game.Tests
 			Shell.Execute("key Escape");
 			Assert.Equal(1, Playing("Back"));
 		}
+
+		// As on a phone, one finger sounds and lights the key (Input) and takes its note (UICamera's OnPress); the song button is at (1200, 600).
+		[Fact]
+		public void MagicPiano_song_played_with_the_finger_alone_sounds_each_key_to_its_end()
+		{
+			using var app = new AppRun();
+			Open(app, Category.MagicPianoGame);
+			Shell.Execute("touch 1200 600");
+			Shell.Execute("lift");
+			for (int i = 0; i < 7; i++)
+			{
+				Assert.True(app.WaitFor(() => Notes().Length > 0, 5f));
+				Shell.Execute("touch " + (100 + 180 * i) + " 180");
+				Assert.Equal(1, Playing("Piano" + "CDEFGAB"[i]));
+				Shell.Execute("lift");
+			}
+			Assert.Empty(Notes());
+			Assert.Equal(1, Playing("SongEnded"));
+		}
 	}
 }

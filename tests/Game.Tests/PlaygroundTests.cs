@@ -32,6 +32,7 @@ namespace Game.Tests
 			var app = new AppRun(server: true, country: country, content: dir);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "World" && !SceneManager.IsLoading && Object.FindObjectOfType<ParachuteController>() == null && BundlesManager.Instance.IsPlaygroundBundleReady(), 90f));
 			app.Wait(1f);
+			app.CloseOffers();
 			Shell.Tap(Object.FindObjectOfType<PlaygroundWagonController>().gameObject);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "Playground" && !SceneManager.IsLoading, 10f));
 			app.Wait(1f);

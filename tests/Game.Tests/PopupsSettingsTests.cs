@@ -38,12 +38,13 @@ namespace Game.Tests
 			return app;
 		}
 
-		// The World after its intro (as in a new process), its parents' tab on screen.
+		// The World after its intro (as in a new process) and its offers, its parents' tab on screen.
 		static AppRun World()
 		{
 			SceneStateUtils.SetSceneState("intro_started", false);
 			var app = new AppRun(server: true);
 			Assert.True(app.WaitFor(() => GameObject.Find("SettingsButton") != null, 60f));
+			app.CloseOffers();
 			return app;
 		}
 
@@ -204,6 +205,20 @@ namespace Game.Tests
 			Assert.All(sources, a => Assert.True(a.mute));
 			Tap("VolumeButton");
 			Assert.All(sources, a => Assert.False(a.mute));
+		}
+
+		[Fact]
+		public void Tap_on_the_World_behind_the_free_space_question_is_blocked()
+		{
+			using var app = World();
+			Tap("SettingsButton");
+			app.Wait(1f);
+			Tap("FreeSpace/Button");
+			app.Wait(1f);
+			var printed = Output(() => { Tap("SettingsButton"); app.Wait(1f); });
+			Assert.Contains("[blocked] SettingsButton by WindowWrapper(Clone)", printed);
+			Assert.Single(Object.FindObjectsOfType<SettingsScreen>());
+			Assert.NotNull(Object.FindObjectOfType<AlertPopup>());
 		}
 	}
 }

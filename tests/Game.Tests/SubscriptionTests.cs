@@ -29,6 +29,7 @@ namespace Game.Tests
 
 		static void EnterBear(AppRun app)
 		{
+			app.CloseOffers();
 			Shell.Tap(Object.FindObjectsOfType<VideoWagonController>().First(w => w.WagonId == "bear").gameObject);
 			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "VideoWagon" && !SceneManager.IsLoading, 30f));
 			app.Wait(2f);
@@ -40,7 +41,6 @@ namespace Game.Tests
 		public void Locked_video_tap_shows_the_subscription_offer_and_stays_locked()
 		{
 			using var app = World();
-			Shell.Tap(Popup<SubscriptionPopupWhite>()._closeButton.gameObject);
 			EnterBear(app);
 			Assert.Null(Object.FindObjectOfType<SubscriptionPopupWhite>());
 			Shell.Tap(Box(2).gameObject);

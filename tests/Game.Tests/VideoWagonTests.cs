@@ -39,7 +39,10 @@ namespace Game.Tests
 			Assert.True(app.WaitFor(() =>
 			{
 				if (Scene == "World" && !SceneManager.IsLoading)
+				{
+					app.CloseOffers();
 					Shell.Tap(Object.FindObjectsOfType<VideoWagonController>().First(w => w.WagonId == id).gameObject);
+				}
 				app.Wait(1.5f);
 				return Scene == "VideoWagon";
 			}, 120f));
