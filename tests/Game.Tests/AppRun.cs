@@ -17,7 +17,7 @@ namespace Game.Tests
 		ContentServer _server;
 		static System.Collections.Generic.List<(FieldInfo, object)> _initial;
 
-		public AppRun(bool server = false, string country = "MX", bool offline = false, Action<string> content = null)
+		public AppRun(bool server = false, string country = "MX", bool offline = false, Action<string> content = null, bool mobileData = false, string link = null)
 		{
 			EngineLoop.Reset();
 			// A phone starts each run in a new process: src's statics start over from their first values (the plugin
@@ -32,6 +32,8 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("APP_DATA", Data);
 			Environment.SetEnvironmentVariable("APP_COUNTRY", country);
 			Environment.SetEnvironmentVariable("APP_OFFLINE", offline ? "1" : null);
+			Environment.SetEnvironmentVariable("APP_MOBILE_DATA", mobileData ? "1" : null);
+			Environment.SetEnvironmentVariable("APP_LINK", link);
 			Environment.SetEnvironmentVariable("APP_SERVER", null);
 			if (server || content != null)
 			{
@@ -75,6 +77,17 @@ namespace Game.Tests
 			Wait(0.2f);
 			Bundled(() => SceneManager.Instance.LoadScene(scene, false));
 			Wait(0.3f);
+		}
+
+		// Once the World has started, closes the offers that it opens with in MX (the subscription offer over the app's own) by their buttons when they
+		// have come in, as a user does: they block the screen.
+		public void CloseOffers()
+		{
+			Assert.True(WaitFor(Syvelix.BravaVo.WorldManager.WorldStarted, 90f));
+			Wait(1f);
+			var buttons = UnityEngine.Object.FindObjectsOfType<SubscriptionPopup>().Select(p => p._closeButton).Concat(UnityEngine.Object.FindObjectsOfType<BravaVoPopup>().Select(p => p._backButton)).ToArray();
+			foreach (var b in buttons) Shell.Tap(b.gameObject);
+			if (buttons.Length > 0) Wait(1f);
 		}
 
 		public bool WaitFor(Func<bool> done, float seconds)
