@@ -25,13 +25,11 @@ namespace Game.Tests
 		// From the World, a tap on the character's wagon until its shelf is up.
 		static WagonManager Enter(AppRun app, string id)
 		{
+			app.CloseOffers();
 			Assert.True(app.WaitFor(() =>
 			{
 				if (Scene == "World" && !SceneManager.IsLoading)
-				{
-					app.CloseOffers();
 					Shell.Tap(Object.FindObjectsOfType<VideoWagonController>().First(w => w.WagonId == id).gameObject);
-				}
 				app.Wait(1.5f);
 				return Scene == "VideoWagon";
 			}, 120f));
