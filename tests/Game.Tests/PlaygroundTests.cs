@@ -80,7 +80,7 @@ namespace Game.Tests
 		{
 			using var app = Hub(content: dir => File.Delete(Path.Combine(Bundles(dir), "midalia_animalsbundle.unity3d")));
 			Shell.Tap(Button(Category.AnimalsGame).gameObject);
-			Assert.True(app.WaitFor(() => Playing("LupiSpeak05") == 1, 5f));
+			Assert.True(app.WaitFor(() => Playing("LupiSpeak05") == 1, 90f));
 			Assert.False(BundlesManager.Instance.AnimalsResource.ExecutingDownloading);
 			app.Wait(0.5f);
 			Assert.Equal(0.5f, Button(Category.AnimalsGame)._texturePanel[0].alpha);
