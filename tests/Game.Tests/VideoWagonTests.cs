@@ -16,11 +16,7 @@ namespace Game.Tests
 		static string Scene => SceneManager.Instance.CurrentSceneName;
 
 		// The app on a copy of the server's content whose data FILE has FROM replaced by TO.
-		static AppRun Changed(string file, string from, string to) => new AppRun(content: root =>
-		{
-			var path = Path.Combine(root, "content.example/kids/mx/data", file);
-			File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
-		});
+		static AppRun Changed(string file, string from, string to) => new AppRun(content: root => WorldTests.Edit(root, file, from, to));
 
 		// From the World, a tap on the character's wagon until its shelf is up.
 		static WagonManager Enter(AppRun app, string id)

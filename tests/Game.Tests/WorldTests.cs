@@ -165,17 +165,17 @@ namespace Game.Tests
 			Assert.True(app.WaitFor(() => Object.FindObjectOfType<SettingsScreen>() != null, 3f));
 		}
 
-		// Replaces FROM by TO in the main JSON of the content copy at CONTENT.
-		static void Edit(string content, string from, string to)
+		// Replaces FROM by TO in the data FILE (the main JSON, a character's) of the content copy at CONTENT.
+		internal static void Edit(string content, string file, string from, string to)
 		{
-			string main = Path.Combine(content, "content.example/kids/mx/data/bravavo_main.json");
-			File.WriteAllText(main, File.ReadAllText(main).Replace(from, to));
+			string path = Path.Combine(content, "content.example/kids/mx/data", file);
+			File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
 		}
 
 		[Fact]
 		public void Wagons_show_the_image_when_downloaded_and_the_retry_button_when_it_fails()
 		{
-			using var app = World(content => Edit(content, "images/bear.png", "images/none.png"));
+			using var app = World(content => Edit(content, "bravavo_main.json", "images/bear.png", "images/none.png"));
 			VideoWagonController bear = Wagon("bear"), fox = Wagon("fox");
 			Assert.True(app.WaitFor(() => fox._spinObject == null && !bear._spinObject.renderer.enabled, 90f));
 			Assert.Equal("fox", fox._imageObject.renderer.material.mainTexture.name);
@@ -203,7 +203,7 @@ namespace Game.Tests
 			string content = null;
 			using var app = World(c => content = c);
 			Assert.Equal(new[] { "bear", "fox" }, Object.FindObjectsOfType<VideoWagonController>().Select(w => w.WagonId).OrderBy(i => i));
-			Edit(content, "\"id\": \"fox\"", "\"id\": \"owl\"");
+			Edit(content, "bravavo_main.json", "\"id\": \"fox\"", "\"id\": \"owl\"");
 			PlayerPrefs.SetString("LastUpdateCheckInTicks", DateTime.Now.AddMinutes(-31).Ticks.ToString());
 
 			var bear = Wagon("bear");
