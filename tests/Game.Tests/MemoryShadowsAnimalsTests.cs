@@ -138,7 +138,7 @@ namespace Game.Tests
 		public void AnimalsGame_tap_shows_the_next_photo_with_its_sound_and_closes_at_its_end_or_on_a_tap()
 		{
 			using var app = new AppRun(server: true);
-			Assert.True(app.WaitFor(() => BundlesManager.Instance.AnimalsResource != null, 90f));
+			app.CloseOffers();
 			BundlesManager.Instance.Load(Category.AnimalsGame);
 			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(Category.AnimalsGame), 90f));
 			Open(app, Category.AnimalsGame, "World");

@@ -20,10 +20,11 @@ namespace Game.Tests
 		static bool Near(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-3f;
 
 		#region Puzzles
-		// The app on the content server in World, with the puzzles resource bundle downloaded as the Playground's button has it, then the game.
+		// The app on the content server in World once it has started (its start unloads the resource bundles), with the puzzles resource bundle
+		// downloaded as the Playground's button has it, then the game.
 		static PuzzlesGameController Puzzles(AppRun app)
 		{
-			Assert.True(app.WaitFor(() => SceneManager.Instance.CurrentSceneName == "World" && !SceneManager.IsLoading, 60f));
+			app.CloseOffers();
 			BundlesManager.Instance.Load(Category.PuzzlesGame);
 			Assert.True(app.WaitFor(() => BundlesManager.Instance.IsResourcesBundleReady(Category.PuzzlesGame), 90f));
 			Open(app, Category.PuzzlesGame);
