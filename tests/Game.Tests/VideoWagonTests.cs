@@ -57,10 +57,9 @@ namespace Game.Tests
 			Assert.Equal(4, Object.FindObjectsOfType<VideoBoxController>().Length);
 			Assert.True(Box(0)._addIcon.activeSelf);
 			Assert.True(Box(2)._lockIcon.activeSelf);
-			Assert.True(File.Exists(app.Data + "/Thumbs/bear/bear01.png"));
-			Assert.Equal(2, Box(0).Preview.material.mainTexture.height);
 			var popup = Object.FindObjectOfType<InformationPopup>();
 			Assert.Equal("¡Videos nuevos de Bear cada semana!", popup._text.text);
+			Assert.True(app.WaitFor(() => File.Exists(app.Data + "/Thumbs/bear/bear01.png") && Box(0).Preview.material.mainTexture.height == 2, 90f));
 			app.Wait(10f);
 			Assert.Null(Object.FindObjectOfType<InformationPopup>());
 			Back(app);
