@@ -50,10 +50,10 @@ public class AutoResizeButton : MonoBehaviour
 	#region Implementation Details
 	private void Resize(){
 		float newWidth = this._text.width * this._text.relativeSize.x * this._text.transform.localScale.x + this._marginSize;
+		this._center.width = (int)newWidth;
 		float squareScaleX = this._center.width * this._center.relativeSize.x  * this._center.transform.localScale.x;
 		float squareScaleY = this._center.height * this._center.relativeSize.y * this._center.transform.localScale.y;
 		Vector3 auxVector = this._center.transform.localScale;
-		this._center.width = (int)newWidth;
 		this._width = squareScaleX;
 		this._collider.size = new Vector3((float)this._center.width, squareScaleY, 0.01f);
 	}

@@ -70,7 +70,7 @@ public class ScrollableText : MonoBehaviour
 
 	private void VerifyPageChange ()
 	{
-		if (!_panel.IsVisible (_pageList[_currentPage])) {
+		if (_pageList.Count > 0 && !_panel.IsVisible (_pageList[_currentPage])) {
 			if (_currentPage > 0 && _panel.IsVisible (_pageList[_currentPage - 1])) {
 				_currentPage--;
 			}

@@ -149,6 +149,11 @@ namespace Game.Tests
 			Assert.Equal(1, agreed);
 			Assert.Equal(1, PlayerPrefs.GetInt(LegalTextPopup.LegalTextAgreedKey));
 			Assert.Null(Object.FindObjectOfType<LegalTextPopup>());
+
+			Windows._legalTextPopupPrefab.GetComponent<LegalTextPopup>()._legalTextMidaLia = null;
+			Windows.ShowLegalTextConfirmationPopup(null, null);
+			app.Wait(0.5f);
+			Assert.Empty(EngineLoop.Errors);
 		}
 
 		[Fact]
@@ -169,6 +174,15 @@ namespace Game.Tests
 			Assert.Equal(1, yes);
 			Assert.Null(Object.FindObjectOfType<AlertPopup>());
 			Assert.False(WorldManager.BlockDrag || WagonManager.BlockDrag);
+
+			int ok = 0;
+			Windows.ShowAlertPopupOneButton("SettingsMenuItemVideoControlls", "AlertPopupEraseAllVideosMsg", "Yes", () => ok++);
+			app.Wait(1f);
+			var button = Shell.Find("AlertPopupOneButton(Clone)/Button");
+			Shell.Tap(button);
+			Shell.Tap(button);
+			app.Wait(1f);
+			Assert.Equal(1, ok);
 		}
 
 		[Fact]
@@ -193,6 +207,12 @@ namespace Game.Tests
 			app.Wait(2.2f);
 			Assert.Equal(1, ran);
 			Assert.Null(Object.FindObjectOfType<InformationTimerPopup>());
+
+			Windows.ShowInformationPopupWithButton("Hola", "Ver", null, 2f);
+			var button = Object.FindObjectOfType<InformationPopup>()._button;
+			button._text.width = 240;
+			button.SetButtonText("Ver más tarde");
+			Assert.Equal(button._center.width, button.Width);
 		}
 
 		[Fact]
