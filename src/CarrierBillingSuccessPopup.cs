@@ -17,7 +17,7 @@ public class CarrierBillingSuccessPopup : AbstractPopup
         if (_flowTemplate == SubscriptionPopupFlowTemplate.Orange) {
             _title.text = LocationProvider.Instance.GetString("CarrierSubscriptionSuccessTitleOrange");
             _message.text = LocationProvider.Instance.GetString("CarrierSubscriptionSuccessBodyMidaLiaOrange");
-            LocationProvider.Instance.GetString("CarrierSubscriptionSuccessButtonOrange");
+            _submitButtonLabel.text = LocationProvider.Instance.GetString("CarrierSubscriptionSuccessButtonOrange");
         } else {
             _title.text = LocationProvider.Instance.GetString("CarrierSubscriptionSuccessTitle");
             _message.text = LocationProvider.Instance.GetString("CarrierSubscriptionSuccessBodyMidaLia");

@@ -111,6 +111,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void Orange_success_popup_labels_its_button()
+		{
+			using var app = PopupsSettingsTests.App();
+			var success = WindowsManager.Instance.ShowCarrierBillingSuccessPopup(SubscriptionAction.SubscriptionPopupFlowTemplate.Orange);
+			Assert.Equal(Text("CarrierSubscriptionSuccessButtonOrange"), success._submitButtonLabel.text);
+		}
+
+		[Fact]
 		public void Cancel_in_Settings_asks_then_shows_the_carrier_error_and_when_unpaid_opens_the_store_popup()
 		{
 			using var app = PopupsSettingsTests.App();
