@@ -153,7 +153,7 @@ public class Key : MonoBehaviour
 				String ddd = _ddd.text;
 				String phone = _phone.text;
 				
-				if (ddd.Length > 0)
+				if (ddd.Length > 0 || phone.Length > 0)
 				{
 					if (_time >= _startTime && _speedCounter >= _speed) 
 					{
@@ -170,7 +170,7 @@ public class Key : MonoBehaviour
 						
 						ddd = _ddd.text;
 						
-						if (ddd.Length == 0) 
+						if (ddd.Length == 0 && _phone.text.Length == 0) 
 						{
 							_hint.gameObject.SetActiveRecursively(true);
 							_panel.Refresh ();

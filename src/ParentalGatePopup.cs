@@ -24,7 +24,7 @@ public abstract class ParentalGatePopup : AbstractPopup
     
     protected int GetRandomNumber()
     {
-        return UnityEngine.Random.Range (minNumber, maxNumber);
+        return UnityEngine.Random.Range (minNumber, maxNumber + 1);
     }
 
     protected String GetWord(int number)
