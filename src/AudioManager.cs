@@ -65,14 +65,15 @@ public class AudioManager : MonoBehaviour
     // Make sure we remove the singleton reference when destroyed
     private void OnDestroy()
     {
-        _instance = null;
+        if (_instance == this)
+            _instance = null;
     }
 
     // Update is called once per frame
     // it checks if the audio that was playing has stopped playing to notify relevant observers
     private void Update()
     {
-        foreach (AudioSourceData audioSourceData in _playingAudioList)
+        foreach (AudioSourceData audioSourceData in _playingAudioList.ToArray())
         {
             if (!audioSourceData.IsPlaying())
             {
@@ -162,12 +163,12 @@ public class AudioManager : MonoBehaviour
 
     public void StopBackgroundWithFade()
     {
+        StopAllCoroutines();
         StartCoroutine(StopBackgroundWithFade(0f));
     }
 
     private IEnumerator StopBackgroundWithFade(float finalVolume)
     {
-        StopAllCoroutines();
         yield return StartCoroutine(VolumeFadeOut(finalVolume));
         StopBackground();
     }
@@ -349,6 +350,7 @@ public class AudioManager : MonoBehaviour
         }
 
         AudioSource source = this.gameObject.AddComponent<AudioSource>();
+        source.mute = _backgroundAudioSource.mute;
         _dynamicAudioSources.Add(source);
         return source;
     }
@@ -404,6 +406,10 @@ public class AudioManager : MonoBehaviour
 	{
 		_backgroundAudioSource.mute = mute;
 		foreach (var audioSource in _audioSources)
+		{
+			audioSource.mute = mute;
+		}
+		foreach (var audioSource in _dynamicAudioSources)
 		{
 			audioSource.mute = mute;
 		}
