@@ -109,9 +109,10 @@ public class AnalyticsManager:MonoBehaviour
 		
 		TimeSpan diff		= DateTime.Now - lastLogin;
 		
+		_sessionNumber	= PlayerPrefs.GetInt (SESSION_NUMBER, 0);
+		
 		if(diff.TotalSeconds > 300)
 		{
-			_sessionNumber	= PlayerPrefs.GetInt (SESSION_NUMBER, 0);
 			_sessionNumber++;
 			
 			PlayerPrefs.SetInt (SESSION_NUMBER, _sessionNumber);
@@ -390,6 +391,9 @@ public class AnalyticsManager:MonoBehaviour
 		int productMask,
 		bool	resetExtraProperties = true)
 	{
+        if(Application.platform != RuntimePlatform.Android)
+			return;
+
         if ((typeMask & TYPE_MIXPANEL) != 0)
 		{
 			if(resetExtraProperties)
@@ -439,6 +443,9 @@ public class AnalyticsManager:MonoBehaviour
 	
 	public	void LogFlurryTimedEvent(string eventId, Dictionary<string, string> parameters, int productMask)
 	{
+        if(Application.platform != RuntimePlatform.Android)
+			return;
+
         using (AndroidJavaObject hashmap = new AndroidJavaObject ("java.util.HashMap"))
         {
 		    IntPtr putMethodId = AndroidJNIHelper.GetMethodID (hashmap.GetRawClass(), "put", "(Ljava/lang/Object;Ljava/lang/Object;)Ljava/lang/Object;");

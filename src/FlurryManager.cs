@@ -60,6 +60,8 @@ public class FlurryManager : MonoBehaviour {
 			
 			AnalyticsManager.Instance.LogEvent("App opened", v, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA, true);
 		}
+		else
+			Destroy(gameObject);
 		
 		DontDestroyOnLoad(this);
 	}
