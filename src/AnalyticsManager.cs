@@ -132,7 +132,7 @@ public class AnalyticsManager:MonoBehaviour
 		
 		string	characters	= PlayerPrefs.GetString (CHARACTERS_WATCHED, string.Empty);
 		
-		string[]	charactersArray	= characters.Split(new char[] {';'});	
+		string[]	charactersArray	= characters.Split(new char[] {';'}, StringSplitOptions.RemoveEmptyEntries);	
 		
 		foreach(string character in charactersArray)
 			_charactersWatched.Add (character);

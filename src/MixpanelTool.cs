@@ -13,8 +13,8 @@ public class MixpanelTool
         { "ShadowsGame", "Shadows" } };
     public static string ConvertToMixpanelDate(System.DateTime date)
     {
-        string value = date.Year.ToString() + "-" + date.Month.ToString() + "-" + date.Day.ToString() + "T" + date.Hour.ToString() + ":" + date.Minute.ToString() + ":" +
-                       date.Second.ToString();
+        string value = date.Year.ToString() + "-" + date.Month.ToString("00") + "-" + date.Day.ToString("00") + "T" + date.Hour.ToString("00") + ":" + date.Minute.ToString("00") + ":" +
+                       date.Second.ToString("00");
         return value;
     }
 
@@ -101,6 +101,7 @@ public class MixpanelTool
                 extraProperties.Add("video_position", (videoPosition+1).ToString());
             }
             extraProperties.Add("is_new_video", isNewVideo.ToString());
+            extraProperties.Add("video_length", videoLength.ToString());
         }
     }
 
@@ -134,7 +135,7 @@ public class MixpanelTool
         Dictionary<string, string> completed = new Dictionary<string, string>();
         if(UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android)
         {
-            charactersWatched.Remove(string.Empty);
+            charactersWatched = charactersWatched.FindAll(c => c != string.Empty);
         
             completed.Add("hour", System.DateTime.Now.Hour.ToString());
             completed.Add("number_of_videos_watched", numberOfVideosWatched.ToString());
