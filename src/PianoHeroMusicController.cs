@@ -79,6 +79,8 @@ public class PianoHeroMusicController : MonoBehaviour {
         {
             foreach (FallingNote l_note in _fallingNotes)
             {
+                PauseSong -= l_note.GamePaused;
+                UnpauseSong -= l_note.GameResumed;
                 Destroy( l_note.gameObject );
             }
 

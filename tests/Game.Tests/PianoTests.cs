@@ -103,6 +103,7 @@ namespace Game.Tests
 			Shell.Tap(Shell.Find("Piano/Scale"));
 			app.Wait(2f);
 			Assert.Empty(Notes());
+			Assert.Null(Object.FindObjectOfType<PianoHeroMusicController>().PauseSong);
 		}
 
 		[Fact]
