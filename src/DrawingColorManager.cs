@@ -113,6 +113,11 @@ public class DrawingColorManager : MonoBehaviour
 			yield return null;
 		}
 
+		texture.ColorRamp = finalColors;
+		_imagePanel.Refresh();
+		Destroy(originalColors);
+		Destroy(transitionedColors);
+
 		yield return null;
 	}
 	#endregion
