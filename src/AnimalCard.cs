@@ -20,8 +20,7 @@ public class AnimalCard : MonoBehaviour
 
     private void Awake()
     {
-        System.Random rnd = new System.Random();
-        _currentIdx = rnd.Next(1, 6);
+        _currentIdx = UnityEngine.Random.Range(1, 6);
     }
 
     private void OnClick()
