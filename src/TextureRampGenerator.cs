@@ -6,6 +6,7 @@ public class TextureRampGenerator {
 	{
 		Texture2D generatedTextureRamp = new Texture2D(256, 1, TextureFormat.RGB24, false);
 		generatedTextureRamp.filterMode = FilterMode.Point;
+		generatedTextureRamp.wrapMode = TextureWrapMode.Clamp;
 		
 		if(materialToSetGeneratedTexture.ColorRamp != null)
 		{
