@@ -22,6 +22,7 @@ public class LearnToDrawButton : MonoBehaviour {
 				SceneManager.Instance.DontReturnToWorld = true;
 
 				currentActivity.Call("startLearnToDrawActivity", _json);
+				currentActivity.Dispose();
 			}
 		}
 	}
