@@ -229,7 +229,8 @@ public class AntController : MonoBehaviour
 			AudioManager.Instance.Play(GetClickAudioKey());
 		}
 		
-		Run();
+		if (_state != State.None)
+			Run();
 	}
 	
 	public void Stop ()
