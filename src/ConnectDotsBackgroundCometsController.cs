@@ -92,6 +92,7 @@ public class ConnectDotsBackgroundCometsController : MonoBehaviour
 		_currentStartTime = 0;
 		_currentDurationTime = 0;
 		_alphaUp = true;
+		_currentAlpha = 1;
 		_comet.CommetSprite.color = new Color(_comet.CommetSprite.color.r, _comet.CommetSprite.color.g, _comet.CommetSprite.color.b, 1f);
 		_routeGenerated = false;
 	}
