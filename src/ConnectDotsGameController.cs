@@ -276,7 +276,7 @@ public class ConnectDotsGameController : MonoBehaviour, ISceneLifeCycleListener
 				if(_lastDot && magnitude < .1f)
 				{
 					_currentState = DragState.None;
-					lineIndex++;	
+					lineIndex = Mathf.Min(lineIndex + 1, maxPoints - 1);
 					linePoints[lineIndex] = _instatiatedStarController[_levelsSequence[_currentLevelIndex]][GetNextDot()].transform.position;
 					linePoints[lineIndex].z = 1f;
 					
