@@ -39,6 +39,7 @@ public class ImageCaptureController : MonoBehaviour
 			DrawLogo(toSave, _logo);
 
 			StartCoroutine( ScreenshotManager.Save ("BravaVoPhoto", Folder, false, toSave.EncodeToPNG() ) );
+			Destroy(toSave);
 		}
 	}
 
