@@ -91,18 +91,21 @@ public class DownloadManager : MonoBehaviour
 					}
 					else
 					{
+						FileHelper.DeleteFile(filePath);
 						errorHandler.Fire();
 					}
 				}
 				else
 				{
 					Debug.Log("Error: Could not load " + filePath + ". " + www.error);
+					FileHelper.DeleteFile(filePath);
 					errorHandler.Fire();
 				}
 			}
 			catch(Exception e)
 			{
 				Debug.Log("Error: Could not load " + filePath + ". " + e.Message);
+				FileHelper.DeleteFile(filePath);
 				errorHandler.Fire();
 			}
 		}

@@ -187,5 +187,25 @@ namespace Game.Tests
 			}
 			finally { silent.Stop(); }
 		}
+
+		[Fact]
+		public void VideoWagon_thumbnail_that_failed_to_load_is_downloaded_again_on_the_next_visit()
+		{
+			string thumb = null;
+			byte[] good = null;
+			using var app = new AppRun(content: root =>
+			{
+				thumb = Path.Combine(root, "content.example/kids/mx/thumbs/bear01.png");
+				good = File.ReadAllBytes(thumb);
+				File.WriteAllBytes(thumb, new Texture2D(1, 1).EncodeToPNG());
+			});
+			Enter(app, "bear");
+			Assert.True(app.WaitFor(() => Box(1).Preview.mainTexture?.height == 2, 90f));
+			Assert.NotEqual(2, Box(0).Preview.mainTexture?.height);
+			File.WriteAllBytes(thumb, good);
+			Back(app);
+			Enter(app, "bear");
+			Assert.True(app.WaitFor(() => Box(0).Preview.mainTexture?.height == 2, 90f));
+		}
 	}
 }
