@@ -174,7 +174,7 @@ public class HTTPDownloader
 				{
 					memoryStream.Flush();
 					memoryStream.Close();
-					_bytes = memoryStream.GetBuffer();
+					_bytes = memoryStream.ToArray();
 				}
 
 				responseStream.Close();

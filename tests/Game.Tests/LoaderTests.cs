@@ -28,6 +28,7 @@ namespace Game.Tests
 			Assert.Contains(message._messageLabel.text, Enumerable.Range(1, 7).Select(n => Text("LoadingMessage" + n)));
 			Assert.True(app.WaitFor(InWorld, 60f));
 			Assert.True(BundlesManager.Instance.IsSceneBundleReady(SceneData.SceneCategory.World));
+			Assert.DoesNotContain('\0', File.ReadAllText(app.Data + "/ZipsProperties/midaliamxZipsProperties.json"));
 			Assert.Equal("MX", LocationProvider.Instance.LocationCode);
 			// The super properties wait for the processed scenario, then are registered with the install date (for this build's product).
 			var analytics = AnalyticsManager.Instance;

@@ -25,7 +25,7 @@ namespace Syvelix.BravaVo
 		}
 
 		// Gzip data (it starts with 1F 8B) is inflated; anything else is read as UTF-8, without
-		// the unused zero bytes that may end the downloader's buffer.
+		// any zero bytes that end it.
 		public static string DecompressJsonIfNeeded(byte[] bytes)
 		{
 			bool gzip = bytes.Length > 1 && bytes[0] == 0x1F && bytes[1] == 0x8B;
