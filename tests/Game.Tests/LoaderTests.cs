@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Host;
+using ICSharpCode.SharpZipLib.Checksum;
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +48,23 @@ namespace Game.Tests
 			EngineLoop.Reset();
 			App.Start();
 			Assert.True(app.WaitFor(InWorld, 60f));
+		}
+
+		[Fact]
+		public void Loader_on_a_second_run_downloads_a_World_bundle_newer_than_the_cached_one()
+		{
+			string root = null;
+			using var app = new AppRun(content: r => root = r);
+			Assert.True(app.WaitFor(() => InWorld() && !SceneManager.IsLoading, 60f));
+			string bundle = Path.Combine(root, WorldFolder, "midaliaWorld.unity3d");
+			File.AppendAllText(bundle, "asset Fresh\n");
+			var crc = new Crc32();
+			crc.Update(File.ReadAllBytes(bundle));
+			File.WriteAllText(Path.Combine(root, WorldFolder, "midaliaWorld.json"), "{\"version\":2,\"fileCrc\":" + crc.Value + ",\"bundleCrc\":" + crc.Value + "}");
+			EngineLoop.Reset();
+			App.Start();
+			Assert.True(app.WaitFor(InWorld, 60f));
+			Assert.True(Caching.IsVersionCached("file://" + app.Data + "/Temp/Bundles/temp_midaliaWorld.unity3d", 2));
 		}
 
 		[Fact]

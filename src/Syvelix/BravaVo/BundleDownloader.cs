@@ -239,7 +239,7 @@ namespace Syvelix.BravaVo
 			bool logIfdownloaded = false;
 			bool bundleCached = true;
 
-			if(!Caching.IsVersionCached("file://" + filePath, 1))
+			if(!Caching.IsVersionCached("file://" + filePath, _properties.version))
 			{
                 Debug.Log("Version Not Cached: " + filePath);
 
@@ -286,7 +286,7 @@ namespace Syvelix.BravaVo
 				bundleCached = false;
 			}
 
-			using (WWW www = WWW.LoadFromCacheOrDownload("file://" + filePath, 1, _properties.bundleCrc))
+			using (WWW www = WWW.LoadFromCacheOrDownload("file://" + filePath, _properties.version, _properties.bundleCrc))
 			{
 				while (!www.isDone)
 				{
