@@ -126,7 +126,10 @@ public class LocationProvider : MonoBehaviour
 			KiwiManager.Instance.OnGetCountryErrorEvent= delegate(string error) {
 				// The error path leaves _contentLocationResolved false, so the KiwiManager check
 				// that waits on it never starts.
-				serverError();
+				if( error == ConnectionErrorCode )
+					noInternet();
+				else
+					serverError();
 				finish = true;
 			};
 			

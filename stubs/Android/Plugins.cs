@@ -15,7 +15,12 @@ namespace Android.com.syvelix.bravavo
 		public void checkSubscriptions() => Phone.Send(M, "OnCheckSubscriptionsSucceeded");
 		// The server has no active subscription for this device: it reports it as cancelled.
 		public void synSubscription() => Phone.Send("CarrierIABManager", "SyncCancelSucceeded");
-		public void getCountry() => Phone.Send(M, "OnGetCountrySuccess", Environment.GetEnvironmentVariable("APP_COUNTRY") ?? "MX");
+		// The country comes from a lookup over the network: without one it fails with the connection error code.
+		public void getCountry()
+		{
+			if (Application.internetReachability == NetworkReachability.NotReachable) Phone.Send(M, "OnGetCountryError", "ConnectionError");
+			else Phone.Send(M, "OnGetCountrySuccess", Environment.GetEnvironmentVariable("APP_COUNTRY") ?? "MX");
+		}
 	}
 
 	class CarrierIABPlugin
