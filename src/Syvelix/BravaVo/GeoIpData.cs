@@ -65,10 +65,10 @@ namespace Syvelix.BravaVo
 				geoIpData.ip = dict["ip"] as string;
 			
 			if( dict.ContainsKey( "latitude" ) )
-				geoIpData.latitude = (double)dict["latitude"];
+				geoIpData.latitude = System.Convert.ToDouble(dict["latitude"]);
 			
 			if( dict.ContainsKey( "longitude" ) )
-				geoIpData.longitude = (double)dict["longitude"];
+				geoIpData.longitude = System.Convert.ToDouble(dict["longitude"]);
 			
 			if( dict.ContainsKey( "status_code" ) )
 				geoIpData.status_code = (int)(long)dict["status_code"];
