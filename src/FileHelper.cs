@@ -39,7 +39,7 @@ public class FileHelper
 		var crc = new Crc32();
 		if (File.Exists(filePath)) 
 		{
-			using (FileStream fs = new FileStream(filePath, FileMode.Open)) 
+			using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read)) 
 			{
 				byte[] buffer = new byte[ 4096 ];
 				int bytesRead;

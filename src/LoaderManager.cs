@@ -74,7 +74,7 @@ public class LoaderManager : MonoBehaviour
 			
 			if (totalBytes > 0)
 			{
-				_errorLabel.gameObject.SetActiveRecursively(true);
+				_progressBar.SetActiveRecursively(true);
 			}
 		}
 	}

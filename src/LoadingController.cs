@@ -71,7 +71,7 @@ public class LoadingController : MonoBehaviour
 	
 	private void WorldFade(Color color)
 	{
-		_camera.backgroundColor = _finalColor;
+		_camera.backgroundColor = color;
 
 		gameObject.SetActiveRecursively (false);
 	}

@@ -187,6 +187,7 @@ public class SceneManager : MonoBehaviour
 			AndroidJavaObject act = actClass.GetStatic<AndroidJavaObject>("currentActivity");
 			
 			bool goingToBootGame = act.Call<bool>("wasAltLauncherCalled");			
+			act.Dispose();
 			
 			if(goingToBootGame) {
 				_dontReturnToWorld = true;
@@ -224,7 +225,7 @@ public class SceneManager : MonoBehaviour
 		
 		int resolution = PortabilityConstraints.DeviceResolutionLevel();
 		float maxScenes = (SystemInfo.systemMemorySize * 0.8f + SystemInfo.graphicsMemorySize) / (PortabilityConstraints.DeviceResolutionLevel() * 4f * 10f);
-		float load = (_loadedScenes / maxScenes) * 100;
+		float load = (scenes / maxScenes) * 100;
 		
 		if(_verboseMode) {
 			Debug.Log("[SceneManager] Number of scenes '" + maxScenes + "' load : '" + load + "' resolution level : '" + resolution + "'");
@@ -257,9 +258,6 @@ public class SceneManager : MonoBehaviour
 	
 	public void LoadScene(SceneData.SceneCategory scene, bool useFade, Color color, bool postponeFade)
 	{		
-		_postponeFade = false;
-		_postponeFadeColor = color;
-				
 		if(!IsSceneReady(scene)) {
 			return;
 		}
@@ -267,6 +265,9 @@ public class SceneManager : MonoBehaviour
 		_loadSceneSemaphore++;		
 		
 		if(_loadSceneSemaphore == 1) {
+			_postponeFade = false;
+			_postponeFadeColor = color;
+			
 			if(useFade) {				
 				if(CalcDeviceLoadStatus(false) != DeviceStatus.OVERLOAD) {
 					_postponeFade = postponeFade;

@@ -548,6 +548,7 @@ public class VideoManager : MonoBehaviour
     public void ClearVideoList()
     {
         _videos.Clear();
+        _freeVideos = 0;
     }
 
     public void EraseVideosFromRemovedCharacters()
