@@ -211,7 +211,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
     private void CreateVideoBoxes()
     {
         var i = 0;
-        var z = _numberOfVideos/2;
+        var z = (_numberOfVideos + 1)/2;
         for (var j = 0; j < _numberOfVideos; j++)
         {
             var up = false;
@@ -427,7 +427,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
     {
         for (var i = 0; i < _numberOfVideos; i++)
         {
-            yield return StartCoroutine(GetThumb(i, _response.data.videos));
+            StartCoroutine(GetThumb(i, _response.data.videos));
         }
 
         yield return null;

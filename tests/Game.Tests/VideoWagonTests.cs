@@ -69,6 +69,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void VideoWagon_shelf_of_an_odd_number_of_videos_keeps_both_rows_in_order_and_loads_the_thumbnails_scrolled_to()
+		{
+			// Bear with 21 videos: 17 more like bear01, each with its own thumbnail.
+			using var app = new AppRun(server: true, content: root =>
+			{
+				string data = Path.Combine(root, "content.example/kids/mx/data/bear.json"), thumbs = Path.Combine(root, "content.example/kids/mx/thumbs/");
+				string json = File.ReadAllText(data);
+				int first = json.IndexOf('{', json.IndexOf("\"videos\""));
+				string video = json.Substring(first, json.IndexOf('}', first) + 1 - first);
+				var ids = Enumerable.Range(5, 17).Select(i => "bear" + i).ToArray();
+				foreach (var id in ids) File.Copy(thumbs + "bear01.png", thumbs + id + ".png");
+				File.WriteAllText(data, json.Insert(first, string.Concat(ids.Select(id => video.Replace("bear01", id) + ","))));
+			});
+			Enter(app, "bear");
+			// The even videos make the first row and the odd ones the second, each in order, 280 apart.
+			Assert.All(Enumerable.Range(0, 21), v => Assert.Equal(new Vector2(280f * (v / 2), v % 2 * -280f), (Vector2)Box(v).transform.localPosition));
+			// Swiped to the end of the shelf past thumbnails not yet loaded, the ones shown there load.
+			Shell.Drag(Box(0).gameObject, -3400f, 0f);
+			Assert.True(app.WaitFor(() => Box(19).Preview.material?.mainTexture is { height: 2 } && Box(20).Preview.material?.mainTexture is { height: 2 }, 30f));
+		}
+
+		[Fact]
 		public void VideoWagon_downloads_a_video_with_its_subtitles_then_plays_the_downloaded_file_even_with_streaming_asked()
 		{
 			using var app = new AppRun(server: true);
