@@ -91,6 +91,7 @@ public class CircleController : MonoBehaviour
         _radius = radius;
         _currentAngle = angle;
         _accumulatedAngle = _currentAngle;
+        _arcAngle = arcAngle;
         _offsetInRadias = Mathf.PI/2 - Mathf.Deg2Rad*(_arcAngle/2);
         _offsetInDegrees = Mathf.Rad2Deg*_offsetInRadias;
         _arcDegrees = _arcAngle;

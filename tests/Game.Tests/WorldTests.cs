@@ -85,6 +85,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void Lifting_a_finger_held_since_the_intro_gives_the_train_no_speed()
+		{
+			using var app = Start();
+			Assert.True(app.WaitFor(() => Object.FindObjectOfType<ParachuteController>() != null, 60f));
+			Shell.TouchDown(new Vector2(100f, 750f));
+			Assert.True(app.WaitFor(WorldManager.WorldStarted, 60f));
+			Shell.TouchUp();
+			app.Wait(0.1f);
+			Assert.Equal(0f, WorldManager.FirstLocomotiveCircleController.Speed);
+		}
+
+		[Fact]
+		public void A_circle_placed_by_Init_wraps_on_the_arc_it_is_given()
+		{
+			using var app = World();
+			var circle = new GameObject("Circle").AddComponent<CircleController>();
+			circle._autoInitialize = false;
+			circle.Init(2f, Vector2.zero, 10f, 180);
+			Assert.Equal(10f, circle.AngleInDegrees);
+		}
+
+		[Fact]
 		public void Back_key_on_the_World_quits()
 		{
 			using var app = World();

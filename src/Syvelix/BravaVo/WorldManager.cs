@@ -212,7 +212,7 @@ namespace Syvelix.BravaVo
             foreach (CircleController controller in _circleControllers)
             {
                 // Example: DragDistance 30 gathered over 10 frames gives 30 / (10 / 2) = 6.
-                controller.Speed = controller.DragDistance / (_frameCounts / InertiaFrameCountToTimeFactor);
+                controller.Speed = _frameCounts > 0f ? controller.DragDistance / (_frameCounts / InertiaFrameCountToTimeFactor) : controller.Speed;
                 controller.DragDistance = 0f;
             }
 
