@@ -86,15 +86,15 @@ public class MountainsController : MonoBehaviour, IDayCycleListener
             SpriteRenderer sprite = mountain.GetComponent<SpriteRenderer>();
             if (isNight)
             {
-                if (sprite.sprite == Mountain01)
+                if (sprite.sprite == Mountain01 || sprite.sprite == Mountain01Day)
                 {
                     sprite.sprite = Mountain01Night;
                 }
-                else if (sprite.sprite == Mountain02)
+                else if (sprite.sprite == Mountain02 || sprite.sprite == Mountain02Day)
                 {
                     sprite.sprite = Mountain02Night;
                 }
-                else if (sprite.sprite == Mountain03)
+                else if (sprite.sprite == Mountain03 || sprite.sprite == Mountain03Day)
                 {
                     sprite.sprite = Mountain03Night;
                 }

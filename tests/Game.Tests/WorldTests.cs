@@ -129,6 +129,9 @@ namespace Game.Tests
 				App.SetHour("10");
 				app.Wait(11f);
 				AssertTime(false);
+				App.SetHour("21");
+				app.Wait(11f);
+				AssertTime(true);
 			}
 			finally
 			{
