@@ -102,7 +102,7 @@ public class ParachuteController : MonoBehaviour
 	
 	bool AnimatingGradient()
 	{
-		_gradientAlpha -=  Time.time * GradientSpeed;
+		_gradientAlpha -= GradientSpeed;
 		
 		if (_gradientAlpha < 0)
 		{

@@ -161,6 +161,10 @@ namespace Game.Tests
 		public void Intro_sky_fades_out_to_clear_and_the_camera_descends_with_Lupi_on_his_parachute()
 		{
 			using var app = Start();
+			Assert.True(app.WaitFor(() => Object.FindObjectOfType<ParachuteController>() != null, 60f));
+			var fading = Object.FindObjectOfType<ParachuteController>()._background.renderer;
+			app.Wait(0.5f);
+			Assert.InRange(fading.material.color.a, 0.1f, 0.9f);
 			Renderer sky = null;
 			Assert.True(app.WaitFor(() => (sky = Object.FindObjectOfType<ParachuteController>()?._background.renderer) is { enabled: false }, 60f));
 			Assert.Equal(0f, sky.material.color.a);
