@@ -17,7 +17,7 @@ public class CarouselButton : MonoBehaviour
 
 	private void OnClick()
 	{
-		if (!_carouselController.CountDownOnGoing)
+		if (_canClick && !_carouselController.CountDownOnGoing)
 		{
 			StartCoroutine(CarouselButtonClickedAnimation());
 		}
