@@ -28,6 +28,7 @@ public class IntroAnimationController : MonoBehaviour {
 
     private int _animationsStarted = 0;
     private int _animationsFinished = 0;
+    private bool _allAnimationsStarted;
 
     void Start() {
         ResetAllAnimations();
@@ -78,11 +79,12 @@ public class IntroAnimationController : MonoBehaviour {
                 PlayClip(anim, "BounceIntro", "FadeIntro");
             }
         }
+        _allAnimationsStarted = true;
     }
 
     public void RegisterAnimationFinished() {
         _animationsFinished++;
-        if (_animationsFinished == _animationsStarted) {
+        if (_allAnimationsStarted && _animationsFinished == _animationsStarted) {
             AnimationFinished();
         }
     }
