@@ -59,6 +59,7 @@ public class LayerManager : MonoBehaviour, IDayCycleListener {
     }
 
     public void StartMovement() {
+        _performingTouch = true;
         foreach (LayerController layer in _worldLayers)
             layer.StartMovement();
 
@@ -167,6 +168,7 @@ public class LayerManager : MonoBehaviour, IDayCycleListener {
     }
 
     public void StopMovement(float frameCounts) {
+        _performingTouch = false;
         foreach (LayerController layer in _worldLayers)
             layer.StopMovement(frameCounts);
         }

@@ -91,8 +91,8 @@ public class VideoWagonController : WagonController {
                 StartCoroutine(CheckAssetsStatus());
             }
             else {
-                _sprite.gameObject.SetActive(false);
-                SpriteWithWhiteBackground.gameObject.SetActive(true);
+                _sprite.gameObject.SetActive(_currentWagonSprite == _sprite);
+                SpriteWithWhiteBackground.gameObject.SetActive(_currentWagonSprite == SpriteWithWhiteBackground);
             }
         }
         _disabled = false;

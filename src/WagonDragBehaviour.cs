@@ -164,7 +164,7 @@ public class WagonDragBehaviour : MonoBehaviour
             var result = Vector3.zero;
             _decayElapsedTime += Time.deltaTime;
             result = _velocity*Time.deltaTime;
-            _velocity.x = Mathf.Lerp(_velocity.x, 0, _elapsedTime/_velocityDecay);
+            _velocity.x = Mathf.Lerp(_velocity.x, 0, _decayElapsedTime/_velocityDecay);
             _offset.localPosition += result;
         }
     }
