@@ -182,6 +182,8 @@ namespace Game.Tests
 		{
 			using var app = World();
 			var tab = ParentMenu.Instance;
+			// The tab, enabled as the intro ends, starts away and is put in its place on the frame after.
+			app.Wait(0.1f);
 			Assert.Equal(tab.rightX, tab.transform.localPosition.x);
 			app.Wait(8f);
 			Assert.Equal(tab.leftX, tab.transform.localPosition.x);
