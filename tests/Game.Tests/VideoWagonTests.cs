@@ -80,7 +80,7 @@ namespace Game.Tests
 				string video = json.Substring(first, json.IndexOf('}', first) + 1 - first);
 				var ids = Enumerable.Range(5, 17).Select(i => "bear" + i).ToArray();
 				foreach (var id in ids) File.Copy(thumbs + "bear01.png", thumbs + id + ".png");
-				File.WriteAllText(data, json.Insert(first, string.Concat(ids.Select(id => video.Replace("bear01", id) + ","))));
+				WorldTests.Edit(root, "bear.json", video, string.Concat(ids.Select(id => video.Replace("bear01", id) + ",")) + video);
 			});
 			Enter(app, "bear");
 			// The even videos make the first row and the odd ones the second, each in order, 280 apart.
