@@ -176,9 +176,9 @@ public class FeedbackScreen : AbstractPopup
         this.SendFeedbackToSyvelix("From_Send_Button");
         ChangeState(ScreenState.FadeOut);
 
-        int acthung = _likeAppItem.Avaliation + _recommendUsItem.Avaliation;
+        int ratingSum = _likeAppItem.Avaliation + _recommendUsItem.Avaliation;
 
-        if (acthung >= 9 && PlayerPrefs.GetInt("NeverShowRateAgain", 0) == 0)
+        if (ratingSum >= 9 && PlayerPrefs.GetInt("NeverShowRateAgain", 0) == 0)
         {
             WindowsManager.Instance.ShowAlertPopup(AlertPopup.PopupSize.Bigger, "RatingTitle", "RatingMsg", "RatingNo", "RatingYes", RatingNoAction, RatingYesAction);
         }
