@@ -129,7 +129,7 @@ public class AlertPopup : AbstractPopup
 		else
 		{
 			_currentTime += Time.deltaTime;
-			float timer = (float) _fadeInCurve.Evaluate((float)(_currentTime/_fadeInTime));
+			float timer = _fadeInCurve.Evaluate(_currentTime/_fadeInTime);
 			_panel.alpha = Mathf.Lerp(0f, 1f, timer);
 		}
 	}
@@ -144,7 +144,7 @@ public class AlertPopup : AbstractPopup
 		else
 		{
 			_currentTime += Time.deltaTime;
-			float timer = (float) _fadeOutCurve.Evaluate((float)(_currentTime/_fadeOutTime));
+			float timer = _fadeOutCurve.Evaluate(_currentTime/_fadeOutTime);
 			_panel.alpha = Mathf.Lerp(1f, 0f, timer);
 		}
 	}
