@@ -129,8 +129,8 @@ public class AlertPopup : AbstractPopup
 		else
 		{
 			_currentTime += Time.deltaTime;
-			float timer = _fadeInCurve.Evaluate(_currentTime/_fadeInTime);
-			_panel.alpha = Mathf.Lerp(0f, 1f, timer);
+			float percent = _fadeInCurve.Evaluate(_currentTime/_fadeInTime);
+			_panel.alpha = Mathf.Lerp(0f, 1f, percent);
 		}
 	}
 	
@@ -144,8 +144,8 @@ public class AlertPopup : AbstractPopup
 		else
 		{
 			_currentTime += Time.deltaTime;
-			float timer = _fadeOutCurve.Evaluate(_currentTime/_fadeOutTime);
-			_panel.alpha = Mathf.Lerp(1f, 0f, timer);
+			float percent = _fadeOutCurve.Evaluate(_currentTime/_fadeOutTime);
+			_panel.alpha = Mathf.Lerp(1f, 0f, percent);
 		}
 	}
 	

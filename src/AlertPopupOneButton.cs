@@ -96,8 +96,8 @@ public class AlertPopupOneButton : AbstractPopup {
 		else
 		{
 			_currentTime += Time.deltaTime;
-			float timer = _fadeInCurve.Evaluate(_currentTime/_fadeInTime);
-			_panel.alpha = Mathf.Lerp(0f, 1f, timer);
+			float percent = _fadeInCurve.Evaluate(_currentTime/_fadeInTime);
+			_panel.alpha = Mathf.Lerp(0f, 1f, percent);
 		}
 	}
 	
@@ -111,8 +111,8 @@ public class AlertPopupOneButton : AbstractPopup {
 		else
 		{
 			_currentTime += Time.deltaTime;
-			float timer = _fadeOutCurve.Evaluate(_currentTime/_fadeOutTime);
-			_panel.alpha = Mathf.Lerp(1f, 0f, timer);
+			float percent = _fadeOutCurve.Evaluate(_currentTime/_fadeOutTime);
+			_panel.alpha = Mathf.Lerp(1f, 0f, percent);
 		}
 	}
 	
