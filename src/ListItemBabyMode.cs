@@ -13,10 +13,10 @@ public class ListItemBabyMode : MonoBehaviour
         }
 
         _toggleButton.CurrentState = PlayerPrefs.GetInt("baby_mode", 0) == 1;
-        _toggleButton._touchNotification = ToggleAutoRepeat;
+        _toggleButton._touchNotification = ToggleBabyMode;
     }
 	
-	private void ToggleAutoRepeat()
+	private void ToggleBabyMode()
 	{
         if (AudioManager.Instance != null)
         {

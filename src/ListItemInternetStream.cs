@@ -13,10 +13,10 @@ public class ListItemInternetStream : MonoBehaviour
         }
 
         _toggleButton.CurrentState = !VideoManager.Instance.StreamVideos;
-        _toggleButton._touchNotification = ToggleAutoRepeat;
+        _toggleButton._touchNotification = ToggleStreaming;
     }
 	
-	private void ToggleAutoRepeat()
+	private void ToggleStreaming()
 	{
         if (AudioManager.Instance != null)
         {

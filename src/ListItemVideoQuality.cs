@@ -13,10 +13,10 @@ public class ListItemVideoQuality : MonoBehaviour
         }
 
         _toggleButton.CurrentState = Syvelix.BravaVo.PortabilityConstraints.UseHighResolutionVideos();
-        _toggleButton._touchNotification = ToggleAutoRepeat;
+        _toggleButton._touchNotification = ToggleHighQuality;
     }
 	
-	private void ToggleAutoRepeat()
+	private void ToggleHighQuality()
 	{
         if (AudioManager.Instance != null)
         {
