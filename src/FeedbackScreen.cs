@@ -34,7 +34,7 @@ public class FeedbackScreen : AbstractPopup
     private void Awake()
     {
         _backButtonController   = _backButtonController.GetComponent<FeedbackScreenBackButtonController>();
-        _backButtonController.TouchNotification = CloseSettingsHandler;
+        _backButtonController.TouchNotification = CloseScreenHandler;
 
         _contentController = _contentController.GetComponent<FeedbackScreenContentController>();
 
@@ -69,7 +69,7 @@ public class FeedbackScreen : AbstractPopup
         yield return(null);
     }
 
-    private void CloseSettingsHandler()
+    private void CloseScreenHandler()
     {
         this.SendFeedbackToSyvelix("From_X_Button");
         ChangeState(ScreenState.FadeOut);

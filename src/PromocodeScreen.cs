@@ -33,7 +33,7 @@ public class PromocodeScreen : AbstractPopup
     private void Awake()
     {
         _backButtonController = _backButtonController.GetComponent<PromocodeScreenBackButtonController>();
-        _backButtonController.TouchNotification = CloseSettingsHandler;
+        _backButtonController.TouchNotification = CloseScreenHandler;
 		
 		_contentController = _contentController.GetComponent<PromocodeScreenContentController>();
 
@@ -75,7 +75,7 @@ public class PromocodeScreen : AbstractPopup
 		yield return null;
 	}
 	
-    void CloseSettingsHandler()
+    void CloseScreenHandler()
     {
         ChangeState(ScreenState.FadeOut);
     }
