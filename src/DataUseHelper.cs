@@ -40,9 +40,7 @@ public class DataUseHelper
 		_dataUsePopupClosed = false;
 		_dataUseAgreed = false;
 
-		bool hidePopup = NeedToHide(location);
-		
-		if( hidePopup ) 
+		if( NeedToHide(location) ) 
 		{
 			_dataUsePopupClosed = true;
 			_dataUseAgreed = true;
