@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AutoResizeButton : MonoBehaviour
 {
-	#region Xingu Components
+	#region NGUI Components
 	[SerializeField]
 	public BoxCollider _collider;
 	
