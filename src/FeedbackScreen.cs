@@ -34,7 +34,7 @@ public class FeedbackScreen : AbstractPopup
     private void Awake()
     {
         _backButtonController   = _backButtonController.GetComponent<FeedbackScreenBackButtonController>();
-        _backButtonController.TouchNotification = CloseSettingsHandler;
+        _backButtonController.TouchNotification = CloseScreenHandler;
 
         _contentController = _contentController.GetComponent<FeedbackScreenContentController>();
 
@@ -69,7 +69,7 @@ public class FeedbackScreen : AbstractPopup
         yield return(null);
     }
 
-    private void CloseSettingsHandler()
+    private void CloseScreenHandler()
     {
         this.SendFeedbackToSyvelix("From_X_Button");
         ChangeState(ScreenState.FadeOut);
@@ -176,9 +176,9 @@ public class FeedbackScreen : AbstractPopup
         this.SendFeedbackToSyvelix("From_Send_Button");
         ChangeState(ScreenState.FadeOut);
 
-        int acthung = _likeAppItem.Avaliation + _recommendUsItem.Avaliation;
+        int ratingSum = _likeAppItem.Avaliation + _recommendUsItem.Avaliation;
 
-        if (acthung >= 9 && PlayerPrefs.GetInt("NeverShowRateAgain", 0) == 0)
+        if (ratingSum >= 9 && PlayerPrefs.GetInt("NeverShowRateAgain", 0) == 0)
         {
             WindowsManager.Instance.ShowAlertPopup(AlertPopup.PopupSize.Bigger, "RatingTitle", "RatingMsg", "RatingNo", "RatingYes", RatingNoAction, RatingYesAction);
         }
