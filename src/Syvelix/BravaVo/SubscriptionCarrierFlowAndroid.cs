@@ -81,26 +81,26 @@ namespace Syvelix.BravaVo
 
 		private string GetMsisdn()
 		{
-			string text = PlatformUtils.GetMsisdn();
-			string result = null;
-			if (!string.IsNullOrEmpty(text))
+			string deviceNumber = PlatformUtils.GetMsisdn();
+			string msisdn = null;
+			if (!string.IsNullOrEmpty(deviceNumber))
 			{
-				text = Regex.Replace(text, "[^0-9]", string.Empty);
-				if (text.Length == 12 || text.Length == 13)
+				deviceNumber = Regex.Replace(deviceNumber, "[^0-9]", string.Empty);
+				if (deviceNumber.Length == 12 || deviceNumber.Length == 13)
 				{
-					string text2 = text.Substring(2, 2);
-					string text3 = text.Substring(4, text.Length - 4);
-					if (text3.Length == 8 && _dddNineDigits.Contains(text2))
+					string ddd = deviceNumber.Substring(2, 2);
+					string phone = deviceNumber.Substring(4, deviceNumber.Length - 4);
+					if (phone.Length == 8 && _dddNineDigits.Contains(ddd))
 					{
-						result = text2 + "9" + text3;
+						msisdn = ddd + "9" + phone;
 					}
-					else if (text3.Length == 8 || (text3.Length == 9 && _dddNineDigits.Contains(text2)))
+					else if (phone.Length == 8 || (phone.Length == 9 && _dddNineDigits.Contains(ddd)))
 					{
-						result = text2 + text3;
+						msisdn = ddd + phone;
 					}
 				}
 			}
-			return result;
+			return msisdn;
 		}
 	}
 }
