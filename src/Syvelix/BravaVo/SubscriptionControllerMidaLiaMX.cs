@@ -39,8 +39,7 @@ namespace Syvelix.BravaVo
 		public override void Subscribe()
 		{
 			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", 1, 4);
-			bool flag = PlatformUtils.IsConnectedVia3G();
-			if (flag)
+			if (PlatformUtils.IsConnectedVia3G())
 			{
 				_waitingPopup = WindowsManager.Instance.CreateWaitingPopup(_waitingTitle, _waitingMessage, _flowTemplate);
 				_subscriptionCarrierFlow3G.successEvent = Flow3GSuccess;
