@@ -140,10 +140,10 @@ namespace Syvelix.BravaVo
 
 		private void StartCarrierFlow()
 		{
-			bool flag = PlatformUtils.HasSimcard();
-			string text = (flag ? "_HAS_CHIP" : "_NO_CHIP");
-			string text2 = (PlatformUtils.IsConnected() ? "_HAS_INTERNET" : "_NO_INTERNET");
-			AnalyticsManager.Instance.LogEvent("CF2" + text + text2 + "_CHECK_GOOGLE_API", 1, 8);
+			bool hasSimcard = PlatformUtils.HasSimcard();
+			string chipPart = (hasSimcard ? "_HAS_CHIP" : "_NO_CHIP");
+			string internetPart = (PlatformUtils.IsConnected() ? "_HAS_INTERNET" : "_NO_INTERNET");
+			AnalyticsManager.Instance.LogEvent("CF2" + chipPart + internetPart + "_CHECK_GOOGLE_API", 1, 8);
 			if (LocationProvider.Instance.CurrentContentLocation.LocationCode.Equals("FR"))
 			{
 				AnalyticsManager.Instance.LogEvent("Fortumo Flow - Started", 1, 8);
@@ -152,7 +152,7 @@ namespace Syvelix.BravaVo
 				_subscriptionFortumoFlow.notSupportedEvent = FortumoNotSupported;
 				_subscriptionFortumoFlow.Start();
 			}
-			else if (flag)
+			else if (hasSimcard)
 			{
 				_waitingPopup = WindowsManager.Instance.CreateWaitingPopup(_waitingTitle, _waitingMessage, _flowTemplate);
 				_subscriptionCarrierFlowAndroid.successEvent = AndroidFlowSuccess;
