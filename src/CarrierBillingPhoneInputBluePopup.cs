@@ -51,12 +51,12 @@ public class CarrierBillingPhoneInputBluePopup : CarrierBillingPhoneInputPopup
 			_message.text = LocationProvider.Instance.GetString("CarrierSubscriptionBodyNote");
 		}
 
-        string _footnoteKey = "CarrierSubscriptionFootNoteMidaLia" + LocationProvider.Instance.CurrentContentLocation.LocationCode;
+        string footnoteKey = "CarrierSubscriptionFootNoteMidaLia" + LocationProvider.Instance.CurrentContentLocation.LocationCode;
 		if(sku.Contains("daily")){
 			Debug.Log("Diaria "+sku.Contains("daily"));
-            _footnoteKey += "Diaria";
+            footnoteKey += "Diaria";
 		}
-		_bottomText.text = LocationProvider.Instance.GetString(_footnoteKey, "BravaVoCarrierSubscriptionFootNote");
+		_bottomText.text = LocationProvider.Instance.GetString(footnoteKey, "BravaVoCarrierSubscriptionFootNote");
 		
 		if(LocationProvider.Instance.CurrentContentLocation.LocationCode.Equals("PE")){
 			_submitButtonLabel.text = LocationProvider.Instance.GetString("SubmitPE");
