@@ -33,7 +33,7 @@ public class ParentalGateBluePopup : ParentalGatePopup
 
     private string numberInWords = string.Empty;
 	
-	private string result = string.Empty;
+	private string enteredNumber = string.Empty;
 	
 	public static string textNumber = string.Empty;
     
@@ -46,7 +46,7 @@ public class ParentalGateBluePopup : ParentalGatePopup
 	{
         numberInWords = string.Empty;
         textNumber = string.Empty;
-		result = string.Empty;
+		enteredNumber = string.Empty;
 		
         _closeButton.AddMethodToCallOnClick(close);
 
@@ -72,16 +72,16 @@ public class ParentalGateBluePopup : ParentalGatePopup
 
     private void HandleInput(string keyPressed) {
       if(keyPressed.Equals("X")){
-        result = string.Empty;
+        enteredNumber = string.Empty;
         foreach(ParentalKey key in keys) {
           key.Reset();
         } 
       } else {
-        result += keyPressed;
+        enteredNumber += keyPressed;
 
-        if (result.Length == numberMaxLength)
+        if (enteredNumber.Length == numberMaxLength)
         {
-          if(result.Equals(textNumber))
+          if(enteredNumber.Equals(textNumber))
           {
             Debug.Log("Correct next window");
             Close();
@@ -90,7 +90,7 @@ public class ParentalGateBluePopup : ParentalGatePopup
           else
           {
             Debug.Log("Incorrect reset pin");
-            result = string.Empty;
+            enteredNumber = string.Empty;
 
             foreach(ParentalKey key in keys) {
               key.Reset();

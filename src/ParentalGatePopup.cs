@@ -56,9 +56,9 @@ public abstract class ParentalGatePopup : AbstractPopup
         }
     }
 
-    protected bool IsValidNumber(String number1, String number2)
+    protected bool IsValidNumber(String expected, String entered)
     {
-        return number1.Equals(number2);
+        return expected.Equals(entered);
     }
 
 }
