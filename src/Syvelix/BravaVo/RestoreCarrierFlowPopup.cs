@@ -63,13 +63,13 @@ namespace Syvelix.BravaVo
 			RemoveGetCarrierActions();
 			this.carrierId = carrierId;
 			_carrierBillingPhoneInputPopup.StartCountdown();
-			string dDD = _carrierBillingPhoneInputPopup.GetDDD();
+			string ddd = _carrierBillingPhoneInputPopup.GetDDD();
 			string phone = _carrierBillingPhoneInputPopup.GetPhone();
 			CarrierIABManager.restoreSucceededEvent = PhoneInputPopupSuccess;
 			CarrierIABManager.restorePinCodeCaptureTimedOutEvent = PhoneInputPopupTimeOut;
 			CarrierIABManager.restoreFailedEvent = PhoneInputPopupFail;
 			UnityEngine.Debug.Log("run " + callSku + "Sku: " + _sku);
-			CarrierIAB.RestoreSubscriptionSubmit(dDD, phone, carrierId, _sku, _tryInterceptSMS);
+			CarrierIAB.RestoreSubscriptionSubmit(ddd, phone, carrierId, _sku, _tryInterceptSMS);
 		}
 
 		private void GetCarrierFailed(string error)
