@@ -64,8 +64,8 @@ namespace Syvelix.BravaVo
 				_optinTitle = optinTitle;
 				_optinMessage = optinMessage;
 				_flowTemplate = flowTemplate;
-				string value = Json.Serialize(dddNineDigits);
-				PlayerPrefs.SetString(DDD_NINE_DIGITS_KEY, value);
+				string dddNineDigitsJson = Json.Serialize(dddNineDigits);
+				PlayerPrefs.SetString(DDD_NINE_DIGITS_KEY, dddNineDigitsJson);
 				PlayerPrefs.SetString(CARRIER_SKU_KEY, carrierSku);
 				PlayerPrefs.SetString(WAITING_TITLE_KEY, waitingTitle);
 				PlayerPrefs.SetString(WAITING_MESSAGE_KEY, waitingMessage);
@@ -118,9 +118,9 @@ namespace Syvelix.BravaVo
 		public override void Subscribe()
 		{
 			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", 1, 8);
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("name", _flowTemplate.ToString());
-			AnalyticsManager.Instance.LogEvent("Scenario - Flow Template", dictionary, 1, 8, true);
+			Dictionary<string, string> analyticsMetadata = new Dictionary<string, string>();
+			analyticsMetadata.Add("name", _flowTemplate.ToString());
+			AnalyticsManager.Instance.LogEvent("Scenario - Flow Template", analyticsMetadata, 1, 8, true);
 			if (_isCarrierFlow)
 			{
 				if (_hasOptin)
