@@ -64,8 +64,8 @@ namespace Syvelix.BravaVo
 				_optinTitle = optinTitle;
 				_optinMessage = optinMessage;
 				_flowTemplate = flowTemplate;
-				string value = Json.Serialize(dddNineDigits);
-				PlayerPrefs.SetString(DDD_NINE_DIGITS_KEY, value);
+				string dddNineDigitsJson = Json.Serialize(dddNineDigits);
+				PlayerPrefs.SetString(DDD_NINE_DIGITS_KEY, dddNineDigitsJson);
 				PlayerPrefs.SetString(CARRIER_SKU_KEY, carrierSku);
 				PlayerPrefs.SetString(WAITING_TITLE_KEY, waitingTitle);
 				PlayerPrefs.SetString(WAITING_MESSAGE_KEY, waitingMessage);
@@ -118,9 +118,9 @@ namespace Syvelix.BravaVo
 		public override void Subscribe()
 		{
 			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", 1, 8);
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("name", _flowTemplate.ToString());
-			AnalyticsManager.Instance.LogEvent("Scenario - Flow Template", dictionary, 1, 8, true);
+			Dictionary<string, string> analyticsMetadata = new Dictionary<string, string>();
+			analyticsMetadata.Add("name", _flowTemplate.ToString());
+			AnalyticsManager.Instance.LogEvent("Scenario - Flow Template", analyticsMetadata, 1, 8, true);
 			if (_isCarrierFlow)
 			{
 				if (_hasOptin)
@@ -140,10 +140,10 @@ namespace Syvelix.BravaVo
 
 		private void StartCarrierFlow()
 		{
-			bool flag = PlatformUtils.HasSimcard();
-			string text = (flag ? "_HAS_CHIP" : "_NO_CHIP");
-			string text2 = (PlatformUtils.IsConnected() ? "_HAS_INTERNET" : "_NO_INTERNET");
-			AnalyticsManager.Instance.LogEvent("CF2" + text + text2 + "_CHECK_GOOGLE_API", 1, 8);
+			bool hasSimcard = PlatformUtils.HasSimcard();
+			string chipPart = (hasSimcard ? "_HAS_CHIP" : "_NO_CHIP");
+			string internetPart = (PlatformUtils.IsConnected() ? "_HAS_INTERNET" : "_NO_INTERNET");
+			AnalyticsManager.Instance.LogEvent("CF2" + chipPart + internetPart + "_CHECK_GOOGLE_API", 1, 8);
 			if (LocationProvider.Instance.CurrentContentLocation.LocationCode.Equals("FR"))
 			{
 				AnalyticsManager.Instance.LogEvent("Fortumo Flow - Started", 1, 8);
@@ -152,7 +152,7 @@ namespace Syvelix.BravaVo
 				_subscriptionFortumoFlow.notSupportedEvent = FortumoNotSupported;
 				_subscriptionFortumoFlow.Start();
 			}
-			else if (flag)
+			else if (hasSimcard)
 			{
 				_waitingPopup = WindowsManager.Instance.CreateWaitingPopup(_waitingTitle, _waitingMessage, _flowTemplate);
 				_subscriptionCarrierFlowAndroid.successEvent = AndroidFlowSuccess;
