@@ -209,13 +209,13 @@ public class ShadowsGameController : MonoBehaviour,
     void ShowingAllToys()
     {
         // Check if all toys finished theys enter in game animation
-        bool allEnteredInGame = false;
+        bool anyToyEnteringInGame = false;
         for (int i = 0; i < _levelController.NumberOfPlayableToys; i++)
         {
-            allEnteredInGame |= _levelController.PlayableToys[i].ExecutingEnterInGameAnimation();
+            anyToyEnteringInGame |= _levelController.PlayableToys[i].ExecutingEnterInGameAnimation();
         }
 
-        if (!allEnteredInGame)
+        if (!anyToyEnteringInGame)
         {
             _state = GameState.ShowInitialShadows;
         }
@@ -240,13 +240,13 @@ public class ShadowsGameController : MonoBehaviour,
     void ShowingInitialShadows()
     {
         // Check if all shadows finished theys enter in game animation
-        bool allShadowEnteredInGame = false;
+        bool anyShadowEnteringInGame = false;
         for (int i = 0; i < _levelController.NumberOfPlayableShadows; i++)
         {
-            allShadowEnteredInGame |= _levelController.PlayableShadows[i].ExecutingEnterInGameAnimation();
+            anyShadowEnteringInGame |= _levelController.PlayableShadows[i].ExecutingEnterInGameAnimation();
         }
 
-        if (!allShadowEnteredInGame)
+        if (!anyShadowEnteringInGame)
         {
             _state = GameState.Playing;
         }
