@@ -245,11 +245,11 @@ public class ConnectDotsGameController : MonoBehaviour, ISceneLifeCycleListener
 	}
 	
 	private void Click() {		
-		float magnitude1 = GetMagnitudeByMousePosition(_instatiatedStarController[_levelsSequence[_currentLevelIndex]][_dot].transform.position);
-		float magnitude2 = GetMagnitudeByMousePosition(_instatiatedStarController[_levelsSequence[_currentLevelIndex]][GetNextDot()].transform.position);
+		float currentDotDistance = GetMagnitudeByMousePosition(_instatiatedStarController[_levelsSequence[_currentLevelIndex]][_dot].transform.position);
+		float nextDotDistance = GetMagnitudeByMousePosition(_instatiatedStarController[_levelsSequence[_currentLevelIndex]][GetNextDot()].transform.position);
 		
-		if(magnitude1 < .1f || magnitude2 < .1f) {
-			if(lineIndex == 0 || magnitude2 < .1f) {
+		if(currentDotDistance < .1f || nextDotDistance < .1f) {
+			if(lineIndex == 0 || nextDotDistance < .1f) {
 				linePoints[lineIndex] = _instatiatedStarController[_levelsSequence[_currentLevelIndex]][_dot].transform.position;
 				linePoints[lineIndex].z = 1f;
 			}
@@ -271,9 +271,9 @@ public class ConnectDotsGameController : MonoBehaviour, ISceneLifeCycleListener
 				}
 	            line.Draw3D();
 				
-				float magnitude = GetMagnitudeByMousePosition(_instatiatedStarController[_levelsSequence[_currentLevelIndex]][GetNextDot()].transform.position);
+				float nextDotDistance = GetMagnitudeByMousePosition(_instatiatedStarController[_levelsSequence[_currentLevelIndex]][GetNextDot()].transform.position);
 				
-				if(_lastDot && magnitude < .1f)
+				if(_lastDot && nextDotDistance < .1f)
 				{
 					_currentState = DragState.None;
 					lineIndex = Mathf.Min(lineIndex + 1, maxPoints - 1);
@@ -287,7 +287,7 @@ public class ConnectDotsGameController : MonoBehaviour, ISceneLifeCycleListener
 					
 					StartCoroutine(FinishLevel());
 				}
-				else if(magnitude < .1f)
+				else if(nextDotDistance < .1f)
 				{										
 					_finishLine = true;
 					checkDotIndex = lineIndex + 1;
@@ -340,10 +340,10 @@ public class ConnectDotsGameController : MonoBehaviour, ISceneLifeCycleListener
 		}
 	}
 	
-	private float GetMagnitudeByMousePosition(Vector3 vector)
+	private float GetMagnitudeByMousePosition(Vector3 position)
 	{
 		Vector3 mousePosition = _camera.ScreenToWorldPoint(Input.mousePosition);
-		Vector3 difference = mousePosition - vector;
+		Vector3 difference = mousePosition - position;
 		difference.z = 0;
 		return difference.magnitude;
 	}
