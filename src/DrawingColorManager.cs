@@ -48,7 +48,7 @@ public class DrawingColorManager : MonoBehaviour
 
 	void OnClick()
 	{
-		Texture2D text = _texture.mainTexture as Texture2D;
+		Texture2D pageTexture = _texture.mainTexture as Texture2D;
 
 		//Calculando porcentagem do clique na imagem
 		Vector3 intersectionPoint = UICamera.lastHit.point - this.gameObject.transform.position;
@@ -56,10 +56,10 @@ public class DrawingColorManager : MonoBehaviour
 		Vector3 textureDimensions = this.gameObject.collider.bounds.size;
 		Vector2 percentage = new Vector2(distanceToMin.x / textureDimensions.x, distanceToMin.y / textureDimensions.y);
 
-		int posX = (int) (text.width * percentage.x);
-		int posY = (int) (text.height * percentage.y);
+		int posX = (int) (pageTexture.width * percentage.x);
+		int posY = (int) (pageTexture.height * percentage.y);
 
-		Color toChange = text.GetPixel(posX, posY);
+		Color toChange = pageTexture.GetPixel(posX, posY);
 
 		TextureRampGenerator.CreateTextureRamp(toChange, _palletManager.CurrentColor, _texture);
 

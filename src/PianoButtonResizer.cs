@@ -7,9 +7,9 @@ public class PianoButtonResizer : MonoBehaviour {
 
     private void Start()
     {
-        UISprite comp = GetComponent<UISprite>();
+        UISprite sprite = GetComponent<UISprite>();
 
-        comp.width = (int) ( _panel.width / 7  * 0.98f );
+        sprite.width = (int) ( _panel.width / 7  * 0.98f );
 
         StartCoroutine( SetColliderOffset() );
     }

@@ -134,8 +134,8 @@ public class ShadowsGameLevelController : MonoBehaviour
 			{
 				if (_playableShadows[i].State == Shadow.ShadowState.Ready)
 				{
-					Bounds temp = _playableShadows[i].GetComponent<BoxCollider>().bounds;
-					shadowMismatched = temp.Contains(new Vector3(toy.gameObject.transform.position.x, toy.gameObject.transform.position.y,
+					Bounds shadowBounds = _playableShadows[i].GetComponent<BoxCollider>().bounds;
+					shadowMismatched = shadowBounds.Contains(new Vector3(toy.gameObject.transform.position.x, toy.gameObject.transform.position.y,
 											_playableShadows[i].transform.position.z));
 				}
 			}

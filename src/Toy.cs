@@ -184,8 +184,8 @@ public class Toy : MonoBehaviour
 	{
 		if (_shadow.State == Shadow.ShadowState.Ready)
 		{
-			Bounds shadowTemp = _shadow.GetComponent<BoxCollider>().bounds;
-			return shadowTemp.Contains(new Vector3(this.gameObject.transform.position.x, this.gameObject.transform.position.y, _shadow.transform.position.z));
+			Bounds shadowBounds = _shadow.GetComponent<BoxCollider>().bounds;
+			return shadowBounds.Contains(new Vector3(this.gameObject.transform.position.x, this.gameObject.transform.position.y, _shadow.transform.position.z));
 		}
 		return false;
 	}
