@@ -50,8 +50,8 @@ public class MemoryGameLevelButton : MonoBehaviour {
 
 			_currentTime += Time.deltaTime;
 
-			float deltaTime = _applyAlphaCurve.Evaluate(_currentTime / _applyAlphaTime);
-			_uiSprite.alpha = Mathf.Lerp(_initialAlpha, _finalAlpha, deltaTime);
+			float progress = _applyAlphaCurve.Evaluate(_currentTime / _applyAlphaTime);
+			_uiSprite.alpha = Mathf.Lerp(_initialAlpha, _finalAlpha, progress);
 		}
 	}
 
