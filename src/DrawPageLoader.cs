@@ -34,13 +34,13 @@ public class DrawPageLoader : MonoBehaviour
 		Texture2D colorTextureRef = (Texture2D)BundlesManager.Instance.ColoringBookResource.Bundle.Load(_myItem.ColorImage);
 		if ( colorTextureRef != null )
 		{
-			_colorTexture.mainTexture = colorTextureRef as Texture;
+			_colorTexture.mainTexture = colorTextureRef;
 			_colorTexture.depth = 6;
 		}
 		Texture2D outlineTextureRef = (Texture2D)BundlesManager.Instance.ColoringBookResource.Bundle.Load(_myItem.OutlineImage);
 		if ( outlineTextureRef != null )
 		{
-			_outlineTexture.mainTexture = outlineTextureRef as Texture;
+			_outlineTexture.mainTexture = outlineTextureRef;
 			_outlineTexture.depth = 7;
 		}
 	}

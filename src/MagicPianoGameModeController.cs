@@ -25,7 +25,7 @@ public class MagicPianoGameModeController : MonoBehaviour {
 
             buttonWidth *= 2;
 
-            float key = (float) 0;
+            float key = 0;
         }
     }
 }

@@ -10,7 +10,7 @@ public class MaterialDebugger
 {
 	public static void ListMaterial( )
 	{
-		object[] textures = Resources.FindObjectsOfTypeAll( typeof( Texture ) ) as object[];
+		object[] textures = Resources.FindObjectsOfTypeAll( typeof( Texture ) );
 
 		List<string> textureList = new List<string>( );
 
