@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using Syvelix.BravaVo;
 using LRUCache;
 using Vectrosity;
-using MethodDictionary;
 using Syvelix.Commons;
 using UnityEngine;
-using Diagnostic;
-using Online;
 using System.Threading;
 
 public class SceneManager : MonoBehaviour

@@ -1,7 +1,5 @@
 using UnityEngine;
-using Online;
 using Syvelix.BravaVo;
-using MethodDictionary;
 
 public class SkinManager : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using Syvelix.BravaVo;
 using System.Collections;
-using PriteTra.Unity.Continuum1;
 using static AnalyticsManager;
 /// <summary>
 /// A video has 3 states: Empty, path exists but file doesn't -> user needs to download
