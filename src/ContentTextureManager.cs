@@ -70,8 +70,8 @@ public class ContentTextureManager : MonoBehaviour {
 	UISprite InstantiateTexture (UISprite prefab) {
 		
 		//Instantiate the prefab and get its texture attached (sprite)
-		GameObject obj = Instantiate(prefab.gameObject) as GameObject;
-		UISprite texture = obj.GetComponent<UISprite>();
+		GameObject copy = Instantiate(prefab.gameObject) as GameObject;
+		UISprite texture = copy.GetComponent<UISprite>();
 		
 		return texture;
 	}

@@ -124,10 +124,10 @@ public class SceneManager : MonoBehaviour
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		_camera.backgroundColor = _startupBackgroundColor;
 				
-		var instance = (GameObject) Instantiate(_fadeControllerPrefab.gameObject);		
-		instance.transform.SetParent(this.transform);	
+		var fadeObject = (GameObject) Instantiate(_fadeControllerPrefab.gameObject);		
+		fadeObject.transform.SetParent(this.transform);	
 		
-		_fadeController = instance.GetComponent<FadeController>();
+		_fadeController = fadeObject.GetComponent<FadeController>();
 		
 		_instance = this;
 		
@@ -468,17 +468,17 @@ public class SceneManager : MonoBehaviour
 	public void SetScenesActiveState(bool preloading) {			
 			foreach (SceneController sceneController in _loadedSceneControllers.Values) 
 			{				
-				bool isNotCurrentScenes = sceneController.Name.Equals(_currentScene.Name);
+				bool isCurrentScene = sceneController.Name.Equals(_currentScene.Name);
 				
-				if(sceneController.gameObject.active != isNotCurrentScenes) {
-					if(!isNotCurrentScenes && !preloading) {						
+				if(sceneController.gameObject.active != isCurrentScene) {
+					if(!isCurrentScene && !preloading) {						
 						sceneController.Desactived();
 					} 
 					
-					sceneController.gameObject.SetActiveRecursively(isNotCurrentScenes);
+					sceneController.gameObject.SetActiveRecursively(isCurrentScene);
 				}	
 				
-				if(isNotCurrentScenes) {
+				if(isCurrentScene) {
 					SetDisabledInitialStatus(sceneController);
 				}
 			}	
@@ -534,8 +534,8 @@ public class SceneManager : MonoBehaviour
 
 	private void SetDisabledInitialStatus(SceneController sceneController) {
 		
-		foreach(GameObject obj in sceneController.DisabledObjects) {
-			obj.active = false;
+		foreach(GameObject disabledObject in sceneController.DisabledObjects) {
+			disabledObject.active = false;
 		}
 	}
 		
