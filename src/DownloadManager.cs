@@ -13,7 +13,7 @@ using ICSharpCode.SharpZipLib.Checksum;
 public class DownloadManager : MonoBehaviour
 {
 	private const string EmbeddedWagonThumbsFolder = "Embedded/WagonThumbs";
-	private const int MAX_IMAGE_SIZE = 262144;
+	private const int DownloadBufferSize = 262144;
 
 	private string _currentThumbResolutionSuffix = string.Empty;
 
@@ -113,7 +113,7 @@ public class DownloadManager : MonoBehaviour
 		
 	public bool SaveFile(byte[] bytes, string filePath)
 	{
-		var result = false;
+		var saved = false;
 		try
 		{
 			using(FileStream file = new FileStream(filePath, FileMode.Create))
@@ -121,24 +121,24 @@ public class DownloadManager : MonoBehaviour
 				file.Write(bytes, 0, bytes.Length);
 				file.Close();
 			}
-			result = true;
+			saved = true;
 		}
 		catch(Exception e)
 		{
 			Debug.Log("Error: Could Not Store the file " + filePath + " - " + e.Message); 
 		}
-		return result;
+		return saved;
 	}
 
 	public bool EraseFile(string filePath)
 	{
-		var result = false;
+		var erased = false;
 		try
 		{
 			if(File.Exists(filePath))
 			{
 				File.Delete(filePath);
-				result = true;
+				erased = true;
 			}
 		}
 		catch(Exception e)
@@ -146,7 +146,7 @@ public class DownloadManager : MonoBehaviour
 			Debug.Log("Error: Could Not Delete the file " + filePath + " - " + e.Message); 
 		}
 
-		return result;
+		return erased;
 	}
 
 	public void LoadCharactersThumbs ()
@@ -450,7 +450,7 @@ public class DownloadManager : MonoBehaviour
 
 	public IEnumerator DownloadBundleToFile(string url, string pathToSave, long crc, Action<float, int, int> progressionFeedback, Action connectionErrorFeedback, Action corruptedFileErrorFeedback)
 	{   
-		var downloader = new HTTPDownloader(url, pathToSave, MAX_IMAGE_SIZE);
+		var downloader = new HTTPDownloader(url, pathToSave, DownloadBufferSize);
 		yield return StartCoroutine( downloader.Download(progressionFeedback, 0.75f) );
 
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
@@ -472,7 +472,7 @@ public class DownloadManager : MonoBehaviour
 
 	public IEnumerator DownloadZipToFile(string url, string pathToSave, long crc, Action<float, int, int> progressionFeedback, Action connectionErrorFeedback, Action corruptedFileErrorFeedback)
 	{   
-		var downloader = new HTTPDownloader(url, pathToSave, MAX_IMAGE_SIZE);
+		var downloader = new HTTPDownloader(url, pathToSave, DownloadBufferSize);
 		yield return StartCoroutine( downloader.Download(progressionFeedback, 0.75f) );
 		
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
@@ -500,11 +500,11 @@ public class DownloadManager : MonoBehaviour
 		// The video name is the same as the subtitle name
 		if (!String.IsNullOrEmpty(subtitlesURL) && !String.IsNullOrEmpty(subtitlePathToSave))
 		{
-			var subtitleDownloader = new HTTPDownloader(subtitlesURL, subtitlePathToSave, MAX_IMAGE_SIZE);
+			var subtitleDownloader = new HTTPDownloader(subtitlesURL, subtitlePathToSave, DownloadBufferSize);
 			yield return StartCoroutine( subtitleDownloader.Download() );
 		}
 
-		var downloader = new HTTPDownloader(url, pathToSave, MAX_IMAGE_SIZE);
+		var downloader = new HTTPDownloader(url, pathToSave, DownloadBufferSize);
 		var stopWatch = new Stopwatch();
 		stopWatch.Start();
 		yield return StartCoroutine(downloader.Download((progress, bytesRead, totalBytes) => { status.Progress = progress; }, 1f ));
