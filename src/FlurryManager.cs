@@ -46,7 +46,7 @@ public class FlurryManager : MonoBehaviour {
 			StartSession();
 
 
-			Dictionary<string, string> v = new Dictionary<string, string>();
+			Dictionary<string, string> parameters = new Dictionary<string, string>();
 			string iconType = "Elrania";
 			
 			using(AndroidJavaClass  jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer"))
@@ -56,9 +56,9 @@ public class FlurryManager : MonoBehaviour {
 				iconType = jo.Call <string>("getIconUsedToOpen");
 			}
 			
-			v.Add("Icon", iconType);
+			parameters.Add("Icon", iconType);
 			
-			AnalyticsManager.Instance.LogEvent("App opened", v, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA, true);
+			AnalyticsManager.Instance.LogEvent("App opened", parameters, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA, true);
 		}
 		else
 			Destroy(gameObject);
@@ -85,7 +85,7 @@ public class FlurryManager : MonoBehaviour {
 		}
 		
 		// Log app open
-		Dictionary<string, string> v = new Dictionary<string, string>();
+		Dictionary<string, string> parameters = new Dictionary<string, string>();
 		string	carrier = "NoConnection";
 		
 		if(PlatformUtils.IsConnected())
@@ -93,8 +93,8 @@ public class FlurryManager : MonoBehaviour {
 			carrier = PlatformUtils.IsConnectedViaWifi() == true ? "WiFi" : "Other";
 		}
 		
-		v.Add("Network Connection", carrier);
-		AnalyticsManager.Instance.LogEvent("Application Open", v, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
+		parameters.Add("Network Connection", carrier);
+		AnalyticsManager.Instance.LogEvent("Application Open", parameters, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 	}
 	
 	void OnApplicationPause(bool pause)
