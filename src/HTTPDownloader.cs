@@ -119,7 +119,7 @@ public class HTTPDownloader
 
 		try
 		{
-			var crC32Check = new Crc32();
+			var crcCheck = new Crc32();
 			var webRequest = WebRequest.Create(_url) as HttpWebRequest;
 			webRequest.Headers[HttpRequestHeader.CacheControl] = "no-cache";
 			webRequest.Headers[HttpRequestHeader.AcceptEncoding] = "*";
@@ -150,7 +150,7 @@ public class HTTPDownloader
 				int bytesRead = 0;
 				while((bytesRead = responseStream.Read(_bytes, 0, _bytes.Length)) > 0)
 				{
-					crC32Check.Update(new ArraySegment<byte>(_bytes, 0, bytesRead));
+					crcCheck.Update(new ArraySegment<byte>(_bytes, 0, bytesRead));
 
 					BytesRead += bytesRead;
 					if(_streamToFile)
@@ -178,7 +178,7 @@ public class HTTPDownloader
 				}
 
 				responseStream.Close();
-				_crc = crC32Check.Value;
+				_crc = crcCheck.Value;
 
 				if(_streamToFile)
 				{
