@@ -84,15 +84,15 @@ public class LoaderManager : MonoBehaviour
 		try
 		{
 			int chosenIndex = Random.Range(_initialIndex, _loadingMessagesIndex.Length);
-			int chosenInt = _loadingMessagesIndex[chosenIndex];
-			int originalInt = _loadingMessagesIndex[_initialIndex];
+			int chosenMessage = _loadingMessagesIndex[chosenIndex];
+			int initialMessage = _loadingMessagesIndex[_initialIndex];
 
-			_loadingMessagesIndex[_initialIndex] = chosenInt;
-			_loadingMessagesIndex[chosenIndex] = originalInt;
+			_loadingMessagesIndex[_initialIndex] = chosenMessage;
+			_loadingMessagesIndex[chosenIndex] = initialMessage;
 			
 			_initialIndex = (_initialIndex + 1) % _loadingMessagesIndex.Length;
 			
-			_loadingController.SetMesage(LocationProvider.Instance.GetString("LoadingMessage" + chosenInt));
+			_loadingController.SetMesage(LocationProvider.Instance.GetString("LoadingMessage" + chosenMessage));
 		}
 		catch (System.Exception)
 		{
