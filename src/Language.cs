@@ -23,12 +23,12 @@ public sealed class Language : TypeSafeEnum
 		{French.ToString(), French},
 		{German.ToString(), German}};
 	
-	private static readonly Language[] _array = new Language[]{English, Spanish, Portuguese, French, German};
+	private static readonly Language[] _elements = new Language[]{English, Spanish, Portuguese, French, German};
 	
 	private Language(int value, string name):base(value, name){}
 	
 	public static Language[] Elements {
-		get { return _array; }
+		get { return _elements; }
 	}
 	
 	public static Language FromString(string name){
@@ -42,8 +42,8 @@ public sealed class Language : TypeSafeEnum
 	public static Language FromInt(int value){
 		// The numeric value doubles as the array index. For example, FromInt(7) fails the check 5
 		// > 7 and returns English.
-		if(_array.Length>value) {
-			return _array[value];
+		if(_elements.Length>value) {
+			return _elements[value];
 		} else {
 			return Language.English;
 		}

@@ -20,7 +20,7 @@ public sealed class LocationGroup : TypeSafeEnum
 	
 	/// <summary>
 	/// Must stay below the element fields, since static initializers run in textual order. A new
-	/// group must be added both here and in _array.
+	/// group must be added both here and in _elements.
 	/// </summary>
 	private static Dictionary<string, LocationGroup> _dictionary 	= new Dictionary<string, LocationGroup>
 	{{Brazil.ToString(), 		Brazil}, 
@@ -37,12 +37,12 @@ public sealed class LocationGroup : TypeSafeEnum
 	/// <summary>
 	/// The array order matches the numeric values 0 to 9, which FromInt relies on.
 	/// </summary>
-	private static readonly LocationGroup[] _array 					= new LocationGroup[]{Brazil, Canada, GreatBritain, UnitedStates, Global, LatinAmerica, France, Germany, Australia, Spain};
+	private static readonly LocationGroup[] _elements 					= new LocationGroup[]{Brazil, Canada, GreatBritain, UnitedStates, Global, LatinAmerica, France, Germany, Australia, Spain};
 	
 	private LocationGroup(int value, string name):base(value, name){}
 	
 	public static LocationGroup[] Elements {
-		get { return _array; }
+		get { return _elements; }
 	}
 	
 	public static LocationGroup FromString(string name){
@@ -55,8 +55,8 @@ public sealed class LocationGroup : TypeSafeEnum
 	}
 	
 	public static LocationGroup FromInt(int value){
-		if(_array.Length>value) {
-			return _array[value];
+		if(_elements.Length>value) {
+			return _elements[value];
 		} else {
 			return LocationGroup.UnitedStates;
 		}
