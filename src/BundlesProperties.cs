@@ -15,9 +15,9 @@ public class BundlesProperties
     {
         public string version;
 
-        public BundleInformation(string v)
+        public BundleInformation(string version)
         {
-            version = v;
+            this.version = version;
         }
 
 		public static BundleInformation FromDictionary(Dictionary<string, object> dictionariedData)

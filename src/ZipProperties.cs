@@ -67,9 +67,9 @@ public class ZipProperties
     {
         public string version;
 
-        public ZipInformation(string v)
+        public ZipInformation(string version)
         {
-            this.version = v;
+            this.version = version;
         }
 
         public static ZipInformation FromDictinary(Dictionary<string, object> dictionariedData)
