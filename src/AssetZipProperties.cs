@@ -28,7 +28,7 @@ public class AssetZipProperties
     /// </summary>
     public AssetZipProperties()
     {
-        this.version = +0;
+        this.version = 0;
         this.crc = 0;
     }
 
