@@ -357,20 +357,20 @@ public class AnalyticsManager:MonoBehaviour
 	private	void CalculateInstallDate()
     {
         float installDateMS = 0;
-		DateTime time		= new DateTime(1970,1,1);
+		DateTime installDate	= new DateTime(1970,1,1);
 		DateTime	originDate	= new DateTime(2014,7,11);
 		
 		installDateMS		= _analyticsManagerClass.CallStatic<float>("GetInstallDate");
 		
-		time	= time.AddMilliseconds(installDateMS);
+		installDate	= installDate.AddMilliseconds(installDateMS);
 		
-		_installDate	= time;
+		_installDate	= installDate;
 		
 		Debug.Log ("install date is: " + _installDate);
 		
-		PlayerPrefs.SetString(DAY_OF_INSTALL, time.ToString());
+		PlayerPrefs.SetString(DAY_OF_INSTALL, installDate.ToString());
 		
-		int days =	(time - originDate).Days;
+		int days =	(installDate - originDate).Days;
 
 		if(days > 0)
 			_installedAfterMixpanelUpdate	= true;
