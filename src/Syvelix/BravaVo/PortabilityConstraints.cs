@@ -163,9 +163,9 @@ namespace Syvelix.BravaVo
 
 		public static bool UseHighResolutionVideos ()
 		{
-			int value = PlayerPrefs.GetInt ("UseHighQualityVideos", -1);
+			int storedSetting = PlayerPrefs.GetInt ("UseHighQualityVideos", -1);
 
-			if (value == -1) {
+			if (storedSetting == -1) {
 				if (DeviceResolutionLevel () == 3) {
 					//full resolution device - use high resolution videos
 					PlayerPrefs.SetInt ("UseHighQualityVideos", 1);
@@ -178,7 +178,7 @@ namespace Syvelix.BravaVo
 					return false;
 				}
 			}
-			return (value == 1);
+			return (storedSetting == 1);
 		}
 	}
 }
