@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using Syvelix.BravaVo;
 using LRUCache;
 using Vectrosity;
-using MethodDictionary;
 using Syvelix.Commons;
 using UnityEngine;
-using Diagnostic;
-using Online;
 using System.Threading;
 
 public class SceneManager : MonoBehaviour
@@ -127,10 +124,10 @@ public class SceneManager : MonoBehaviour
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		_camera.backgroundColor = _startupBackgroundColor;
 				
-		var instance = (GameObject) Instantiate(_fadeControllerPrefab.gameObject);		
-		instance.transform.SetParent(this.transform);	
+		var fadeObject = (GameObject) Instantiate(_fadeControllerPrefab.gameObject);		
+		fadeObject.transform.SetParent(this.transform);	
 		
-		_fadeController = instance.GetComponent<FadeController>();
+		_fadeController = fadeObject.GetComponent<FadeController>();
 		
 		_instance = this;
 		
@@ -471,17 +468,17 @@ public class SceneManager : MonoBehaviour
 	public void SetScenesActiveState(bool preloading) {			
 			foreach (SceneController sceneController in _loadedSceneControllers.Values) 
 			{				
-				bool isNotCurrentScenes = sceneController.Name.Equals(_currentScene.Name);
+				bool isCurrentScene = sceneController.Name.Equals(_currentScene.Name);
 				
-				if(sceneController.gameObject.active != isNotCurrentScenes) {
-					if(!isNotCurrentScenes && !preloading) {						
+				if(sceneController.gameObject.active != isCurrentScene) {
+					if(!isCurrentScene && !preloading) {						
 						sceneController.Desactived();
 					} 
 					
-					sceneController.gameObject.SetActiveRecursively(isNotCurrentScenes);
+					sceneController.gameObject.SetActiveRecursively(isCurrentScene);
 				}	
 				
-				if(isNotCurrentScenes) {
+				if(isCurrentScene) {
 					SetDisabledInitialStatus(sceneController);
 				}
 			}	
@@ -537,8 +534,8 @@ public class SceneManager : MonoBehaviour
 
 	private void SetDisabledInitialStatus(SceneController sceneController) {
 		
-		foreach(GameObject obj in sceneController.DisabledObjects) {
-			obj.active = false;
+		foreach(GameObject disabledObject in sceneController.DisabledObjects) {
+			disabledObject.active = false;
 		}
 	}
 		
