@@ -1,5 +1,4 @@
 using System;
-using Starlight.Core.Controllers;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

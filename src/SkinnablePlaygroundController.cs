@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Syvelix.BravaVo;
-using Starlight.Core.Controllers;
-using Starlight.Core.Handlers.LocationProviderDetails;
 using UnityEngine;
 
 public class SkinnablePlaygroundController : MonoBehaviour, IDayCycleListener, ISceneLifeCycleListener

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Syvelix.BravaVo;
-using PriteTra.Unity.Continuum1;
 
 public class VideoBoxController : MonoBehaviour
 {
