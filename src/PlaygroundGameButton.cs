@@ -50,17 +50,17 @@ public class PlaygroundGameButton : MonoBehaviour
 	}
 
 
-	private void ApplyAlphaOnNodes(UISprite[] objs, float alpha)
+	private void ApplyAlphaOnNodes(UISprite[] nodes, float alpha)
 	{
-		foreach (UISprite node in objs)
+		foreach (UISprite node in nodes)
 		{
 			node.alpha = alpha;
 		}
 	}
 
-	private void ApplyAlphaOnNodes(UITexture[] objs, float alpha)
+	private void ApplyAlphaOnNodes(UITexture[] nodes, float alpha)
 	{
-		foreach (UITexture node in objs)
+		foreach (UITexture node in nodes)
 		{
 			node.alpha = alpha;
 		}
@@ -169,7 +169,7 @@ public class PlaygroundGameButton : MonoBehaviour
 		ChangeState(AnimatorState.HidingLoading);
 	}
 
-	private void ExtractedHandler()
+	private void ExtractErrorHandler()
 	{
 		WindowsManager.Instance.ShowInformationPopup(LocationProvider.Instance.GetString("LowMemoryMessageKey"), 10.0f);
 
@@ -520,7 +520,7 @@ public class PlaygroundGameButton : MonoBehaviour
 			ZipManager.Instance.LearnToDrawResource.NotifyJsonDownloaded = DownloadJsonHandler;
 			ZipManager.Instance.LearnToDrawResource.NotifyDownloadProgress = DownloadProgressHandler;
 			ZipManager.Instance.LearnToDrawResource.NotifyDownloadFinished = DownloadFinishedHandler;
-			ZipManager.Instance.LearnToDrawResource.NotifyExtractError = ExtractedHandler;
+			ZipManager.Instance.LearnToDrawResource.NotifyExtractError = ExtractErrorHandler;
 		}
 		if (_scene == SceneData.SceneCategory.PuzzlesGame)
 		{

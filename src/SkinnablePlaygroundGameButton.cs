@@ -247,7 +247,7 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 			resourceZip.NotifyJsonDownloaded = DownloadJsonHandler;
 			resourceZip.NotifyDownloadProgress = DownloadProgressHandler;
 			resourceZip.NotifyDownloadFinished = DownloadFinishedHandler;
-			resourceZip.NotifyExtractError = ExtractedHandler;
+			resourceZip.NotifyExtractError = ExtractErrorHandler;
 		}
 	}
 
@@ -278,7 +278,7 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 		CheckState();
 	}
 
-	private void ExtractedHandler()
+	private void ExtractErrorHandler()
 	{
 		WindowsManager.Instance.ShowInformationPopup(LocationProvider.Instance.GetString("LowMemoryMessageKey"), 10.0f);
 
