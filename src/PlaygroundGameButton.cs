@@ -81,8 +81,7 @@ public class PlaygroundGameButton : MonoBehaviour
 		{
 			if (IsReady())
 			{
-				string sceneName = SkinManager.Instance.GetSceneName(_scene);
-				string minigame = sceneName;
+				string minigame = SkinManager.Instance.GetSceneName(_scene);
 				AnalyticsManager.Instance.LogEvent("play_a_game", MixpanelTool.BuildPlayAGameEvent(minigame), 2, 8, true);
 				TouchNotification(_scene);
 			}

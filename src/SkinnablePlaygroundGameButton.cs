@@ -184,8 +184,7 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 		{
 			if (IsReady())
 			{
-				string sceneName = SkinManager.Instance.GetSceneName(_minigameScene);
-				string minigame = sceneName;
+				string minigame = SkinManager.Instance.GetSceneName(_minigameScene);
 
 				AnalyticsManager.Instance.LogEvent("play_a_game", MixpanelTool.BuildPlayAGameEvent(minigame), 2, 8, true);
 
