@@ -237,9 +237,9 @@ public class LocomotiveController : MonoBehaviour
 	}
 	
 	
-	float InitVideoWagon( float position, CharacterCollection charactersCollection, int count)
+	float InitVideoWagon( float position, CharacterCollection charactersCollection, int characterIndex)
 	{
-		CharacterData character = charactersCollection.characters[count];
+		CharacterData character = charactersCollection.characters[characterIndex];
 		GameObject newWagon = (GameObject)Instantiate(_wagonPrefab);
 		_locomotiveItems.Add(newWagon);
 		_wagonCicleControllers.Add(newWagon.GetComponent<CircleController>());
@@ -252,13 +252,13 @@ public class LocomotiveController : MonoBehaviour
 						return SceneData.SceneCategory.VideoWagon;
 					};
 		newWagon.GetComponent<WagonController>().WagonId = character.id;
-		newWagon.GetComponent<WagonController>().WagonPosition = count;
+		newWagon.GetComponent<WagonController>().WagonPosition = characterIndex;
 		
 		CircleController wagonCircleController = newWagon.GetComponent<CircleController>();
 		WorldManager.LastLocomotiveCircleController = wagonCircleController;
 			
 
-		float offset  = count == 0 ? 3.5f : 3f;		
+		float offset  = characterIndex == 0 ? 3.5f : 3f;		
 		position += newWagon.GetComponent<VideoWagonController>().WagonSprite.renderer.bounds.size.x * SceneCameraScale + offset;		
 		wagonCircleController.Init(LocomotiveRadius + WagonRadiusOffset, new Vector2(0, 0), WagonInitialAngle - position, 360, false);
 		return position;
@@ -266,7 +266,7 @@ public class LocomotiveController : MonoBehaviour
 	}
 
 		
-	float  InitPlayground(float position , bool isLast , int count)
+	float  InitPlayground(float position , bool isLast , int wagonPosition)
 	{
 		GameObject newPlayground = (GameObject)Instantiate(_playgroundPrefab);
 		if(isLast)
@@ -278,7 +278,7 @@ public class LocomotiveController : MonoBehaviour
 					
         WagonController wagonController = newPlayground.GetComponent<WagonController>();
         wagonController.WagonId = newPlayground.gameObject.name;
-        wagonController.WagonPosition = count;
+        wagonController.WagonPosition = wagonPosition;
 		wagonController.OnClickAction = () => {
 			Dictionary<string,string> hora = new Dictionary<string, string>();
 			hora.Add("hora", DateTime.Now.Hour+string.Empty);

@@ -77,8 +77,8 @@ public class SkinnableLocomotiveController : MonoBehaviour
 	#region Elastic Movement
 	private void ApplyElastic()
 	{
-		CircleController lc = WorldManager.LastLocomotiveCircleController;
-		CircleController fc = WorldManager.FirstLocomotiveCircleController;
+		CircleController lastWagon = WorldManager.LastLocomotiveCircleController;
+		CircleController locomotive = WorldManager.FirstLocomotiveCircleController;
 
 		if(Input.GetMouseButtonDown(0))
 			_releasedByCompression = false;
@@ -87,7 +87,7 @@ public class SkinnableLocomotiveController : MonoBehaviour
 
 		if(WorldManager.WorldStarted())
 		{
-			if(fc.AngleInDegrees < 90)
+			if(locomotive.AngleInDegrees < 90)
 			{
 				if(_compression < MinCompression)
 					_compression = MinCompression;
@@ -95,16 +95,16 @@ public class SkinnableLocomotiveController : MonoBehaviour
 				if(!Input.GetMouseButton(0) || _releasedByCompression)
 				{
 					float compressionOffset = _compression*SpringConstant;
-					compressionOffset = Mathf.Lerp(compressionOffset, 0.25f, fc.AngleInDegrees / 90f);
-					if(fc.AngleInDegrees + compressionOffset > 90)
-						compressionOffset = 90 - fc.AngleInDegrees;
+					compressionOffset = Mathf.Lerp(compressionOffset, 0.25f, locomotive.AngleInDegrees / 90f);
+					if(locomotive.AngleInDegrees + compressionOffset > 90)
+						compressionOffset = 90 - locomotive.AngleInDegrees;
 
 					WorldManager.RotateWorld(compressionOffset);
 				}
 				else
-					_compression = 90 - fc.AngleInDegrees;
+					_compression = 90 - locomotive.AngleInDegrees;
 			}
-			else if(lc.AngleInDegrees > 90)
+			else if(lastWagon.AngleInDegrees > 90)
 			{
 				if(_compression < MinCompression)
 					_compression = MinCompression;
@@ -112,14 +112,14 @@ public class SkinnableLocomotiveController : MonoBehaviour
 				if(!Input.GetMouseButton(0) || _releasedByCompression)
 				{
 					float compressionOffset = _compression*SpringConstant;
-					compressionOffset = Mathf.Lerp(compressionOffset, 0.25f, 1-((lc.AngleInDegrees / 90f) - 1f));
-					if(lc.AngleInDegrees - compressionOffset < 90)
-						compressionOffset = lc.AngleInDegrees - 90;
+					compressionOffset = Mathf.Lerp(compressionOffset, 0.25f, 1-((lastWagon.AngleInDegrees / 90f) - 1f));
+					if(lastWagon.AngleInDegrees - compressionOffset < 90)
+						compressionOffset = lastWagon.AngleInDegrees - 90;
 
 					WorldManager.RotateWorld(-compressionOffset);
 				}
 				else
-					_compression = lc.AngleInDegrees - 90;
+					_compression = lastWagon.AngleInDegrees - 90;
 			}
 			else
 			{
@@ -160,9 +160,9 @@ public class SkinnableLocomotiveController : MonoBehaviour
 		if(WagonCharacterDataProvider.Instance.CharacterResponse != null && WagonCharacterDataProvider.Instance.CharacterResponse.data != null)
 		{
 			CharacterCollection charactersCollection = WagonCharacterDataProvider.Instance.CharacterResponse.data;
-			int size = charactersCollection.characters.Length;
+			int characterCount = charactersCollection.characters.Length;
 			float position = 0;
-			for(int i = 0; i < size; i++)
+			for(int i = 0; i < characterCount; i++)
 			{
 
 				if (i == PlaygroundWagonPosition)
@@ -171,7 +171,7 @@ public class SkinnableLocomotiveController : MonoBehaviour
 				position = this.InitVideoWagon(position, charactersCollection, i);
 			}
 
-			if(size <= 0)
+			if(characterCount <= 0)
 				position = this.InitPlayground(position, true);
 		}
 	}
@@ -191,9 +191,9 @@ public class SkinnableLocomotiveController : MonoBehaviour
 		WorldManager.LastLocomotiveCircleController = locomotive.GetComponent<CircleController>();
 	}
 	
-	private float InitVideoWagon(float position, CharacterCollection charactersCollection, int count)
+	private float InitVideoWagon(float position, CharacterCollection charactersCollection, int characterIndex)
 	{
-		CharacterData character = charactersCollection.characters[count];
+		CharacterData character = charactersCollection.characters[characterIndex];
 
 		GameObject wagonItem = (GameObject)Instantiate(_wagonPrefab);
 		_locomotiveItems.Add(wagonItem);
@@ -209,13 +209,13 @@ public class SkinnableLocomotiveController : MonoBehaviour
 		};
 
 		wagonItem.GetComponent<WagonController>().WagonId = character.id;
-		CircleController cc = wagonItem.GetComponent<CircleController>();
-		WorldManager.LastLocomotiveCircleController = cc;
+		CircleController wagonCircleController = wagonItem.GetComponent<CircleController>();
+		WorldManager.LastLocomotiveCircleController = wagonCircleController;
 
 		Skeleton skeleton = wagonItem.GetComponent<SkinnableVideoWagonController>().SkeletonAnimation.skeleton;
 		position += (skeleton.FindSlot ("rear_connection").Bone.WorldX - skeleton.FindSlot ("front_connection").Bone.WorldX) / SpineDistanceFactor;
 
-		cc.Init(LocomotiveRadius + WagonRadiusOffset, new Vector2(0, 0), WagonInitialAngle - position, 360, false);
+		wagonCircleController.Init(LocomotiveRadius + WagonRadiusOffset, new Vector2(0, 0), WagonInitialAngle - position, 360, false);
 		return position;
 	}
 	
