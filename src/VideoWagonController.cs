@@ -49,17 +49,17 @@ public class VideoWagonController : WagonController {
     void OnClick() {
         if(WorldManager.DragReleased){
             if (_status == WagonAssetStatus.ERROR) {
-                CharacterData data = WagonCharacterDataProvider.Instance.GetCharacterById(WagonId);
-                if (data == null) {
+                CharacterData character = WagonCharacterDataProvider.Instance.GetCharacterById(WagonId);
+                if (character == null) {
                     Debug.LogError("[VideoWagonController] Unexpected error character not found");
                     return;
                 }
 
                     if (WagonTextureDataProvider.Instance.GetStatus(WagonId) == WagonAssetStatus.ERROR) {
-                        StartCoroutine(WagonTextureDataProvider.Instance.Load(data));
+                        StartCoroutine(WagonTextureDataProvider.Instance.Load(character));
                     }
                     if (WagonVideoDataProvider.Instance.GetStatus(WagonId) == WagonAssetStatus.ERROR) {
-                        StartCoroutine(WagonVideoDataProvider.Instance.Load(data, false));
+                        StartCoroutine(WagonVideoDataProvider.Instance.Load(character, false));
                     }
                     StartCoroutine(CheckAssetsStatus());
                 

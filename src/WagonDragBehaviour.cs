@@ -103,9 +103,9 @@ public class WagonDragBehaviour : MonoBehaviour
                     var mousePosition = Vector3.zero;
                     mousePosition.x = Input.mousePosition.x;
                     _currentPoint = _camera.ScreenToWorldPoint(mousePosition);
-                    var result = Vector3.zero;
-                    result.x = (_currentPoint.x - _initialPoint.x)*_scale.x;
-                    _offset.localPosition = _currentPosition + result;
+                    var dragOffset = Vector3.zero;
+                    dragOffset.x = (_currentPoint.x - _initialPoint.x)*_scale.x;
+                    _offset.localPosition = _currentPosition + dragOffset;
                 }
                 break;
         }
@@ -134,9 +134,9 @@ public class WagonDragBehaviour : MonoBehaviour
                     var mousePosition = Vector3.zero;
                     mousePosition.x = currentTouch.position.x;
                     _currentPoint = _camera.ScreenToWorldPoint(mousePosition);
-                    var result = Vector3.zero;
-                    result.x = (_currentPoint.x - _initialPoint.x)*_scale.x;
-                    _offset.localPosition = _currentPosition + result;
+                    var dragOffset = Vector3.zero;
+                    dragOffset.x = (_currentPoint.x - _initialPoint.x)*_scale.x;
+                    _offset.localPosition = _currentPosition + dragOffset;
                 }
                 else if (currentTouch.phase == TouchPhase.Ended)
                 {
@@ -161,11 +161,11 @@ public class WagonDragBehaviour : MonoBehaviour
     {
         if (_decayElapsedTime < _velocityDecay)
         {
-            var result = Vector3.zero;
+            var step = Vector3.zero;
             _decayElapsedTime += Time.deltaTime;
-            result = _velocity*Time.deltaTime;
+            step = _velocity*Time.deltaTime;
             _velocity.x = Mathf.Lerp(_velocity.x, 0, _decayElapsedTime/_velocityDecay);
-            _offset.localPosition += result;
+            _offset.localPosition += step;
         }
     }
 

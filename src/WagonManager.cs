@@ -210,8 +210,8 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 
     private void CreateVideoBoxes()
     {
-        var i = 0;
-        var z = (_numberOfVideos + 1)/2;
+        var downIndex = 0;
+        var upIndex = (_numberOfVideos + 1)/2;
         for (var j = 0; j < _numberOfVideos; j++)
         {
             var up = false;
@@ -220,8 +220,8 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
             {
                 up = true;
             }
-            var n = up ? z : i;
-            go.name = VideoPrefix + n;
+            var boxNumber = up ? upIndex : downIndex;
+            go.name = VideoPrefix + boxNumber;
             go.transform.SetParent(_cleanupParent);
             _videoBoxController[j] = go.GetComponent<VideoBoxController>();
             _videoBoxController[j].PlayVideo += PlayVideo;
@@ -231,11 +231,11 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 
             if (up)
             {
-                z++;
+                upIndex++;
             }
             else
             {
-                i++;
+                downIndex++;
             }
         }
         var uiGrid = _cleanupParent.GetComponent<UIGrid>();
