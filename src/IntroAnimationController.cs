@@ -95,7 +95,7 @@ public class IntroAnimationController : MonoBehaviour {
                                                      Camera.main.transform.position.z);
 
         WorldManager.IntroExecuted();
-        Syvelix.BravaVo.SceneStateUtils.SetSceneState(StartedStateKey, (object)true);
+        Syvelix.BravaVo.SceneStateUtils.SetSceneState(StartedStateKey, true);
         Destroy(gameObject);
     }
 }

@@ -128,7 +128,7 @@ public class VideoWagonController : WagonController {
             SwapSprite(_currentWagonSprite, _sprite);
         }
         else {
-            _imageObject.renderer.material.mainTexture = (Texture)WagonTextureDataProvider.Instance.GetVideoTextureById(WagonId);
+            _imageObject.renderer.material.mainTexture = WagonTextureDataProvider.Instance.GetVideoTextureById(WagonId);
             SwapSprite(_currentWagonSprite, SpriteWithWhiteBackground);
             _currentWagonSprite = SpriteWithWhiteBackground;
             _imageObject.renderer.enabled = true;
