@@ -33,7 +33,7 @@ public class CircleController : MonoBehaviour
         get { return _currentAngle; }
     }
 
-    public float RadiusInDegrees
+    public float Radius
     {
         get { return _radius; }
         set { _radius = value; }

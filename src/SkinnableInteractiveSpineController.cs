@@ -7,19 +7,19 @@ public class SkinnableInteractiveSpineController : MonoBehaviour {
 	public string _animationNameRecover = string.Empty;
 	public string _animationIdle = string.Empty;
 	
-	private SkeletonAnimation _object;
+	private SkeletonAnimation _skeletonAnimation;
 
 	// Use this for initialization
 	void Start () {
-        _object = gameObject.GetComponent<SkeletonAnimation>();	
+        _skeletonAnimation = gameObject.GetComponent<SkeletonAnimation>();	
 	}
 	
 	void OnClick() {
-        if (_object.state.GetCurrent(0).Loop) {
-            _object.state.ClearTracks();
-            _object.state.SetAnimation(0, _animationNameWhenClicked, false);
-            _object.state.AddAnimation(0, _animationNameRecover, false, _recoverTime);
-            _object.state.AddAnimation(0, _animationIdle, true, 1f);
+        if (_skeletonAnimation.state.GetCurrent(0).Loop) {
+            _skeletonAnimation.state.ClearTracks();
+            _skeletonAnimation.state.SetAnimation(0, _animationNameWhenClicked, false);
+            _skeletonAnimation.state.AddAnimation(0, _animationNameRecover, false, _recoverTime);
+            _skeletonAnimation.state.AddAnimation(0, _animationIdle, true, 1f);
         }
 	}
 

@@ -113,12 +113,12 @@ public class SkinnablePlaygroundController : MonoBehaviour, IDayCycleListener, I
 	{
 		_backButton.TouchNotification += GoToWorldHandler;
 
-		string minigameLevel = LocationProvider.Instance.CurrentContentLocation.LocationLanguage;
+		string contentLanguage = LocationProvider.Instance.CurrentContentLocation.LocationLanguage;
 
 		foreach (var minigameButton in _minigameButtons)
 		{
 			//Caso for learn to draw esconde caso o text nao esteja em portugues ou ingles
-			if (minigameButton.MinigameScene != SceneData.SceneCategory.LearnToDrawGame || (minigameLevel.Equals("pt-br") || minigameLevel.Equals("en-us")))
+			if (minigameButton.MinigameScene != SceneData.SceneCategory.LearnToDrawGame || (contentLanguage.Equals("pt-br") || contentLanguage.Equals("en-us")))
 			{
 				minigameButton.TouchNotification = OpenMiniGameHandler;
 			}

@@ -4,16 +4,16 @@ public class SkinnableSpineAnimationSequencer : MonoBehaviour {
     public string[] _sequence;
     private int _currentSequenceIndice = 0;
 
-    private SkeletonAnimation _object;
+    private SkeletonAnimation _skeletonAnimation;
 
     void Start() {
-        _object = gameObject.GetComponent<SkeletonAnimation>();
-        _object.state.Complete += AnimationEnded;
+        _skeletonAnimation = gameObject.GetComponent<SkeletonAnimation>();
+        _skeletonAnimation.state.Complete += AnimationEnded;
     }
 
     void AnimationEnded(Spine.AnimationState state, int trackIndex, int loopCount) {
         _currentSequenceIndice++;
         _currentSequenceIndice = _currentSequenceIndice++ % _sequence.Length;
-        _object.state.AddAnimation(0, _sequence[_currentSequenceIndice], false, 0f);
+        _skeletonAnimation.state.AddAnimation(0, _sequence[_currentSequenceIndice], false, 0f);
     }
 }

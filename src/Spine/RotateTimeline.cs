@@ -73,16 +73,16 @@ namespace Spine
             float percent = 1f - (time - frameTime) / (frames[frameIndex + LAST_FRAME_TIME] - frameTime);
             percent = GetCurvePercent(frameIndex / 2 - 1, percent < 0 ? 0 : (percent > 1 ? 1 : percent));
 
-            float amount2 = frames[frameIndex + FRAME_VALUE] - lastFrameValue;
+            float segmentAmount = frames[frameIndex + FRAME_VALUE] - lastFrameValue;
             // Keys of 10 and 350 differ by 340, wrapped to -20, so halfway gives 0 rather than
             // 180.
-            for (; amount2 > 180; amount2 -= 360f) ;
-            for (; amount2 < -180; amount2 += 360f) ;
-            amount2 = bone.data.rotation + (lastFrameValue + amount2 * percent) - bone.rotation;
-            for (; amount2 > 180; amount2 -= 360f) ;
-            for (; amount2 < -180; amount2 += 360f) ;
+            for (; segmentAmount > 180; segmentAmount -= 360f) ;
+            for (; segmentAmount < -180; segmentAmount += 360f) ;
+            segmentAmount = bone.data.rotation + (lastFrameValue + segmentAmount * percent) - bone.rotation;
+            for (; segmentAmount > 180; segmentAmount -= 360f) ;
+            for (; segmentAmount < -180; segmentAmount += 360f) ;
 
-            bone.rotation += amount2 * alpha;
+            bone.rotation += segmentAmount * alpha;
         }
     }
 }

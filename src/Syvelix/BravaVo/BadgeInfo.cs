@@ -46,7 +46,7 @@ namespace Syvelix.BravaVo
         public string ToJson()
         {
             // Convert information to a easier to parse dictionary format
-            Dictionary<string, object> d = new Dictionary<string, object>();
+            Dictionary<string, object> root = new Dictionary<string, object>();
 
             List<Dictionary<string, object>> wagonsDictionaryList = new List<Dictionary<string, object>>();
             foreach (WagonBadgeInfo info in wagons)
@@ -68,11 +68,11 @@ namespace Syvelix.BravaVo
                 wagonsDictionaryList.Add(wagonDictionary);
             }
 
-            d["wagons"] = wagonsDictionaryList;
+            root["wagons"] = wagonsDictionaryList;
 
             // Convert dictionary to json
 
-            string json = MiniJSON.Json.Serialize(d);
+            string json = MiniJSON.Json.Serialize(root);
 
             return json;
         }
@@ -82,12 +82,12 @@ namespace Syvelix.BravaVo
             BadgeInfo badgeInfo = new BadgeInfo();
 
             // Convert Json to dictionary
-            Dictionary<string, object> d = MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
+            Dictionary<string, object> root = MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
 
             // Convert dictionary
-            if (d.ContainsKey("wagons"))
+            if (root.ContainsKey("wagons"))
             {
-                List<object> wagonsDictionaryList = d["wagons"] as List<object>;
+                List<object> wagonsDictionaryList = root["wagons"] as List<object>;
                 badgeInfo.wagons = new WagonBadgeInfo[wagonsDictionaryList.Count];
                 for (int i = 0; i < wagonsDictionaryList.Count; i++)
                 {

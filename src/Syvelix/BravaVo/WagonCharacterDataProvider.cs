@@ -120,13 +120,13 @@ namespace Syvelix.BravaVo
 			_characterResponse = newCharacterResponse;
 		}
 
-		private bool IsNew (CharacterResponse characterResponse, CharacterData item)
+		private bool IsNew (CharacterResponse characterResponse, CharacterData newCharacter)
 		{
 			if (characterResponse != null)
 			{
 				foreach( CharacterData character in characterResponse.data.characters ) 
 				{
-					if( item.id == character.id && item.version == character.version ) 
+					if( newCharacter.id == character.id && newCharacter.version == character.version ) 
 					{
 						return false;
 					}
