@@ -85,9 +85,9 @@ public class NewPlaygroundController : MonoBehaviour, IDayCycleListener, ISceneL
 		
 		string sceneName = SkinManager.Instance.GetSceneName (minigame);
 		
-		Dictionary<string, string> dict = new Dictionary<string, string> ();
-		dict.Add ("brincadeira", sceneName);
-		AnalyticsManager.Instance.LogEvent ("Abriu Brincadeira", dict, AnalyticsId.MINIGAME_LOADED, 8);
+		Dictionary<string, string> eventParams = new Dictionary<string, string> ();
+		eventParams.Add ("brincadeira", sceneName);
+		AnalyticsManager.Instance.LogEvent ("Abriu Brincadeira", eventParams, AnalyticsId.MINIGAME_LOADED, 8);
 		
 		AnalyticsManager.Instance.LogFlurryTimedEvent ("Abriu Brincadeira: " + sceneName, 8);
 		

@@ -131,13 +131,13 @@ public class ParachuteController : MonoBehaviour
 	
 	bool AnimatingCamera() 
 	{ 
-		float animated = Camera.main.transform.position.y - Time.deltaTime * CameraSpeed;
-		if (animated <= CameraFinalPositionInY) 
+		float cameraY = Camera.main.transform.position.y - Time.deltaTime * CameraSpeed;
+		if (cameraY <= CameraFinalPositionInY) 
 		{
-			animated = CameraFinalPositionInY; 
+			cameraY = CameraFinalPositionInY; 
 			return false;
 		} 
-		Camera.main.transform.position = new Vector3(Camera.main.transform.position.x, animated, Camera.main.transform.position.z); 
+		Camera.main.transform.position = new Vector3(Camera.main.transform.position.x, cameraY, Camera.main.transform.position.z); 
 			return true;	
 		}
 			

@@ -96,9 +96,9 @@ public class PlaygroundController : MonoBehaviour, ISceneLifeCycleListener
 
 		string sceneName = SkinManager.Instance.GetSceneName (minigame);
 		
-		Dictionary<string, string> dict = new Dictionary<string, string> ();
-		dict.Add ("brincadeira", sceneName);
-		AnalyticsManager.Instance.LogEvent ("Abriu Brincadeira", dict, AnalyticsId.MINIGAME_LOADED, 8);
+		Dictionary<string, string> eventParams = new Dictionary<string, string> ();
+		eventParams.Add ("brincadeira", sceneName);
+		AnalyticsManager.Instance.LogEvent ("Abriu Brincadeira", eventParams, AnalyticsId.MINIGAME_LOADED, 8);
 		
 		AnalyticsManager.Instance.LogFlurryTimedEvent ("Abriu Brincadeira: " + sceneName, 8);
 
@@ -125,12 +125,12 @@ public class PlaygroundController : MonoBehaviour, ISceneLifeCycleListener
 	{
 		_backButton.TouchNotification += GoToWorldHandler;
 		
-		List<PlaygroundGameButton> list = new List<PlaygroundGameButton> ();
+		List<PlaygroundGameButton> buttons = new List<PlaygroundGameButton> ();
 		
 		foreach (PlaygroundGameButton btn in _minigameButtons)
-			list.Add (btn);
+			buttons.Add (btn);
 		
-		foreach (PlaygroundGameButton btn in list) {
+		foreach (PlaygroundGameButton btn in buttons) {
 			btn.TouchNotification = OpenMiniGameHandler;
 			
 			btn.Setup ();

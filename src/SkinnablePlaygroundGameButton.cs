@@ -98,14 +98,14 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 			default: break;
 		}
 
-		Color colors = gameObject.renderer.material.color;
+		Color color = gameObject.renderer.material.color;
 
 		switch (state)
 		{
 			case PlaygroundButtonState.Available:
 				if (renderer != null)
 				{
-					SetSplineRendererColor(new Color(colors.r, colors.b, colors.b, 1f));
+					SetSplineRendererColor(new Color(color.r, color.b, color.b, 1f));
 					_progressSlider.fillAmount = 0f;
 					_progressSlider.gameObject.SetActiveRecursively(false);
 					_spinner.SetActive(false);
@@ -113,21 +113,21 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 				}
 				break;
 			case PlaygroundButtonState.Loading:
-				SetSplineRendererColor(new Color(colors.r, colors.b, colors.b, 0.5f));
+				SetSplineRendererColor(new Color(color.r, color.b, color.b, 0.5f));
 				_progressSlider.gameObject.SetActiveRecursively(false);
 				_progressSlider.fillAmount = 0f;
 				_spinner.SetActive(true);
 				_downloadIcon.SetActive(false);
 				break;
 			case PlaygroundButtonState.Downloading:
-				SetSplineRendererColor(new Color(colors.r, colors.b, colors.b, 0.5f));
+				SetSplineRendererColor(new Color(color.r, color.b, color.b, 0.5f));
 				_progressSlider.gameObject.SetActiveRecursively(true);
 				_progressSlider.fillAmount = 0f;
 				_spinner.SetActive(false);
 				_downloadIcon.SetActive(false);
 				break;
 			case PlaygroundButtonState.Unavailable:
-				SetSplineRendererColor(new Color(colors.r, colors.b, colors.b, 0.5f));
+				SetSplineRendererColor(new Color(color.r, color.b, color.b, 0.5f));
 				_progressSlider.gameObject.SetActiveRecursively(false);
 				_progressSlider.fillAmount = 0f;
 				_spinner.SetActive(false);

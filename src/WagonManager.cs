@@ -264,10 +264,10 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 
     public int CompareVideoGrid(Transform left, Transform right)
     {
-        var n1 = int.Parse(left.name.Replace(VideoPrefix, string.Empty));
-        var n2 = int.Parse(right.name.Replace(VideoPrefix, string.Empty));
+        var leftNumber = int.Parse(left.name.Replace(VideoPrefix, string.Empty));
+        var rightNumber = int.Parse(right.name.Replace(VideoPrefix, string.Empty));
 
-        return n1 > n2 ? 1 : n2 == n1 ? 0 : -1;
+        return leftNumber > rightNumber ? 1 : rightNumber == leftNumber ? 0 : -1;
     }
 
     public void UpdateVideoStates()
