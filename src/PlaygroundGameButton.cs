@@ -1,5 +1,4 @@
 using System;
-using Starlight.Core.Controllers;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -51,17 +50,17 @@ public class PlaygroundGameButton : MonoBehaviour
 	}
 
 
-	private void ApplyAlphaOnNodes(UISprite[] objs, float alpha)
+	private void ApplyAlphaOnNodes(UISprite[] nodes, float alpha)
 	{
-		foreach (UISprite node in objs)
+		foreach (UISprite node in nodes)
 		{
 			node.alpha = alpha;
 		}
 	}
 
-	private void ApplyAlphaOnNodes(UITexture[] objs, float alpha)
+	private void ApplyAlphaOnNodes(UITexture[] nodes, float alpha)
 	{
-		foreach (UITexture node in objs)
+		foreach (UITexture node in nodes)
 		{
 			node.alpha = alpha;
 		}
@@ -82,8 +81,7 @@ public class PlaygroundGameButton : MonoBehaviour
 		{
 			if (IsReady())
 			{
-				string sceneName = SkinManager.Instance.GetSceneName(_scene);
-				string minigame = sceneName;
+				string minigame = SkinManager.Instance.GetSceneName(_scene);
 				AnalyticsManager.Instance.LogEvent("play_a_game", MixpanelTool.BuildPlayAGameEvent(minigame), 2, 8, true);
 				TouchNotification(_scene);
 			}
@@ -170,7 +168,7 @@ public class PlaygroundGameButton : MonoBehaviour
 		ChangeState(AnimatorState.HidingLoading);
 	}
 
-	private void ExtractedHandler()
+	private void ExtractErrorHandler()
 	{
 		WindowsManager.Instance.ShowInformationPopup(LocationProvider.Instance.GetString("LowMemoryMessageKey"), 10.0f);
 
@@ -521,7 +519,7 @@ public class PlaygroundGameButton : MonoBehaviour
 			ZipManager.Instance.LearnToDrawResource.NotifyJsonDownloaded = DownloadJsonHandler;
 			ZipManager.Instance.LearnToDrawResource.NotifyDownloadProgress = DownloadProgressHandler;
 			ZipManager.Instance.LearnToDrawResource.NotifyDownloadFinished = DownloadFinishedHandler;
-			ZipManager.Instance.LearnToDrawResource.NotifyExtractError = ExtractedHandler;
+			ZipManager.Instance.LearnToDrawResource.NotifyExtractError = ExtractErrorHandler;
 		}
 		if (_scene == SceneData.SceneCategory.PuzzlesGame)
 		{

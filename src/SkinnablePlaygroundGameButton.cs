@@ -98,14 +98,14 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 			default: break;
 		}
 
-		Color colors = gameObject.renderer.material.color;
+		Color color = gameObject.renderer.material.color;
 
 		switch (state)
 		{
 			case PlaygroundButtonState.Available:
 				if (renderer != null)
 				{
-					SetSplineRendererColor(new Color(colors.r, colors.b, colors.b, 1f));
+					SetSplineRendererColor(new Color(color.r, color.b, color.b, 1f));
 					_progressSlider.fillAmount = 0f;
 					_progressSlider.gameObject.SetActiveRecursively(false);
 					_spinner.SetActive(false);
@@ -113,21 +113,21 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 				}
 				break;
 			case PlaygroundButtonState.Loading:
-				SetSplineRendererColor(new Color(colors.r, colors.b, colors.b, 0.5f));
+				SetSplineRendererColor(new Color(color.r, color.b, color.b, 0.5f));
 				_progressSlider.gameObject.SetActiveRecursively(false);
 				_progressSlider.fillAmount = 0f;
 				_spinner.SetActive(true);
 				_downloadIcon.SetActive(false);
 				break;
 			case PlaygroundButtonState.Downloading:
-				SetSplineRendererColor(new Color(colors.r, colors.b, colors.b, 0.5f));
+				SetSplineRendererColor(new Color(color.r, color.b, color.b, 0.5f));
 				_progressSlider.gameObject.SetActiveRecursively(true);
 				_progressSlider.fillAmount = 0f;
 				_spinner.SetActive(false);
 				_downloadIcon.SetActive(false);
 				break;
 			case PlaygroundButtonState.Unavailable:
-				SetSplineRendererColor(new Color(colors.r, colors.b, colors.b, 0.5f));
+				SetSplineRendererColor(new Color(color.r, color.b, color.b, 0.5f));
 				_progressSlider.gameObject.SetActiveRecursively(false);
 				_progressSlider.fillAmount = 0f;
 				_spinner.SetActive(false);
@@ -184,8 +184,7 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 		{
 			if (IsReady())
 			{
-				string sceneName = SkinManager.Instance.GetSceneName(_minigameScene);
-				string minigame = sceneName;
+				string minigame = SkinManager.Instance.GetSceneName(_minigameScene);
 
 				AnalyticsManager.Instance.LogEvent("play_a_game", MixpanelTool.BuildPlayAGameEvent(minigame), 2, 8, true);
 
@@ -247,7 +246,7 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 			resourceZip.NotifyJsonDownloaded = DownloadJsonHandler;
 			resourceZip.NotifyDownloadProgress = DownloadProgressHandler;
 			resourceZip.NotifyDownloadFinished = DownloadFinishedHandler;
-			resourceZip.NotifyExtractError = ExtractedHandler;
+			resourceZip.NotifyExtractError = ExtractErrorHandler;
 		}
 	}
 
@@ -278,7 +277,7 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 		CheckState();
 	}
 
-	private void ExtractedHandler()
+	private void ExtractErrorHandler()
 	{
 		WindowsManager.Instance.ShowInformationPopup(LocationProvider.Instance.GetString("LowMemoryMessageKey"), 10.0f);
 
