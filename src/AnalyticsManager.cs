@@ -14,22 +14,6 @@ public class AnalyticsManager:MonoBehaviour
     public  const   int PRODUCT_BRAVAVO        = 8;
 
     public	const	int	PRODUCT_MIDALIA		= PRODUCT_MIDALIA_BR | PRODUCT_MIDALIA_CO | PRODUCT_MIDALIA_MX;
-
-	// names the callers give to the TYPE_ and PRODUCT_ masks
-	public	static	class	Provider		{ public const int AMPLITUDE = TYPE_FLURRY, MIXPANEL = TYPE_MIXPANEL; }
-	public	static	class	EventType		{ public const int TIME = TYPE_MIXPANEL; }
-	public	static	class	EventCategory	{ public const int Location = TYPE_FLURRY; }
-	public	static	class	AnalyticsId		{ public const int MINIGAME_LOADED = TYPE_FLURRY; }
-	public	static	class	LogType			{ public const int Click = TYPE_FLURRY; }
-	public	static	class	AN_Cat			{ public const int System = TYPE_FLURRY; }
-	public	static	class	LogLevel		{ public const int Lite = PRODUCT_BRAVAVO; public static class Levels { public const int Info = TYPE_FLURRY; } }
-	public	static	class	Sections		{ public const int ConnectDotsGame = PRODUCT_BRAVAVO, Playground = PRODUCT_MIDALIA; }
-	public	static	class	OriginScene		{ public const int Wagon = PRODUCT_MIDALIA; }
-	public	static	class	ScreenName		{ public const int eSettings = PRODUCT_MIDALIA; }
-	public	static	class	AN_SscreenEnum	{ public const int ChangeSettings_screen = PRODUCT_MIDALIA; }
-	public	static	class	AnalyticsFlow	{ public const int HomeFlow = PRODUCT_MIDALIA; }
-	public	static	class	EventOwner		{ public const int WAGON = PRODUCT_MIDALIA, MIXPANEL = PRODUCT_BRAVAVO; }
-	public	static	class	EventCategories	{ public const int TEST_EVENT = PRODUCT_BRAVAVO; }
 	
 	const	int	_product						= PRODUCT_MIDALIA_MX;	// must match the respective PRODUCT_ constant
 	
@@ -531,10 +515,4 @@ public class AnalyticsManager:MonoBehaviour
 		if(!pauseStatus)
 			UpdateSessionNumber();
 	}
-}
-
-namespace Syvelix.Analytics
-{
-	public	static	class	LogEventLevel	{ public const int SDK_LEVEL = AnalyticsManager.TYPE_FLURRY, CAMPAIGN_LEVEL = AnalyticsManager.TYPE_MIXPANEL; }
-	public	static	class	LogMessageType	{ public const int EVENT = AnalyticsManager.PRODUCT_BRAVAVO; }
 }

@@ -64,8 +64,8 @@ public class AnimalsGameController : MonoBehaviour, ISceneLifeCycleListener
 		{
         	AudioManager.Instance.Play("Back");
 		}
-        AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: AnimalsGame", 8);
-        AnalyticsManager.Instance.LogFlurryEndTimedEvent("AnimalsGame opened", 7);
+        AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: AnimalsGame", AnalyticsManager.PRODUCT_BRAVAVO);
+        AnalyticsManager.Instance.LogFlurryEndTimedEvent("AnimalsGame opened", AnalyticsManager.PRODUCT_MIDALIA);
         SceneManager.Instance.LoadScene(SceneData.SceneCategory.Playground, true);
     }
 

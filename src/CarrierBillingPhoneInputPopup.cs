@@ -32,7 +32,7 @@ public abstract class CarrierBillingPhoneInputPopup : AbstractPopup
 		
         if (!isValidMsisdn)
         {
-            AnalyticsManager.Instance.LogEvent("CF2_PHONE_INVALID_MSISDN", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_PHONE_INVALID_MSISDN", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
         }
         Debug.Log("isValidMsisdn: " + isValidMsisdn);
         return isValidMsisdn;

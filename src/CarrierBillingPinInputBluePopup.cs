@@ -90,7 +90,7 @@ public class CarrierBillingPinInputBluePopup : CarrierBillingPinInputPopup
 			_closeButton.gameObject.SetActiveRecursively(false);
 			_waitingSprite.gameObject.SetActiveRecursively(true);
 
-            AnalyticsManager.Instance.LogEvent("CF2_PIN_CHECK_AUTH_MANUAL_PIN_ENTERED", 1, 8); // log
+            AnalyticsManager.Instance.LogEvent("CF2_PIN_CHECK_AUTH_MANUAL_PIN_ENTERED", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO); // log
 			
 			OnSubmit(pinCode);
 		}

@@ -41,8 +41,8 @@ public class ColoringBookGameController : MonoBehaviour
 			AudioManager.Instance.Play("Back");
 		}
 
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: ColoringBook", 8);
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("ColoringBook opened", 7);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: ColoringBook", AnalyticsManager.PRODUCT_BRAVAVO);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("ColoringBook opened", AnalyticsManager.PRODUCT_MIDALIA);
 
 		SceneManager.Instance.LoadScene(SceneData.SceneCategory.Playground, true);
 	}

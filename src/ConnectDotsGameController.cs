@@ -204,8 +204,8 @@ public class ConnectDotsGameController : MonoBehaviour, ISceneLifeCycleListener
 			AudioManager.Instance.Play("Back");
 		}
 
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: ConnectDotsGame", AnalyticsManager.Sections.ConnectDotsGame);
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("ConnectDotsGame opened", AnalyticsManager.Sections.Playground);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: ConnectDotsGame", AnalyticsManager.PRODUCT_BRAVAVO);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("ConnectDotsGame opened", AnalyticsManager.PRODUCT_MIDALIA);
 		SceneManager.Instance.LoadScene(SceneData.SceneCategory.Playground, true);
 	}
 	

@@ -106,7 +106,7 @@ public class DataUseTextPopup : AbstractPopup {
 
     public void ClickHere()
     {
-        AnalyticsManager.Instance.LogEvent("Aqui link clicked in Data Usage popup", AnalyticsManager.LogType.Click, AnalyticsManager.ScreenName.eSettings);
+        AnalyticsManager.Instance.LogEvent("Aqui link clicked in Data Usage popup", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
         
         Application.OpenURL("http://m.mx.example/data_policy_kids_mx");
     }

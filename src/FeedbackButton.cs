@@ -17,6 +17,6 @@ public class FeedbackButton : GraphicalButton
 		else
 	           Application.OpenURL("http://support.example/hc/");
 
-		AnalyticsManager.Instance.LogEvent("Help menu opened in tab",1,7);
+		AnalyticsManager.Instance.LogEvent("Help menu opened in tab",AnalyticsManager.TYPE_FLURRY,AnalyticsManager.PRODUCT_MIDALIA);
 	}
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using static AnalyticsManager;
 
 public class FlowerController : MonoBehaviour
 {
@@ -17,7 +16,7 @@ public class FlowerController : MonoBehaviour
 	{
         if (isDown)
         {
-            AnalyticsManager.Instance.LogEvent ("Flower clicked", EventCategory.Location, OriginScene.Wagon);
+            AnalyticsManager.Instance.LogEvent ("Flower clicked", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
             animation.Play ();
         }
     }

@@ -81,9 +81,9 @@ public class LearnToDrawGameController : MonoBehaviour, ISceneLifeCycleListener
 			AudioManager.Instance.Play("Back");
 		}
 		
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: LearnToDrawGame", 8);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: LearnToDrawGame", AnalyticsManager.PRODUCT_BRAVAVO);
 		
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("LearnToDrawGame opened", 7);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("LearnToDrawGame opened", AnalyticsManager.PRODUCT_MIDALIA);
 		
 		SceneManager.Instance.LoadScene(SceneData.SceneCategory.Playground, true);
 	}

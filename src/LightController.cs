@@ -45,6 +45,6 @@ public class LightController : MonoBehaviour, IDayCycleListener
 		if (!_light.enabled)
 			eventLabel = "Train light clicked off";
 		
-		AnalyticsManager.Instance.LogEvent(eventLabel,1,7);
+		AnalyticsManager.Instance.LogEvent(eventLabel,AnalyticsManager.TYPE_FLURRY,AnalyticsManager.PRODUCT_MIDALIA);
 	}
 }

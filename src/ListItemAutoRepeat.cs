@@ -33,7 +33,7 @@ public class ListItemAutoRepeat : MonoBehaviour
         }
         
         AnalyticsManager.Instance.LogEvent(status, 
-                                           AnalyticsManager.AN_Cat.System, 
-                                           AnalyticsManager.AN_SscreenEnum.ChangeSettings_screen);
+                                           AnalyticsManager.TYPE_FLURRY, 
+                                           AnalyticsManager.PRODUCT_MIDALIA);
     }
 }

@@ -19,8 +19,8 @@ public class ListItemDataUsage : MonoBehaviour
     public void TouchNotificationHandler()
     {
         AnalyticsManager.Instance.LogEvent("Data Usage button clicked in Settings", 
-                                           AnalyticsManager.AN_Cat.System, 
-                                           AnalyticsManager.AN_SscreenEnum.ChangeSettings_screen);
+                                           AnalyticsManager.TYPE_FLURRY, 
+                                           AnalyticsManager.PRODUCT_MIDALIA);
         WindowsManager.Instance.ShowDataUseTextPopup(null, null, DataUseHelper.DataUseLocation.None);
     }
 }

@@ -19,8 +19,8 @@ public class ListItemFreeSpace : MonoBehaviour
     public void TouchNotificationHandler()
     {
         AnalyticsManager.Instance.LogEvent("Delete videos button clicked in Settings", 
-                                           AnalyticsManager.AN_Cat.System, 
-                                           AnalyticsManager.AN_SscreenEnum.ChangeSettings_screen);
+                                           AnalyticsManager.TYPE_FLURRY, 
+                                           AnalyticsManager.PRODUCT_MIDALIA);
         WindowsManager.Instance.ShowAlertPopup("SettingsMenuItemVideoControlls",
                                                "AlertPopupEraseAllVideosMsg",
                                                "No",
@@ -32,8 +32,8 @@ public class ListItemFreeSpace : MonoBehaviour
     private void RightButtonAction()
     {
         AnalyticsManager.Instance.LogEvent("Delete videos confirmed in popup", 
-                                           AnalyticsManager.AN_Cat.System, 
-                                           AnalyticsManager.AN_SscreenEnum.ChangeSettings_screen);
+                                           AnalyticsManager.TYPE_FLURRY, 
+                                           AnalyticsManager.PRODUCT_MIDALIA);
         VideoManager.Instance.EraseAllVideos();
         Syvelix.BravaVo.BadgeManager.DeleteBadgeInfo();
         VideoManager.Instance.ResetVideoBadgeState();

@@ -19,8 +19,8 @@ public class ListItemQualification : MonoBehaviour
     public void TouchNotificationHandler()
     {
         AnalyticsManager.Instance.LogEvent("Rate app button clicked in Settings", 
-                                           AnalyticsManager.AN_Cat.System, 
-                                           AnalyticsManager.AN_SscreenEnum.ChangeSettings_screen);
+                                           AnalyticsManager.TYPE_FLURRY, 
+                                           AnalyticsManager.PRODUCT_MIDALIA);
         Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.kidsvideos");
     }
 }

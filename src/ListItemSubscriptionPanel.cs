@@ -30,8 +30,8 @@ public class ListItemSubscriptionPanel : MonoBehaviour
         if (SubscriptionManager.Instance.Subscribed)
         {
             AnalyticsManager.Instance.LogEvent("Cancel subscription button clicked in Settings", 
-                                               AnalyticsManager.AN_Cat.System, 
-                                               AnalyticsManager.AN_SscreenEnum.ChangeSettings_screen);
+                                               AnalyticsManager.TYPE_FLURRY, 
+                                               AnalyticsManager.PRODUCT_MIDALIA);
             WindowsManager.Instance.ShowAlertPopup("SettingsMenuItemCancelSubscription",
                                                    "AlertPopupCancelSubscription",
                                                    "No",
@@ -42,8 +42,8 @@ public class ListItemSubscriptionPanel : MonoBehaviour
         else
         {
             AnalyticsManager.Instance.LogEvent("Subscribe button clicked in Settings", 
-                                               AnalyticsManager.AN_Cat.System, 
-                                               AnalyticsManager.AN_SscreenEnum.ChangeSettings_screen);
+                                               AnalyticsManager.TYPE_FLURRY, 
+                                               AnalyticsManager.PRODUCT_MIDALIA);
             Subscribe();
         }
 	}

@@ -19,8 +19,8 @@ public class ListItemTermsAndConditions : MonoBehaviour
     public void TouchNotificationHandler()
     {
         AnalyticsManager.Instance.LogEvent("Terms and Conditions button clicked in Settings", 
-                                          AnalyticsManager.AN_Cat.System, 
-                                          AnalyticsManager.AN_SscreenEnum.ChangeSettings_screen);
+                                          AnalyticsManager.TYPE_FLURRY, 
+                                          AnalyticsManager.PRODUCT_MIDALIA);
         WindowsManager.Instance.ShowLegalTextInformationPopup();
     }
 }

@@ -102,7 +102,7 @@ public class LoaderManager : MonoBehaviour
 	private IEnumerator Load()
 	{
 		BadgeManager.ReadBadgeInfo();
-		AnalyticsManager.Instance.LogFlurryTimedEvent("Loader - Step 1 (GeoIp)", 8);
+		AnalyticsManager.Instance.LogFlurryTimedEvent("Loader - Step 1 (GeoIp)", AnalyticsManager.PRODUCT_BRAVAVO);
 		
 		yield return StartCoroutine(LoadDataManager.Instance.LoadGeoIpModule(() => ShowInternetNotFoundError(), () => ShowServerError()));
 		while (!LocationProvider.Instance.ContentLocationResolved)
@@ -110,9 +110,9 @@ public class LoaderManager : MonoBehaviour
 			Debug.Log("[ContentLocationResolved] no");
 			Thread.Sleep(500);
 		}
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Loader - Step 1 (GeoIp)", 8);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Loader - Step 1 (GeoIp)", AnalyticsManager.PRODUCT_BRAVAVO);
 		
-		AnalyticsManager.Instance.LogFlurryTimedEvent("Loader - Step 2 (MainJson)", 8);
+		AnalyticsManager.Instance.LogFlurryTimedEvent("Loader - Step 2 (MainJson)", AnalyticsManager.PRODUCT_BRAVAVO);
 		HideError();
 		
 		CarrierIAB.SetLocationCode();
@@ -122,13 +122,13 @@ public class LoaderManager : MonoBehaviour
 		
 		yield return StartCoroutine(LoadDataManager.Instance.LoadCharacterJson(() => ShowInternetNotFoundError(), null));
 		SetLoadingRandomMessage();
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Loader - Step 2 (MainJson)", 8);
-		AnalyticsManager.Instance.LogFlurryTimedEvent("Loader - Step 3 (CharacterJson)", 8);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Loader - Step 2 (MainJson)", AnalyticsManager.PRODUCT_BRAVAVO);
+		AnalyticsManager.Instance.LogFlurryTimedEvent("Loader - Step 3 (CharacterJson)", AnalyticsManager.PRODUCT_BRAVAVO);
 		
 		yield return StartCoroutine(LoadDataManager.Instance.LoadCharacters());
 		SetLoadingRandomMessage();
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Loader - Step 3 (CharacterJson)", 8);
-		AnalyticsManager.Instance.LogFlurryTimedEvent("Loader - Step 4 (AudioLanguage)", 8);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Loader - Step 3 (CharacterJson)", AnalyticsManager.PRODUCT_BRAVAVO);
+		AnalyticsManager.Instance.LogFlurryTimedEvent("Loader - Step 4 (AudioLanguage)", AnalyticsManager.PRODUCT_BRAVAVO);
 		HideError();
 		
 		yield return StartCoroutine(BundlesManager.Instance.SetupBundles());
@@ -141,7 +141,7 @@ public class LoaderManager : MonoBehaviour
 	
 	private void ShowInternetNotFoundError()
 	{
-		AnalyticsManager.Instance.LogEvent("No internet message showed", 1, 7);
+		AnalyticsManager.Instance.LogEvent("No internet message showed", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
 		ShowError("InternetNotFoundKey");
 	}
 	

@@ -283,8 +283,8 @@ public class LocomotiveController : MonoBehaviour
 			Dictionary<string,string> hora = new Dictionary<string, string>();
 			hora.Add("hora", DateTime.Now.Hour+string.Empty);
 			
-			AnalyticsManager.Instance.LogFlurryTimedEvent("Abriu Vagão de Passatempos",hora,8);
-			AnalyticsManager.Instance.LogFlurryTimedEvent("Games wagon opened",hora,7);
+			AnalyticsManager.Instance.LogFlurryTimedEvent("Abriu Vagão de Passatempos",hora,AnalyticsManager.PRODUCT_BRAVAVO);
+			AnalyticsManager.Instance.LogFlurryTimedEvent("Games wagon opened",hora,AnalyticsManager.PRODUCT_MIDALIA);
 		
 			return SceneData.SceneCategory.Playground;
 					};

@@ -36,7 +36,7 @@ public class LupiController : MonoBehaviour
            AudioManager.Instance.Play("LupiWhistle");
         }
 		
-		AnalyticsManager.Instance.LogEvent("Train whistle clicked",1,7);
+		AnalyticsManager.Instance.LogEvent("Train whistle clicked",AnalyticsManager.TYPE_FLURRY,AnalyticsManager.PRODUCT_MIDALIA);
 	}
 
 	void OnClick()

@@ -86,9 +86,9 @@ public class MagicPianoGameController : MonoBehaviour, ISceneLifeCycleListener
 			AudioManager.Instance.Play("Back");
 		}
 		
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: MagicPianoGame", 8);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: MagicPianoGame", AnalyticsManager.PRODUCT_BRAVAVO);
 		
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("MagicPianoGame opened", 7);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("MagicPianoGame opened", AnalyticsManager.PRODUCT_MIDALIA);
 		
 		SceneManager.Instance.LoadScene(SceneData.SceneCategory.Playground, true);
 	}

@@ -127,8 +127,8 @@ public class MemoryGameController : MonoBehaviour, ISceneLifeCycleListener {
             AudioManager.Instance.Play("Back");
         }
         
-        AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: MemoryGame", 8);
-        AnalyticsManager.Instance.LogFlurryEndTimedEvent("MemoryGame opened", 7);
+        AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: MemoryGame", AnalyticsManager.PRODUCT_BRAVAVO);
+        AnalyticsManager.Instance.LogFlurryEndTimedEvent("MemoryGame opened", AnalyticsManager.PRODUCT_MIDALIA);
 
         SceneManager.Instance.LoadScene(SceneData.SceneCategory.Playground, true);
     }

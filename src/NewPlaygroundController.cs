@@ -1,7 +1,6 @@
 using UnityEngine;
 using Syvelix.BravaVo;
 using System.Collections.Generic;
-using static AnalyticsManager;
 
 public class NewPlaygroundController : MonoBehaviour, IDayCycleListener, ISceneLifeCycleListener
 {
@@ -72,8 +71,8 @@ public class NewPlaygroundController : MonoBehaviour, IDayCycleListener, ISceneL
 			AudioManager.Instance.IncreaseBackgroundVolumeWithFade(1);
         }
 		
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent ("Abriu o novo Vagão de Passatempos", 8);
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent ("Games wagon opened", 7);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent ("Abriu o novo Vagão de Passatempos", AnalyticsManager.PRODUCT_BRAVAVO);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent ("Games wagon opened", AnalyticsManager.PRODUCT_MIDALIA);
 		SceneManager.Instance.LoadScene (SceneData.SceneCategory.World, true);
 	}
 	
@@ -87,11 +86,11 @@ public class NewPlaygroundController : MonoBehaviour, IDayCycleListener, ISceneL
 		
 		Dictionary<string, string> eventParams = new Dictionary<string, string> ();
 		eventParams.Add ("brincadeira", sceneName);
-		AnalyticsManager.Instance.LogEvent ("Abriu Brincadeira", eventParams, AnalyticsId.MINIGAME_LOADED, 8);
+		AnalyticsManager.Instance.LogEvent ("Abriu Brincadeira", eventParams, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 		
-		AnalyticsManager.Instance.LogFlurryTimedEvent ("Abriu Brincadeira: " + sceneName, 8);
+		AnalyticsManager.Instance.LogFlurryTimedEvent ("Abriu Brincadeira: " + sceneName, AnalyticsManager.PRODUCT_BRAVAVO);
 		
-		AnalyticsManager.Instance.LogFlurryTimedEvent (sceneName + " opened", 7);
+		AnalyticsManager.Instance.LogFlurryTimedEvent (sceneName + " opened", AnalyticsManager.PRODUCT_MIDALIA);
 		
 		SceneManager.Instance.LoadScene (minigame, true);
 	}

@@ -74,7 +74,7 @@ public class ParentMenu : MonoBehaviour
 				transform.localPosition = new Vector3 (leftX, transform.localPosition.y, transform.localPosition.z);
 				_state = States.idle;
 				
-				AnalyticsManager.Instance.LogEvent("Settings tab opened", 1, 7);
+				AnalyticsManager.Instance.LogEvent("Settings tab opened", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
 			}
 		}
 	}

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Syvelix.BravaVo;
 using System.Collections.Generic;
-using static AnalyticsManager;
 
 public class PlaygroundController : MonoBehaviour, ISceneLifeCycleListener 
 {
@@ -80,8 +79,8 @@ public class PlaygroundController : MonoBehaviour, ISceneLifeCycleListener
 			AudioManager.Instance.IncreaseBackgroundVolumeWithFade(1.0f);
         }
 
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent ("Abriu Vagão de Passatempos", 8);
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent ("Games wagon opened", 7);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent ("Abriu Vagão de Passatempos", AnalyticsManager.PRODUCT_BRAVAVO);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent ("Games wagon opened", AnalyticsManager.PRODUCT_MIDALIA);
 
 		SceneManager.Instance.LoadScene (SceneData.SceneCategory.World, true);
 	}
@@ -98,11 +97,11 @@ public class PlaygroundController : MonoBehaviour, ISceneLifeCycleListener
 		
 		Dictionary<string, string> eventParams = new Dictionary<string, string> ();
 		eventParams.Add ("brincadeira", sceneName);
-		AnalyticsManager.Instance.LogEvent ("Abriu Brincadeira", eventParams, AnalyticsId.MINIGAME_LOADED, 8);
+		AnalyticsManager.Instance.LogEvent ("Abriu Brincadeira", eventParams, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 		
-		AnalyticsManager.Instance.LogFlurryTimedEvent ("Abriu Brincadeira: " + sceneName, 8);
+		AnalyticsManager.Instance.LogFlurryTimedEvent ("Abriu Brincadeira: " + sceneName, AnalyticsManager.PRODUCT_BRAVAVO);
 
-		AnalyticsManager.Instance.LogFlurryTimedEvent (sceneName + " opened", 7);
+		AnalyticsManager.Instance.LogFlurryTimedEvent (sceneName + " opened", AnalyticsManager.PRODUCT_MIDALIA);
 		
 		SceneManager.Instance.LoadScene (minigame, true);
 	}

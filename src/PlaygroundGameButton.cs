@@ -82,7 +82,7 @@ public class PlaygroundGameButton : MonoBehaviour
 			if (IsReady())
 			{
 				string minigame = SkinManager.Instance.GetSceneName(_scene);
-				AnalyticsManager.Instance.LogEvent("play_a_game", MixpanelTool.BuildPlayAGameEvent(minigame), 2, 8, true);
+				AnalyticsManager.Instance.LogEvent("play_a_game", MixpanelTool.BuildPlayAGameEvent(minigame), AnalyticsManager.TYPE_MIXPANEL, AnalyticsManager.PRODUCT_BRAVAVO, true);
 				TouchNotification(_scene);
 			}
 			else if (!ExecutingDownloading())

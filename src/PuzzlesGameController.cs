@@ -123,8 +123,8 @@ public class PuzzlesGameController : MonoBehaviour, ISceneLifeCycleListener
             AudioManager.Instance.Play("Back");
         }
 
-        AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: PuzzlesGame", 8);
-        AnalyticsManager.Instance.LogFlurryEndTimedEvent("PuzzlesGame opened", 7);
+        AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: PuzzlesGame", AnalyticsManager.PRODUCT_BRAVAVO);
+        AnalyticsManager.Instance.LogFlurryEndTimedEvent("PuzzlesGame opened", AnalyticsManager.PRODUCT_MIDALIA);
         SceneManager.Instance.LoadScene(SceneData.SceneCategory.Playground, true);
     }
 

@@ -25,7 +25,7 @@ public class RandomTvButton : MonoBehaviour
 		AnalyticsManager.Instance.CurrentCharacter = "TV";
 		AnalyticsManager.Instance.WatchedCharacter();
         
-		AnalyticsManager.Instance.LogEvent("tv_mode", MixpanelTool.BuildTVClickedEvent(VideoManager.Instance.GetVideosInfoRandom().Count), 2, 8, true);
+		AnalyticsManager.Instance.LogEvent("tv_mode", MixpanelTool.BuildTVClickedEvent(VideoManager.Instance.GetVideosInfoRandom().Count), AnalyticsManager.TYPE_MIXPANEL, AnalyticsManager.PRODUCT_BRAVAVO, true);
 		
 		if (VideoManager.Instance.StreamVideos)
 		{
@@ -36,7 +36,7 @@ public class RandomTvButton : MonoBehaviour
 			VideoManager.Instance.PlayRandom();
 		}
 		
-		AnalyticsManager.Instance.LogEvent("TV mode opened",1,7);
+		AnalyticsManager.Instance.LogEvent("TV mode opened",AnalyticsManager.TYPE_FLURRY,AnalyticsManager.PRODUCT_MIDALIA);
 		
 		AnalyticsManager.Instance.BuildVideoWatchExtraProperties(String.Empty, string.Empty, "tv", string.Empty, string.Empty, -1, false, 0);
 	}

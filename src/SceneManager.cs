@@ -131,12 +131,12 @@ public class SceneManager : MonoBehaviour
 		
 		_instance = this;
 		
-		AnalyticsManager.Instance.LogFlurryTimedEvent("Uso da App", 8);		
+		AnalyticsManager.Instance.LogFlurryTimedEvent("Uso da App", AnalyticsManager.PRODUCT_BRAVAVO);		
 		StartCoroutine(HandleUrlScheme(true));
     }
 	
 	void OnApplicationQuit() {				
-	    AnalyticsManager.Instance.LogFlurryEndTimedEvent("Uso da App", 8);
+	    AnalyticsManager.Instance.LogFlurryEndTimedEvent("Uso da App", AnalyticsManager.PRODUCT_BRAVAVO);
 	}
 	
 	bool CanReturnToWorldFrom() 
@@ -152,12 +152,12 @@ public class SceneManager : MonoBehaviour
 		if (pause) {
 			Debug.Log("Pause");
 
-			AnalyticsManager.Instance.LogFlurryEndTimedEvent("Uso da App", 8);			
+			AnalyticsManager.Instance.LogFlurryEndTimedEvent("Uso da App", AnalyticsManager.PRODUCT_BRAVAVO);			
 		}
 		else {			
 			Debug.Log("Resume");
 					
-			AnalyticsManager.Instance.LogFlurryTimedEvent("Uso da App", 8);
+			AnalyticsManager.Instance.LogFlurryTimedEvent("Uso da App", AnalyticsManager.PRODUCT_BRAVAVO);
 
 			KiwiManager.Instance.CheckSubscriptions();
 			

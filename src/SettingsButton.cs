@@ -13,6 +13,6 @@ public class SettingsButton : GraphicalButton
 
 		WindowsManager.Instance.ShowSettingsScreen();
 	
-	    AnalyticsManager.Instance.LogEvent("Settings screen opened", 1, 7);  
+	    AnalyticsManager.Instance.LogEvent("Settings screen opened", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);  
 	}
 }

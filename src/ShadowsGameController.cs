@@ -118,8 +118,8 @@ public class ShadowsGameController : MonoBehaviour,
             AudioManager.Instance.Play("Back");
         }
 
-        AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: ShadowsGame", 8);
-        AnalyticsManager.Instance.LogFlurryEndTimedEvent("ShadowsGame opened", 7);
+        AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu Brincadeira: ShadowsGame", AnalyticsManager.PRODUCT_BRAVAVO);
+        AnalyticsManager.Instance.LogFlurryEndTimedEvent("ShadowsGame opened", AnalyticsManager.PRODUCT_MIDALIA);
 		SceneManager.Instance.LoadScene(SceneData.SceneCategory.Playground, true);
 	}
 

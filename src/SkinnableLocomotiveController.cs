@@ -237,8 +237,8 @@ public class SkinnableLocomotiveController : MonoBehaviour
 		{
 			Dictionary<string, string> eventParams = new Dictionary<string, string>();
 			eventParams.Add("hora", DateTime.Now.Hour + (string.Empty));
-			AnalyticsManager.Instance.LogFlurryTimedEvent("Abriu Vag??o de Passatempos", eventParams, 8);
-			AnalyticsManager.Instance.LogFlurryTimedEvent("Games wagon opened", eventParams, 7);
+			AnalyticsManager.Instance.LogFlurryTimedEvent("Abriu Vag??o de Passatempos", eventParams, AnalyticsManager.PRODUCT_BRAVAVO);
+			AnalyticsManager.Instance.LogFlurryTimedEvent("Games wagon opened", eventParams, AnalyticsManager.PRODUCT_MIDALIA);
 
 			return SceneData.SceneCategory.Playground;
 		};	

@@ -80,8 +80,8 @@ public class SkinnablePlaygroundController : MonoBehaviour, IDayCycleListener, I
 			AudioManager.Instance.IncreaseBackgroundVolumeWithFade(1.0f);
 		}
 
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu o novo VagÃ£o de Passatempos", 8);
-		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Games wagon opened", 7);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Abriu o novo VagÃ£o de Passatempos", AnalyticsManager.PRODUCT_BRAVAVO);
+		AnalyticsManager.Instance.LogFlurryEndTimedEvent("Games wagon opened", AnalyticsManager.PRODUCT_MIDALIA);
 
 		SceneManager.Instance.LoadScene(SceneData.SceneCategory.World, true);
 	}
@@ -97,10 +97,10 @@ public class SkinnablePlaygroundController : MonoBehaviour, IDayCycleListener, I
 
 		Dictionary<string, string> itemInfo = new Dictionary<string, string>();
 		itemInfo.Add("brincadeira", minigame_name);
-		AnalyticsManager.Instance.LogEvent("Abriu Brincadeira", itemInfo, 1, 8, true);
+		AnalyticsManager.Instance.LogEvent("Abriu Brincadeira", itemInfo, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO, true);
 
-		AnalyticsManager.Instance.LogFlurryTimedEvent("Abriu Brincadeira: " + minigame_name, 8);
-		AnalyticsManager.Instance.LogFlurryTimedEvent(minigame_name + " opened", 7);
+		AnalyticsManager.Instance.LogFlurryTimedEvent("Abriu Brincadeira: " + minigame_name, AnalyticsManager.PRODUCT_BRAVAVO);
+		AnalyticsManager.Instance.LogFlurryTimedEvent(minigame_name + " opened", AnalyticsManager.PRODUCT_MIDALIA);
 
 		SceneManager.Instance.LoadScene(minigame, true);
 	}

@@ -186,7 +186,7 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 			{
 				string minigame = SkinManager.Instance.GetSceneName(_minigameScene);
 
-				AnalyticsManager.Instance.LogEvent("play_a_game", MixpanelTool.BuildPlayAGameEvent(minigame), 2, 8, true);
+				AnalyticsManager.Instance.LogEvent("play_a_game", MixpanelTool.BuildPlayAGameEvent(minigame), AnalyticsManager.TYPE_MIXPANEL, AnalyticsManager.PRODUCT_BRAVAVO, true);
 
 				TouchNotification(_minigameScene);
 			}

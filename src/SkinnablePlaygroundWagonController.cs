@@ -55,7 +55,7 @@ public class SkinnablePlaygroundWagonController : WagonController
 		}
 		else
 		{
-			AnalyticsManager.Instance.LogEvent("opens_playground", MixpanelTool.BuildOpensPlaygroundEvent(), 2, 8, true);
+			AnalyticsManager.Instance.LogEvent("opens_playground", MixpanelTool.BuildOpensPlaygroundEvent(), AnalyticsManager.TYPE_MIXPANEL, AnalyticsManager.PRODUCT_BRAVAVO, true);
 			base.OnClick();
 		}
 	}

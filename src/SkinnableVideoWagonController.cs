@@ -84,7 +84,7 @@ public class SkinnableVideoWagonController : WagonController, IDayCycleListener
 				//Analytics
 				AnalyticsManager.Instance.CurrentCharacter = _wagonId;
 				AnalyticsManager.Instance.LogEvent("open_video_cart", MixpanelTool.BuildOpenedVideoCart(_wagonPosition, _wagonId, 
-				                                                             _currentflagState == WagonBadgeInfo.FlagState.New || _currentflagState == WagonBadgeInfo.FlagState.ReadyAndNew), 2, 8, true);
+				                                                             _currentflagState == WagonBadgeInfo.FlagState.New || _currentflagState == WagonBadgeInfo.FlagState.ReadyAndNew), AnalyticsManager.TYPE_MIXPANEL, AnalyticsManager.PRODUCT_BRAVAVO, true);
 				base.OnClick();
 			}
 		}

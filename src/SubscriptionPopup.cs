@@ -79,7 +79,7 @@ public class SubscriptionPopup : AbstractPopup
 
         System.Collections.Generic.Dictionary<string, string> analyticsMetadata = new System.Collections.Generic.Dictionary<string, string>();
         analyticsMetadata.Add("tela", SubscriptionUtils.Origin);
-        AnalyticsManager.Instance.LogEvent("Subscription - Show Popup", analyticsMetadata, (int)AnalyticsManager.Provider.AMPLITUDE, 8, true);
+        AnalyticsManager.Instance.LogEvent("Subscription - Show Popup", analyticsMetadata, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO, true);
 
         ChangeState(ScreenState.AnimationIn);
     }
@@ -145,7 +145,7 @@ public class SubscriptionPopup : AbstractPopup
     private void TrackSubscriptionClick(string text)
     {
         Debug.Log("====!!==!!== clicked subscribe! ====!!==!!==");
-        AnalyticsManager.Instance.LogEvent("click_subscribe_button", MixpanelTool.BuildClickedSubscribeButtonEvent(text, _carrierSku), (int)AnalyticsManager.Provider.MIXPANEL, 8, false);
+        AnalyticsManager.Instance.LogEvent("click_subscribe_button", MixpanelTool.BuildClickedSubscribeButtonEvent(text, _carrierSku), AnalyticsManager.TYPE_MIXPANEL, AnalyticsManager.PRODUCT_BRAVAVO, false);
     }
 
     void LateUpdate() {
@@ -188,7 +188,7 @@ public class SubscriptionPopup : AbstractPopup
         {
             System.Collections.Generic.Dictionary<string, string> analyticsMetadata = new System.Collections.Generic.Dictionary<string, string>();
             analyticsMetadata.Add("button", "1");
-            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", analyticsMetadata, (int)AnalyticsManager.Provider.AMPLITUDE, 8, true);
+            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", analyticsMetadata, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO, true);
 
 			if(_showSubscriptionPopupAction.SubscriptionAction01 != null) {
                 TrackSubscriptionClick(_showSubscriptionPopupAction.Button1.Text);
@@ -206,7 +206,7 @@ public class SubscriptionPopup : AbstractPopup
         {
             System.Collections.Generic.Dictionary<string, string> analyticsMetadata = new System.Collections.Generic.Dictionary<string, string>();
             analyticsMetadata.Add("button", "2");
-            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", analyticsMetadata, (int)AnalyticsManager.Provider.AMPLITUDE, 8, true);
+            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", analyticsMetadata, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO, true);
 
 			if(_showSubscriptionPopupAction.SubscriptionAction02 != null) {
                 TrackSubscriptionClick(_showSubscriptionPopupAction.Button2.Text);
@@ -223,7 +223,7 @@ public class SubscriptionPopup : AbstractPopup
         {
             System.Collections.Generic.Dictionary<string, string> analyticsMetadata = new System.Collections.Generic.Dictionary<string, string>();
             analyticsMetadata.Add("button", "3");
-            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", analyticsMetadata, (int)AnalyticsManager.Provider.AMPLITUDE, 8, true);
+            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", analyticsMetadata, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO, true);
 
 			if(_showSubscriptionPopupAction.SubscriptionAction03 != null) {
                 TrackSubscriptionClick(_showSubscriptionPopupAction.Button3.Text);
@@ -254,7 +254,7 @@ public class SubscriptionPopup : AbstractPopup
         SubscriptionUtils.ResetOrigin();
 		this.ChangeState(ScreenState.AnimationOut);
 
-        AnalyticsManager.Instance.LogEvent("Subscription - Close Popup", (int) AnalyticsManager.Provider.AMPLITUDE, 8);
+        AnalyticsManager.Instance.LogEvent("Subscription - Close Popup", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
         AnalyticsManager.Instance.LogEvent("Close icon clicked in subscription popup");
     }
 

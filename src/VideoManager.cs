@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using Syvelix.BravaVo;
 using System.Collections;
-using static AnalyticsManager;
 /// <summary>
 /// A video has 3 states: Empty, path exists but file doesn't -> user needs to download
 /// Downloading, user is downloading this video and download progress is returning a value
@@ -316,7 +315,7 @@ public class VideoManager : MonoBehaviour
                         else
                         {
                             AudioManager.Instance.PlayIfUnique("LupiSpeak01");
-                            AnalyticsManager.Instance.LogEvent("Video to download clicked", 1, EventOwner.WAGON);
+                            AnalyticsManager.Instance.LogEvent("Video to download clicked", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
                         }
                     }
 
@@ -349,8 +348,8 @@ public class VideoManager : MonoBehaviour
                             videoData.duration,
                             status.BadgeState == VideoBadgeInfo.BadgeState.New
                         ),
-                        AnalyticsManager.EventType.TIME,
-                        EventOwner.MIXPANEL,
+                        AnalyticsManager.TYPE_MIXPANEL,
+                        AnalyticsManager.PRODUCT_BRAVAVO,
                         true
                     );
 
@@ -374,7 +373,7 @@ public class VideoManager : MonoBehaviour
                     
                     if( status.State == VideoState.Downloaded )
                     {
-                        AnalyticsManager.Instance.LogEvent( characterId + " - " + characterVideos.data.videos[videoIndex].id + " downloaded", 1, EventOwner.WAGON);
+                        AnalyticsManager.Instance.LogEvent( characterId + " - " + characterVideos.data.videos[videoIndex].id + " downloaded", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
 
                         /* Analytics mapping from Continuum to Mixpanel */
                         AnalyticsManager.Instance.LogEvent(
@@ -388,8 +387,8 @@ public class VideoManager : MonoBehaviour
                                 totalVideoSize,
                                 status.BadgeState == VideoBadgeInfo.BadgeState.New
                             ),
-                            AnalyticsManager.EventType.TIME,
-                            EventOwner.MIXPANEL,
+                            AnalyticsManager.TYPE_MIXPANEL,
+                            AnalyticsManager.PRODUCT_BRAVAVO,
                             true
                         );
                         _videos[characterId][videoIndex].BadgeState = VideoBadgeInfo.BadgeState.Ready;

@@ -17,7 +17,7 @@ public class VolumeButton : GraphicalButton {
 				string analyticsName = "Audio activated in tab";
 				if(isMute)
 					analyticsName = "Audio deactivated in tab";
-				AnalyticsManager.Instance.LogEvent(analyticsName,1,7);				
+				AnalyticsManager.Instance.LogEvent(analyticsName,AnalyticsManager.TYPE_FLURRY,AnalyticsManager.PRODUCT_MIDALIA);				
 			}  
 		}    
 	}

@@ -4,7 +4,6 @@ using System.IO;
 using Syvelix.BravaVo;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using static AnalyticsManager;
 
 public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleListener
 {
@@ -78,7 +77,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 
     public void Activated(bool reuse, string lastSceneName)
     {
-        AnalyticsManager.Instance.LogEvent(Character.id + " opened", EventCategory.Location, OriginScene.Wagon);
+        AnalyticsManager.Instance.LogEvent(Character.id + " opened", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
 
         if (AudioManager.Instance != null)
         {
@@ -370,7 +369,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
                     AudioManager.Instance.Play("Select");
                 }
                 SubscriptionUtils.Origin = "Wagon - " + _folderName;
-                AnalyticsManager.Instance.LogEvent("Locked video clicked", EventCategory.Location, OriginScene.Wagon);
+                AnalyticsManager.Instance.LogEvent("Locked video clicked", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
                 ScenarioManager.Instance.HandleOnClickLockedVideo(_folderName);
             }
         }

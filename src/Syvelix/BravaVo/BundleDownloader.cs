@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using static AnalyticsManager;
 
 namespace Syvelix.BravaVo
 {
@@ -264,7 +263,7 @@ namespace Syvelix.BravaVo
                     var parameters = new Dictionary<string, string>();
                     parameters.Add("Compression", PortabilityConstraints.GetTextureCompressionSuffix());
                     parameters.Add("Resolution", PortabilityConstraints.GetBundleResolutionSuffix());
-                    AnalyticsManager.Instance.LogFlurryTimedEvent("MainBundle download - Started", parameters, EventCategories.TEST_EVENT);
+                    AnalyticsManager.Instance.LogFlurryTimedEvent("MainBundle download - Started", parameters, AnalyticsManager.PRODUCT_BRAVAVO);
                 }
 
                 FileHelper.DeleteFile(filePath);
@@ -319,7 +318,7 @@ namespace Syvelix.BravaVo
 				}
                 if (logIfdownloaded)
                 {
-                    AnalyticsManager.Instance.LogFlurryEndTimedEvent("MainBundle download - Started", EventCategories.TEST_EVENT);
+                    AnalyticsManager.Instance.LogFlurryEndTimedEvent("MainBundle download - Started", AnalyticsManager.PRODUCT_BRAVAVO);
                     AnalyticsManager.Instance.LogEvent("MainBundle download - Finished");
                 }
 			}

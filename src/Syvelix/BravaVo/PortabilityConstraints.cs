@@ -154,7 +154,7 @@ namespace Syvelix.BravaVo
 				info.Add("DeviceName", SystemInfo.deviceName);
 				info.Add("GPU", SystemInfo.graphicsDeviceName);
 				info.Add("Resolution", string.Format("{0}x{1}", Screen.currentResolution.width, Screen.currentResolution.height));
-				AnalyticsManager.Instance.LogEvent("DeviceInfo", info, Syvelix.Analytics.LogEventLevel.SDK_LEVEL, Syvelix.Analytics.LogMessageType.EVENT, true);
+				AnalyticsManager.Instance.LogEvent("DeviceInfo", info, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO, true);
 
 				PlayerPrefs.SetInt ("DeviceInfoSent", 1);
 				PlayerPrefs.Save ();

@@ -228,7 +228,7 @@ namespace Syvelix.BravaVo
         {
             if (_action != null)
             {
-                AnalyticsManager.Instance.LogEvent(_trigger.ToString(), 1, AnalyticsManager.LogLevel.Lite);
+                AnalyticsManager.Instance.LogEvent(_trigger.ToString(), AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
                 _action.Execute();
             }
         }

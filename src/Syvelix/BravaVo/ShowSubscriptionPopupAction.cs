@@ -219,7 +219,7 @@ namespace Syvelix.BravaVo
 			if(IsValid())
 			{
 				AnalyticsManager.Instance.NativePopupFlow = false;
-				AnalyticsManager.Instance.LogEvent("show_subscription_banner", MixpanelTool.BuildShowSubscriptionBannerEvent(_template.ToString(), false), Syvelix.Analytics.LogEventLevel.CAMPAIGN_LEVEL, Syvelix.Analytics.LogMessageType.EVENT, false);
+				AnalyticsManager.Instance.LogEvent("show_subscription_banner", MixpanelTool.BuildShowSubscriptionBannerEvent(_template.ToString(), false), AnalyticsManager.TYPE_MIXPANEL, AnalyticsManager.PRODUCT_BRAVAVO, false);
 				SubscriptionManager.Instance.ShowSubscriptionPopup(this);
 			}
         }

@@ -115,7 +115,7 @@ namespace Syvelix.BravaVo
                 if ( _nativeCall )
                 {
 				    AnalyticsManager.Instance.NativePopupFlow = true;
-				    AnalyticsManager.Instance.LogEvent("show_subscription_banner", MixpanelTool.BuildShowSubscriptionBannerEvent("native", false), Syvelix.Analytics.LogEventLevel.CAMPAIGN_LEVEL, Syvelix.Analytics.LogMessageType.EVENT, false);
+				    AnalyticsManager.Instance.LogEvent("show_subscription_banner", MixpanelTool.BuildShowSubscriptionBannerEvent("native", false), AnalyticsManager.TYPE_MIXPANEL, AnalyticsManager.PRODUCT_BRAVAVO, false);
                 }
 				_subscriptionController.Subscribe();
 			}

@@ -22,7 +22,7 @@ namespace Syvelix.BravaVo
 			string msisdn = GetMsisdn();
 			if (!string.IsNullOrEmpty(msisdn))
 			{
-				AnalyticsManager.Instance.LogEvent("CF2_CHECK_GOOGLE_API_AUTH_HAS_MSISDN", 1, 8);
+				AnalyticsManager.Instance.LogEvent("CF2_CHECK_GOOGLE_API_AUTH_HAS_MSISDN", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 				_msisdn = msisdn;
 				CarrierIABManager.getCarrierSuccess = GetCarrierSuccess;
 				CarrierIABManager.getCarrierFailed = GetCarrierFail;
@@ -30,7 +30,7 @@ namespace Syvelix.BravaVo
 			}
 			else
 			{
-				AnalyticsManager.Instance.LogEvent("CF2_CHECK_GOOGLE_API_SEND_SMS_NO_MSISDN", 1, 8);
+				AnalyticsManager.Instance.LogEvent("CF2_CHECK_GOOGLE_API_SEND_SMS_NO_MSISDN", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 				failEvent.Fire(string.Empty);
 			}
 		}
@@ -38,7 +38,7 @@ namespace Syvelix.BravaVo
 		private void GetCarrierSuccess(string carrierId)
 		{
 			RemoveGetCarrierActions();
-			AnalyticsManager.Instance.LogEvent("CF2_AUTH_VALID_MSISDN", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2_AUTH_VALID_MSISDN", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			CarrierIABManager.sendPincodeSucceessEvent = SendPinCodeSuccess;
 			CarrierIABManager.sendPincodeErrorEvent = SendPinCodeError;
 			string ddd = _msisdn.Substring(0, 2);
@@ -49,21 +49,21 @@ namespace Syvelix.BravaVo
 		private void GetCarrierFail(string error)
 		{
 			RemoveGetCarrierActions();
-			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_SMS_INVALID_MSISDN", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_SMS_INVALID_MSISDN", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			failEvent.Fire(string.Empty);
 		}
 
 		private void SendPinCodeSuccess()
 		{
 			RemoveSendPinCodeActions();
-			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_PINCODE_SUCCESS", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_PINCODE_SUCCESS", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			successEvent.Fire();
 		}
 
 		private void SendPinCodeError()
 		{
 			RemoveSendPinCodeActions();
-			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_SMS_SEND_PINCODE_ERROR", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_SMS_SEND_PINCODE_ERROR", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			failEvent.Fire(string.Empty);
 		}
 

@@ -58,7 +58,7 @@ namespace Syvelix.BravaVo
                 _carrierBillingPhoneInputPopup = WindowsManager.Instance.CreateCarrierBillingPhoneInputPopup(string.Empty, string.Empty, _dddNineDigits, false, PhoneInputPopupSubmit, ClosePhoneInputPopup, _flowTemplate, _sku);
             }
 
-            AnalyticsManager.Instance.LogEvent("Type your number screen opened", 1, 7);
+            AnalyticsManager.Instance.LogEvent("Type your number screen opened", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
         }
 
         void ParentalGatePopupSubmit(string number)
@@ -73,7 +73,7 @@ namespace Syvelix.BravaVo
 
         void PhoneInputPopupSubmit(string ddd, string phone)
         {
-            AnalyticsManager.Instance.LogEvent("CF2_PHONE_AUTH_MANUAL", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_PHONE_AUTH_MANUAL", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
             
             if (LocationProvider.Instance.CurrentContentLocation.LocationCode.Equals("CO")) {
                 Debug.Log("Calling CarrierIAB.presubscribeBySMS");
@@ -98,7 +98,7 @@ namespace Syvelix.BravaVo
 
             string ddd = _carrierBillingPhoneInputPopup.GetDDD();
             string phone = _carrierBillingPhoneInputPopup.GetPhone();
-            AnalyticsManager.Instance.LogEvent("CF2_AUTH_MANUAL_WAITING_VALID_MSISDN", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_AUTH_MANUAL_WAITING_VALID_MSISDN", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
             
             CarrierIABManager.purchaseSucceededEvent = PhoneInputPopupSuccess;
             CarrierIABManager.subscribePinCodeCaptureTimedOutEvent = PhoneInputPopupTimeOut;
@@ -112,7 +112,7 @@ namespace Syvelix.BravaVo
             RemoveGetCarrierActions();
             
 
-            AnalyticsManager.Instance.LogEvent("CF2_AUTH_MANUAL_PHONE_INVALID_MSISDN", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_AUTH_MANUAL_PHONE_INVALID_MSISDN", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 
             Debug.Log("error on get Carrier: "+error);
             if (string.Equals(error, "NO_INTERNET"))
@@ -142,8 +142,8 @@ namespace Syvelix.BravaVo
             RemovePhoneInputPopupActions();
             _carrierBillingPhoneInputPopup.Close();
             _carrierBillingPinInputPopup = WindowsManager.Instance.CreateCarrierBillingPinInputPopup(ddd, phone, PinCodeInputSubmit, PinCodeNotReceived, CorrectPhone, ResendPincode, ClosePinCodeInputPopup, _flowTemplate);
-            AnalyticsManager.Instance.LogEvent("CF2_WAITING_PIN_TIMEOUT", 1, 8);
-            AnalyticsManager.Instance.LogEvent("Type PINCODE screen opened", 1, 7);
+            AnalyticsManager.Instance.LogEvent("CF2_WAITING_PIN_TIMEOUT", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
+            AnalyticsManager.Instance.LogEvent("Type PINCODE screen opened", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
         }
 
         void PhoneInputPopupFail (string error)
@@ -156,7 +156,7 @@ namespace Syvelix.BravaVo
         {
             _carrierBillingPhoneInputPopup.Close();
             WindowsManager.Instance.ShowCarrierBillingSuccessPopup(_flowTemplate, null);
-            AnalyticsManager.Instance.LogEvent("Confirm subscription screen opened", 1, 7);
+            AnalyticsManager.Instance.LogEvent("Confirm subscription screen opened", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
         }
 
         public void OnSubscribeError()
@@ -187,7 +187,7 @@ namespace Syvelix.BravaVo
 
         void ClosePhoneInputPopup()
         {
-            AnalyticsManager.Instance.LogEvent("CF2_PHONE_EXIT", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_PHONE_EXIT", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
             _carrierBillingPhoneInputPopup.Close();
             finishEvent.Fire();
         }
@@ -219,7 +219,7 @@ namespace Syvelix.BravaVo
         {
             _carrierBillingPinInputPopup.Close();
             WindowsManager.Instance.ShowCarrierBillingSuccessPopup(_flowTemplate, null);
-            AnalyticsManager.Instance.LogEvent("Confirm subscription screen opened", 1, 7);
+            AnalyticsManager.Instance.LogEvent("Confirm subscription screen opened", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
         }
 
         public void OnSubscribeByPinCodeError()
@@ -234,7 +234,7 @@ namespace Syvelix.BravaVo
 
         void CorrectPhone (string ddd, string phone)
         {
-            AnalyticsManager.Instance.LogEvent("CF2_PIN_PHONE_CORRECT_PHONE", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_PIN_PHONE_CORRECT_PHONE", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
             if (_carrierBillingPinNotReceivedOrangePopup != null)
             {
                 _carrierBillingPinNotReceivedOrangePopup.Close();
@@ -246,7 +246,7 @@ namespace Syvelix.BravaVo
 
         void ResendPincode (string ddd, string phone)
         {
-            AnalyticsManager.Instance.LogEvent("CF2_PIN_WAITING_RESEND_PINCODE", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_PIN_WAITING_RESEND_PINCODE", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
             if (_carrierBillingPinNotReceivedOrangePopup != null)
             {
                 _carrierBillingPinNotReceivedOrangePopup.Close();
@@ -258,12 +258,12 @@ namespace Syvelix.BravaVo
 
         public void ValidPinCode()
         {
-            AnalyticsManager.Instance.LogEvent("CF2_PIN_VALID_PIN", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_PIN_VALID_PIN", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
         }
         
         public void InvalidPinCode()
         {
-            AnalyticsManager.Instance.LogEvent("CF2_PIN_INVALID_PIN", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_PIN_INVALID_PIN", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
         }
 
         void RemovePinCodeInputPopupActions()
@@ -277,14 +277,14 @@ namespace Syvelix.BravaVo
 
         void ClosePinCodeInputPopup()
         {
-            AnalyticsManager.Instance.LogEvent("CF2_PIN_EXIT", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_PIN_EXIT", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
             _carrierBillingPinInputPopup.Close();
             finishEvent.Fire();
         }
 
         void ClosePinCodeNotReceivedPopup()
         {
-            AnalyticsManager.Instance.LogEvent("CF2_PIN_NOT_RECEIVED_EXIT", 1, 8);
+            AnalyticsManager.Instance.LogEvent("CF2_PIN_NOT_RECEIVED_EXIT", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
             _carrierBillingPinNotReceivedOrangePopup.Close();
         }
     }

@@ -30,7 +30,7 @@ namespace Syvelix.BravaVo
 		}
 		
 		public override void Subscribe() {
-			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", 1, 1);		
+			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA_BR);		
 			
 			AddPopupActions();
 			_subscriptionCarrierFlowPopup.Start();															
@@ -139,7 +139,7 @@ namespace Syvelix.BravaVo
 		}
 		
 		public override void Subscribe() {
-			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", 1, 2);		
+			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA_CO);		
 			
 			UnityEngine.Debug.Log ("validating");
 			
@@ -173,7 +173,7 @@ namespace Syvelix.BravaVo
 			SubscriptionManager.Instance.SetSubscribed(true, false);
 			
 			WindowsManager.Instance.ShowCarrierBillingSuccessPopup(_flowTemplate, null);
-			AnalyticsManager.Instance.LogEvent("Confirm subscription screen opened", 1, 7);
+			AnalyticsManager.Instance.LogEvent("Confirm subscription screen opened", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
 		}
 		
 		private void Flow3GPending() {

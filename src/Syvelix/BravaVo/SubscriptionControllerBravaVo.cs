@@ -117,10 +117,10 @@ namespace Syvelix.BravaVo
 
 		public override void Subscribe()
 		{
-			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", 1, 8);
+			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			Dictionary<string, string> analyticsMetadata = new Dictionary<string, string>();
 			analyticsMetadata.Add("name", _flowTemplate.ToString());
-			AnalyticsManager.Instance.LogEvent("Scenario - Flow Template", analyticsMetadata, 1, 8, true);
+			AnalyticsManager.Instance.LogEvent("Scenario - Flow Template", analyticsMetadata, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO, true);
 			if (_isCarrierFlow)
 			{
 				if (_hasOptin)
@@ -143,10 +143,10 @@ namespace Syvelix.BravaVo
 			bool hasSimcard = PlatformUtils.HasSimcard();
 			string chipPart = (hasSimcard ? "_HAS_CHIP" : "_NO_CHIP");
 			string internetPart = (PlatformUtils.IsConnected() ? "_HAS_INTERNET" : "_NO_INTERNET");
-			AnalyticsManager.Instance.LogEvent("CF2" + chipPart + internetPart + "_CHECK_GOOGLE_API", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2" + chipPart + internetPart + "_CHECK_GOOGLE_API", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			if (LocationProvider.Instance.CurrentContentLocation.LocationCode.Equals("FR"))
 			{
-				AnalyticsManager.Instance.LogEvent("Fortumo Flow - Started", 1, 8);
+				AnalyticsManager.Instance.LogEvent("Fortumo Flow - Started", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 				_subscriptionFortumoFlow.successEvent = FortumoFlowSuccess;
 				_subscriptionFortumoFlow.failEvent = FortumoFlowFail;
 				_subscriptionFortumoFlow.notSupportedEvent = FortumoNotSupported;
@@ -177,7 +177,7 @@ namespace Syvelix.BravaVo
 		private void AndroidFlowFail(string error)
 		{
 			RemoveAndroidFlowActions();
-			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_SMS_ERROR", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2_AUTH_SEND_SMS_ERROR", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			_subscriptionCarrierFlowSMS.successEvent = SMSFlowSuccess;
 			_subscriptionCarrierFlowSMS.failEvent = SMSFlowFail;
 			_subscriptionCarrierFlowSMS.Start();
@@ -186,7 +186,7 @@ namespace Syvelix.BravaVo
 		private void SMSFlowSuccess()
 		{
 			RemoveSMSFlowActions();
-			AnalyticsManager.Instance.LogEvent("CF2_SEND_SMS_PROCESSING_SMS_SENT", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2_SEND_SMS_PROCESSING_SMS_SENT", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			_waitingPopup.Close();
 			SubscriptionManager.Instance.SetSubscribed(true, false);
 			WindowsManager.Instance.ShowAlertPopupOneButton(_flowTemplate);
@@ -195,7 +195,7 @@ namespace Syvelix.BravaVo
 		private void SMSFlowFail(string error)
 		{
 			RemoveSMSFlowActions();
-			AnalyticsManager.Instance.LogEvent("CF2_SEND_SMS_PHONE_SMS_ERROR", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2_SEND_SMS_PHONE_SMS_ERROR", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			_waitingPopup.Close();
 			AddPopupActions();
 			_subscriptionCarrierFlowPopup.Start();
@@ -204,28 +204,28 @@ namespace Syvelix.BravaVo
 		private void PopupSuccess()
 		{
 			RemovePopupActions();
-			AnalyticsManager.Instance.LogEvent("CF2_WAITING_CHECK_AUTH_MANUAL_PIN_RECEIVED", 1, 8);
-			AnalyticsManager.Instance.LogEvent("CF2_CHECK_AUTH_MANUAL_SUCCESS", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2_WAITING_CHECK_AUTH_MANUAL_PIN_RECEIVED", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
+			AnalyticsManager.Instance.LogEvent("CF2_CHECK_AUTH_MANUAL_SUCCESS", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			SubscriptionManager.Instance.SetSubscribed(true, false);
 			_subscriptionCarrierFlowPopup.OnSubscribeSuccess();
 		}
 
 		private void PopupFail(string error)
 		{
-			AnalyticsManager.Instance.LogEvent("CF2_CHECK_AUTH_MANUAL_PIN_ERROR", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2_CHECK_AUTH_MANUAL_PIN_ERROR", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			_subscriptionCarrierFlowPopup.OnSubscribeError();
 		}
 
 		private void FortumoFlowSuccess()
 		{
 			RemoveFortumoFlowActions();
-			AnalyticsManager.Instance.LogEvent("Fortumo Flow - Success", 1, 8);
+			AnalyticsManager.Instance.LogEvent("Fortumo Flow - Success", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 		}
 
 		private void FortumoFlowFail(string error)
 		{
 			RemoveFortumoFlowActions();
-			AnalyticsManager.Instance.LogEvent("Fortumo Flow - Fail", 1, 8);
+			AnalyticsManager.Instance.LogEvent("Fortumo Flow - Fail", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 		}
 
 		private void FortumoNotSupported(string error)
@@ -240,13 +240,13 @@ namespace Syvelix.BravaVo
 				WindowsManager.Instance.ShowMessagePopup(LocationProvider.Instance.GetString("KiwiSubscriptionFailedTitle"), LocationProvider.Instance.GetString("KiwiSubscriptionFailedMessage"), null);
 			}
 			Debug.Log("Fortumo Subscription not supported");
-			AnalyticsManager.Instance.LogEvent("Fortumo Flow - NotSupported", 1, 8);
+			AnalyticsManager.Instance.LogEvent("Fortumo Flow - NotSupported", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 		}
 
 		private void PopupSuccessByPincode()
 		{
 			RemovePopupActions();
-			AnalyticsManager.Instance.LogEvent("CF2_CHECK_AUTH_MANUAL_SUCCESS", 1, 8);
+			AnalyticsManager.Instance.LogEvent("CF2_CHECK_AUTH_MANUAL_SUCCESS", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 			SubscriptionManager.Instance.SetSubscribed(true, false);
 			_subscriptionCarrierFlowPopup.OnSubscribeByPinCodeSuccess();
 		}

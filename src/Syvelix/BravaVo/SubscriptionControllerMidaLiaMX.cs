@@ -38,7 +38,7 @@ namespace Syvelix.BravaVo
 
 		public override void Subscribe()
 		{
-			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", 1, 4);
+			AnalyticsManager.Instance.LogEvent("Subscribe button clicked", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA_MX);
 			if (PlatformUtils.IsConnectedVia3G())
 			{
 				_waitingPopup = WindowsManager.Instance.CreateWaitingPopup(_waitingTitle, _waitingMessage, _flowTemplate);
@@ -60,7 +60,7 @@ namespace Syvelix.BravaVo
 			_waitingPopup.Close();
 			SubscriptionManager.Instance.SetSubscribed(true, false);
 			WindowsManager.Instance.ShowCarrierBillingSuccessPopup(_flowTemplate, null);
-			AnalyticsManager.Instance.LogEvent("Confirm subscription screen opened", 1, 7);
+			AnalyticsManager.Instance.LogEvent("Confirm subscription screen opened", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
 		}
 
 		private void Flow3GPending()

@@ -17,7 +17,7 @@ namespace Syvelix.BravaVo
         {
             Dictionary<string, string> dictionaryPlaying = new Dictionary<string, string>();
             dictionaryPlaying.Add("tela", SubscriptionUtils.Origin);
-            AnalyticsManager.Instance.LogEvent("NativePopup", dictionaryPlaying, 1, 8, true);
+            AnalyticsManager.Instance.LogEvent("NativePopup", dictionaryPlaying, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO, true);
 
             if (GoogleIAB.areSubscriptionsSupported())
             {
@@ -34,7 +34,7 @@ namespace Syvelix.BravaVo
             {
                 Debug.Log("Subscription not supported");
 
-                AnalyticsManager.Instance.LogEvent("Google Play account not set", 1, 8);
+                AnalyticsManager.Instance.LogEvent("Google Play account not set", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 
                 WindowsManager.Instance.ShowMessagePopup(LocationProvider.Instance.GetString("GooglePlayNotSupportedTitleKey"), LocationProvider.Instance.GetString("GooglePlayNotSupportedMessageKey"), () => {
                     Application.OpenURL(GooglePlayURL);
@@ -48,12 +48,12 @@ namespace Syvelix.BravaVo
 
             Debug.Log("googlePurchaseSucceededEvent: "+purchase);
 
-            AnalyticsManager.Instance.LogEvent("Google Flow - Success", 1, 8);
+            AnalyticsManager.Instance.LogEvent("Google Flow - Success", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO);
 
             Dictionary<string, string> dictionaryPlaying = new Dictionary<string, string>();
             dictionaryPlaying.Add("produto", purchase.productId);
             dictionaryPlaying.Add("tela", SubscriptionUtils.Origin);
-            AnalyticsManager.Instance.LogEvent("Subscription - Sucesso Asinatura", dictionaryPlaying, 1, 8, true);
+            AnalyticsManager.Instance.LogEvent("Subscription - Sucesso Asinatura", dictionaryPlaying, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO, true);
             SubscriptionUtils.ResetOrigin();
 
             SubscriptionManager.Instance.SetSubscribed(true, true);
@@ -65,7 +65,7 @@ namespace Syvelix.BravaVo
             Dictionary<string, string> dictionaryPlaying = new Dictionary<string, string>();
             dictionaryPlaying.Add("tipo_erro", error);
             dictionaryPlaying.Add("tela", SubscriptionUtils.Origin);
-            AnalyticsManager.Instance.LogEvent("Subscription - Falha asinatura", dictionaryPlaying, 1, 8, true);
+            AnalyticsManager.Instance.LogEvent("Subscription - Falha asinatura", dictionaryPlaying, AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_BRAVAVO, true);
             SubscriptionUtils.ResetOrigin();
         }
 

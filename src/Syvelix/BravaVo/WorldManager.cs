@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static AnalyticsManager;
 
 namespace Syvelix.BravaVo
 {
@@ -152,7 +151,7 @@ namespace Syvelix.BravaVo
             {
                 WindowsManager.Instance.ShowMessagePopup (LocationProvider.Instance.GetString("KiwiSubscriptionFailedTitle"), LocationProvider.Instance.GetString("KiwiSubscriptionFailedMessage"), null);
             }
-            AnalyticsManager.Instance.LogEvent("Visited Home", LogLevel.Levels.Info, AnalyticsFlow.HomeFlow);
+            AnalyticsManager.Instance.LogEvent("Visited Home", AnalyticsManager.TYPE_FLURRY, AnalyticsManager.PRODUCT_MIDALIA);
 
         }
 
