@@ -1,5 +1,4 @@
 using UnityEngine;
-using P31.Api;
 using System.Collections.Generic;
 using System;
 using System.IO;

@@ -1,11 +1,4 @@
 // Stand-in for libraries and project namespaces that src only imports: one internal placeholder type makes each namespace exist.
-namespace Diagnostic { internal class NamespaceMarker { } }
-namespace Online { internal class NamespaceMarker { } }
-namespace MethodDictionary { internal class NamespaceMarker { } }
-namespace Starlight.Core.Controllers { internal class NamespaceMarker { } }
-namespace Starlight.Core.Handlers.LocationProviderDetails { internal class NamespaceMarker { } }
-namespace PriteTra.Unity.Continuum1 { internal class NamespaceMarker { } }
-namespace P31.Api { internal class NamespaceMarker { } }
 namespace UnityEngine.SocialPlatforms { internal class NamespaceMarker { } }
 namespace Syvelix.Commons { internal class NamespaceMarker { } }
 namespace Syvelix.Commons.Unity.API { internal class NamespaceMarker { } }
