@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using Host;
-using ICSharpCode.SharpZipLib.Checksum;
 using UnityEngine;
 using Xunit;
 
@@ -58,9 +57,8 @@ namespace Game.Tests
 			Assert.True(app.WaitFor(() => InWorld() && !SceneManager.IsLoading, 60f));
 			string bundle = Path.Combine(root, WorldFolder, "midaliaWorld.unity3d");
 			File.AppendAllText(bundle, "asset Fresh\n");
-			var crc = new Crc32();
-			crc.Update(File.ReadAllBytes(bundle));
-			File.WriteAllText(Path.Combine(root, WorldFolder, "midaliaWorld.json"), "{\"version\":2,\"fileCrc\":" + crc.Value + ",\"bundleCrc\":" + crc.Value + "}");
+			long crc = FileHelper.GenerateCRC32(bundle);
+			File.WriteAllText(Path.Combine(root, WorldFolder, "midaliaWorld.json"), "{\"version\":2,\"fileCrc\":" + crc + ",\"bundleCrc\":" + crc + "}");
 			EngineLoop.Reset();
 			App.Start();
 			Assert.True(app.WaitFor(InWorld, 60f));
